@@ -14,7 +14,6 @@ using System.Text;
 using Microsoft.Win32;
 using System.Management;
 using System.Net.NetworkInformation;
-using BigInt;
 
 namespace PCComm
 {

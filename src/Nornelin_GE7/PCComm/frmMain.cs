@@ -2,13 +2,12 @@ using System.Drawing.Text;
 using System.IO.Ports;
 using System.Text;
 using System.Windows.Forms;
-using PCComm.Hybrydowy;
 
 namespace PCComm
 {
     public partial class frmMain : System.Windows.Forms.Form
     {
-		string ZestawKomunikatow()
+		internal string ZestawKomunikatow()
 		{
 			StringBuilder mesg = new StringBuilder(ed("langConfigTabTransmisjaPodstawowa") + ":\n\n");
 			bool bType1 = false;
