@@ -140,6 +140,8 @@ namespace GE7Tool.Tests
 			{
 				socat.Kill();
 				socat.WaitForExit();
+				File.Delete(Blisko);
+				File.Delete(Daleko);
 			}
 		}
 

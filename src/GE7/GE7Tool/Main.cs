@@ -175,6 +175,7 @@ namespace PCComm
                 rtbWspolczynnikiProgramowanie.Clear();
                 rtbWspolczynnikiProgramowanie.AppendText(ed("langTrwaWysylanieKonfiguracji"));
 
+                comm.KonfiguracjaWspolczynnikow = false;
                 comm.KasowanieAlarmuOtwarcia = true;
                 rbTrybKonfiguracjaIR.Checked = true;
                 comm.TrybOdpowiedziIRReq = 1;

@@ -264,6 +264,7 @@ namespace PCComm
 			{
 				rtbWspolczynnikiProgramowanie.Clear();
 				rtbWspolczynnikiProgramowanie.AppendText(ed("langTrwaWysylanieKonfiguracji"));
+				comm.KasowanieAlarmuOtwarcia = false;
 				comm.KonfiguracjaWspolczynnikow = true;
 				rbTrybKonfiguracjaIR.Checked = true;
 				comm.TrybOdpowiedziIRReq = 0x01;
