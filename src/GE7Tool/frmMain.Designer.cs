@@ -768,7 +768,7 @@ namespace PCComm
 			this.tabStart.Controls.Add(this.btCzyscBufor2);
 			this.panelAktywacja.Name = "panelAktywacja";
 			this.panelAktywacja.Location = new System.Drawing.Point(6, 317);
-			this.panelAktywacja.Size = new System.Drawing.Size(540, 224);
+			this.panelAktywacja.Size = new System.Drawing.Size(510, 224);
 			this.tabStart.Controls.Add(this.panelAktywacja);
 			this.labAktywacjaProgramu.Name = "labAktywacjaProgramu";
 			this.labAktywacjaProgramu.Location = new System.Drawing.Point(6, 6);
@@ -819,7 +819,7 @@ namespace PCComm
 			this.btAktywacjaPodzielniki.Text = "btAktywacjaPodzielniki";
 			this.panelAktywacja.Controls.Add(this.btAktywacjaPodzielniki);
 			this.labPodzielniki.Name = "labPodzielniki";
-			this.labPodzielniki.Location = new System.Drawing.Point(192, 196);
+			this.labPodzielniki.Location = new System.Drawing.Point(162, 167);
 			this.labPodzielniki.Size = new System.Drawing.Size(180, 17);
 			this.labPodzielniki.Text = "labPodzielniki";
 			this.panelAktywacja.Controls.Add(this.labPodzielniki);
@@ -833,7 +833,7 @@ namespace PCComm
 			this.labPodzielnikiLicencja.Text = "labPodzielnikiLicencja";
 			this.panelAktywacja.Controls.Add(this.labPodzielnikiLicencja);
 			this.dtPodzielniki.Name = "dtPodzielniki";
-			this.dtPodzielniki.Location = new System.Drawing.Point(378, 196);
+			this.dtPodzielniki.Location = new System.Drawing.Point(192, 196);
 			this.dtPodzielniki.Size = new System.Drawing.Size(150, 20);
 			this.panelAktywacja.Controls.Add(this.dtPodzielniki);
 			this.gvOdczyty.Name = "gvOdczyty";
