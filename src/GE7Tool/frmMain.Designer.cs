@@ -3500,6 +3500,7 @@ namespace PCComm
 			this.gvLista.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
 			this.btUnlockReadings.ImageIndex = 0;
 			this.btReadingsKeyUnlock.ImageIndex = 0;
+			this.tbSeparator.Text = ";";
 			this.Activated += this.frmMain_Activated;
 			this.FormClosing += this.frmMain_FormClosing;
 			this.Load += this.frmMain_Load;

@@ -109,7 +109,7 @@ namespace PCComm
 			odczytyTab = new DataTable();
 			for (int i = 0; i < gvOdczyty.ColumnCount; i++)
 			{
-				string nazwa = i == colZaznaczony ? "Zaznaczony" : i == colUkryty ? "Ukryty" : gvOdczyty.Columns[i].HeaderText;
+				string nazwa = i == colZaznaczony ? "Zaznaczony" : i == colUkryty ? "Ukryty" : gvOdczyty.Columns[i].HeaderText.Replace(",", "");
 				while (odczytyTab.Columns.Contains(nazwa)) nazwa += "_";
 				DataColumn kolumna = odczytyTab.Columns.Add(nazwa, i == colZaznaczony || i == colUkryty ? typeof(bool) : typeof(string));
 				kolumna.DefaultValue = i == colZaznaczony || i == colUkryty ? (object)false : "";
@@ -122,6 +122,7 @@ namespace PCComm
 		internal void OdlaczDane()
 		{
 			gvOdczyty.DataSource = null;
+			odczytyTab.DefaultView.RowFilter = "";
 		}
 
 		internal void PodlaczDane()

@@ -189,7 +189,7 @@ namespace PCComm
                 if (!czyCRCerr)
                 {
                     koniec = false;
-					if (PlikAutoZapisu.Length > 0)
+					if (PlikAutoZapisu.Length > 0 && !File.Exists(PlikAutoZapisu))
                     {
                         #region wybierzNowyPlikAutozapisu
                         MessageBox.Show(ed("langNowyPlikDoAutozapisu"), ed("langUwaga"), MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -379,6 +379,8 @@ namespace PCComm
 		}
 		private void KonfigurujPodzielnik()
 		{
+            liczZywotnosc(); // pola harmonogramow, wspolczynnikow i numeru nie przeliczaja danych przy zmianie
+            AktualizujDaneProgramowania();
             if (rbOMS.Checked && chIndywidualneKluczeAES.Checked && comm.PlikKluczyAES.Length == 0)
             {
                 MessageBox.Show(ed("langProgramowanieNiemozliwe"), ed("langUwaga"), MessageBoxButtons.OK, MessageBoxIcon.Stop);

@@ -13,4 +13,4 @@ socat pty,raw,echo=0,link="$LINK" pty,raw,echo=0,link="$FAR" &
 SOCAT=$!
 trap 'kill $SOCAT' EXIT
 while [ ! -e "$FAR" ] || [ ! -e "$LINK" ]; do sleep 0.1; done
-mono bin/Debug/net48/RadioTransceiver.exe "$FAR" "$WEJSCIE" "$KLUCZE" ${3:-300}
+mono bin/Debug/net48/RadioTransceiver.exe "$FAR" "$WEJSCIE" "$KLUCZE" ${3:-1100}

@@ -215,7 +215,7 @@ namespace PCComm
 				    a = str.IndexOf("\r\n");
             if (a == -1)
             {
-              a = str.IndexOf("\r");
+              a = str.IndexOfAny(new char[] { '\r', '\n' });
               if (!(a == -1)) FileHaveWindowsEnd = true;
             }
             b = str.Length;

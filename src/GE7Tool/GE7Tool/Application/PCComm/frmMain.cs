@@ -101,8 +101,8 @@ namespace PCComm
             {
                 OdlaczDane();
                 DataView dv = odczytyTab.DefaultView;
-                dv.Sort = odczytyTab.Columns[colOdczytyNr].ColumnName + " DESC";
-                dv.Sort = odczytyTab.Columns[colOdczytyUlica].ColumnName + " ASC";
+                dv.Sort = "[" + odczytyTab.Columns[colOdczytyNr].ColumnName + "] DESC";
+                dv.Sort = "[" + odczytyTab.Columns[colOdczytyUlica].ColumnName + "] ASC";
                 odczytyTab = dv.ToTable();
                 PodlaczDane();
             }
@@ -669,7 +669,7 @@ namespace PCComm
             e.KeyChar = '\0';
         }
 
-        private void gvOdczyty_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        internal void gvOdczyty_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             bool kluczPauza = chPauzaPrzypisan.Checked;
             chPauzaPrzypisan.Checked = true;
