@@ -3470,7 +3470,7 @@ namespace PCComm
 			this.pbBattery.Image = System.Drawing.SystemIcons.Warning.ToBitmap();
 			this.picUnlock.Image = System.Drawing.SystemIcons.Information.ToBitmap();
 			this.pbPrognozaBaterii.Maximum = 150;
-			this.nudWielkoscBufora.Maximum = 100000;
+			this.nudWielkoscBufora.Maximum = 32767;
 			this.nudWielkoscBufora.Value = 2000;
 			this.nudStartRok.Minimum = 2000;
 			this.nudStartRok.Maximum = 2099;
@@ -3501,6 +3501,8 @@ namespace PCComm
 			this.btUnlockReadings.ImageIndex = 0;
 			this.btReadingsKeyUnlock.ImageIndex = 0;
 			this.tbSeparator.Text = ";";
+			this.btAktywacjaPodzielniki.Enabled = false;
+			this.btDekodujOdczyt.Enabled = false;
 			this.Activated += this.frmMain_Activated;
 			this.FormClosing += this.frmMain_FormClosing;
 			this.Load += this.frmMain_Load;

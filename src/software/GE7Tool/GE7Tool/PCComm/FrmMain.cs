@@ -103,7 +103,7 @@ namespace PCComm {
         /// <summary>
         /// Sprawdzanie nowszej wersji
         /// </summary>
-        private void sprawdz_nowsza_wersje() {
+        internal void sprawdz_nowsza_wersje() {
             // ustawiam rodzaj downloadu na sprawdzenie wersji
             rodzajDownloadu = RodzajDownloadu.sprawdzenie_wersji;
             try {
@@ -121,11 +121,6 @@ namespace PCComm {
 
                 webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "GE7Tool_version.txt"),
                     folderPlikowWelnoTix + "\\GE7Tool_version.txt");
-
-                // oczekiwanie na zakończenie procesu
-                while (webClient.IsBusy) {
-                    // eh, nothing
-                }
             } catch (System.Net.WebException w) { MessageBox.Show("error: " + w.ToString()); } finally {
                 formaProgres.Hide();
             }
@@ -199,11 +194,6 @@ namespace PCComm {
 
                     webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "release.txt"),
                         folderPlikowWelnoTix + "\\release.txt");
-
-                    // oczekiwanie na zakończenie procesu
-                    while (webClient.IsBusy) {
-                        // eh, nothing
-                    }
                 } catch (System.Net.WebException w) { MessageBox.Show("błąd: " + w.ToString()); } finally {
                     formaProgres.Hide();
                 }
@@ -298,11 +288,6 @@ namespace PCComm {
 
                                         webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "GE7Tool.msi"),
                                             folderPlikowWelnoTix + "\\GE7Tool.msi");
-
-                                        // oczekiwanie na zakończenie procesu
-                                        while (webClient.IsBusy) {
-                                            // eh, nothing
-                                        }
                                     } catch (System.Net.WebException w2) { MessageBox.Show("błąd: " + w2.ToString()); } finally {
                                         formaProgres.Hide();
                                     }
