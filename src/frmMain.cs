@@ -2,7 +2,7 @@ namespace PCComm
 {
 public partial class frmMain : System.Windows.Forms.Form 
 {
-private void setLanguage()
+internal void setLanguage()
 {
 if(comm.wybranyJezyk != 0)
 {

@@ -54,6 +54,11 @@ namespace GE7Tool.Tests
 					Assert.Equal(okno.ID_KOMPUTERA.Substring(0, 4), okno.tbID1.Text);
 					Assert.Equal(69, okno.odczytyTab.Columns.Count);
 					Assert.False(okno.uruchamianieProgramu);
+					for (int jezyk = 0; jezyk < 8; jezyk++)
+					{
+						okno.comm.wybranyJezyk = jezyk;
+						okno.setLanguage();
+					}
 				}
 			}
 			finally
