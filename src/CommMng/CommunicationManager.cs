@@ -400,6 +400,8 @@ namespace PCComm
 			lock (comPortIR)
 			{
 				byte[] nowe = new byte[comPortIR.BytesToRead];
+				if (nowe.Length == 0)
+					return; // wziete przez rownolegly przebieg zegara: Read(0) czekalby na nowe bajty z zablokowanym portem
 				int ile = comPortIR.Read(nowe, 0, nowe.Length);
 				buforIR = Polacz(buforIR, subArray(nowe, 0, ile));
 				if (trybIR != 0)

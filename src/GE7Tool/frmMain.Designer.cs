@@ -1333,10 +1333,12 @@ namespace PCComm
 			this.btWyswietlDodawanieAdresow.Location = new System.Drawing.Point(222, 172);
 			this.btWyswietlDodawanieAdresow.Size = new System.Drawing.Size(150, 23);
 			this.btWyswietlDodawanieAdresow.Text = "btWyswietlDodawanieAdresow";
+			this.btWyswietlDodawanieAdresow.Visible = false;
 			this.tabProgramowanie.Controls.Add(this.btWyswietlDodawanieAdresow);
 			this.panelDetails.Name = "panelDetails";
 			this.panelDetails.Location = new System.Drawing.Point(378, 172);
 			this.panelDetails.Size = new System.Drawing.Size(618, 246);
+			this.panelDetails.Visible = false;
 			this.tabProgramowanie.Controls.Add(this.panelDetails);
 			this.labImie.Name = "labImie";
 			this.labImie.Location = new System.Drawing.Point(192, 6);
@@ -2160,6 +2162,7 @@ namespace PCComm
 			this.grMoceDoWspolczynnika.Location = new System.Drawing.Point(520, 1001);
 			this.grMoceDoWspolczynnika.Size = new System.Drawing.Size(470, 76);
 			this.grMoceDoWspolczynnika.Text = "grMoceDoWspolczynnika";
+			this.grMoceDoWspolczynnika.Visible = false;
 			this.tabParametryPracy.Controls.Add(this.grMoceDoWspolczynnika);
 			this.labMocGrzejnika.Name = "labMocGrzejnika";
 			this.labMocGrzejnika.Location = new System.Drawing.Point(192, 22);
@@ -2175,6 +2178,7 @@ namespace PCComm
 			this.labSkorygujMoce.Location = new System.Drawing.Point(6, 22);
 			this.labSkorygujMoce.Size = new System.Drawing.Size(180, 17);
 			this.labSkorygujMoce.Text = "labSkorygujMoce";
+			this.labSkorygujMoce.Visible = false;
 			this.grMoceDoWspolczynnika.Controls.Add(this.labSkorygujMoce);
 			this.nudMocGrzejnika.Name = "nudMocGrzejnika";
 			this.nudMocGrzejnika.Location = new System.Drawing.Point(378, 22);
@@ -3503,6 +3507,7 @@ namespace PCComm
 			this.tbSeparator.Text = ";";
 			this.btAktywacjaPodzielniki.Enabled = false;
 			this.btDekodujOdczyt.Enabled = false;
+			this.colOdczytyIRNRrekordu.HeaderText = "Lp.";
 			this.Activated += this.frmMain_Activated;
 			this.FormClosing += this.frmMain_FormClosing;
 			this.Load += this.frmMain_Load;

@@ -178,6 +178,6 @@ namespace PCComm
 		internal string status_26_D8 = "";
 		// watek ekranu startowego, zatrzymywany po zaladowaniu programu
 		internal Thread t = new Thread(() => Thread.Sleep(Timeout.Infinite)) { IsBackground = true };
-		internal System.Media.SoundPlayer successSound = new System.Media.SoundPlayer();
+		internal System.Media.SystemSound successSound = System.Media.SystemSounds.Asterisk;
 	}
 }

@@ -1,0 +1,345 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using PCComm;
+using Xunit;
+
+namespace GE7Tool.Tests
+{
+	// Odczyt IR i programowanie podzielnikow z okna programu; glowica IR to zastepnik stubs/IrHead na parze pty (socat),
+	// okna modalne (komunikaty, dialogi plikow Mono) obsluguje kolejka odpowiedzi.
+	public class OdczytIRTests : IDisposable
+	{
+		const string Klucz = @"Software\GE7ToolTestOdczytIR";
+		readonly string folder = Path.Combine(Path.GetTempPath(), "GE7ToolTestOdczytIR");
+		readonly frmMain okno = new frmMain();
+		readonly Queue<Action<Form>> odpowiedzi = new Queue<Action<Form>>();
+		readonly List<string> komunikaty = new List<string>();
+		readonly HashSet<Form> obsluzone = new HashSet<Form>();
+		readonly List<Process> procesy = new List<Process>();
+		string port, stan;
+
+		public OdczytIRTests()
+		{
+			Directory.CreateDirectory(folder);
+			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
+			{
+				foreach (string wartosc in new[] { "language=pl", "LastOpenedPort=", "LastOpenedIRPort=", "LastCPExportSelected=1250", "UserManagement=0" })
+					klucz.SetValue(wartosc.Split('=')[0], wartosc.Split('=')[1]);
+				klucz.SetValue("AESKeysFile", Plik("klucze.keys", ""));
+			}
+			okno.kluczRejestru = Klucz;
+			Application.Idle += Odpowiadaj;
+		}
+
+		public void Dispose()
+		{
+			Application.Idle -= Odpowiadaj;
+			okno.comm.ClosePortIR();
+			okno.Dispose();
+			foreach (Process p in procesy)
+			{
+				try
+				{
+					p.Kill();
+				}
+				catch (InvalidOperationException)
+				{
+					// socat i glowica koncza sie same po zamknieciu portu IR
+				}
+				p.WaitForExit();
+			}
+			if (port != null)
+			{
+				File.Delete(port);
+				File.Delete(port + "_far");
+			}
+			Registry.CurrentUser.DeleteSubKeyTree(Klucz, false);
+			Directory.Delete(folder, true);
+		}
+
+		void Odpowiadaj(object sender, EventArgs e)
+		{
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && obsluzone.Add(f)).ToList())
+			{
+				FieldInfo tekst = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+				if (tekst != null) komunikaty.Add((string)tekst.GetValue(f));
+				if (odpowiedzi.Count > 0) odpowiedzi.Dequeue()(f);
+				else f.DialogResult = DialogResult.OK;
+			}
+		}
+
+		string Plik(string nazwa, string tresc)
+		{
+			string sciezka = Path.Combine(folder, nazwa);
+			File.WriteAllText(sciezka, tresc);
+			return sciezka;
+		}
+
+		// Odpowiedz dla okna plikow Mono: wpisuje sciezke w pole nazwy i naciska Otworz/Zapisz.
+		void Wybierz(string sciezka)
+		{
+			odpowiedzi.Enqueue(f =>
+			{
+				ComboBox nazwa = Potomkowie(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+				nazwa.Text = Path.GetDirectoryName(sciezka);
+				((Button)f.AcceptButton).PerformClick();
+				nazwa.Text = sciezka;
+				((Button)f.AcceptButton).PerformClick();
+			});
+		}
+
+		static IEnumerable<Control> Potomkowie(Control c)
+		{
+			return c.Controls.Cast<Control>().SelectMany(d => new[] { d }.Concat(Potomkowie(d)));
+		}
+
+		// Para pty: strona programu "port"; z glowica zastepcza po drugiej stronie, gdy podano jej stan (klucz=wartosc).
+		void Glowica(string stanPodzielnika)
+		{
+			port = "/tmp/ge7t_ir_" + Guid.NewGuid().ToString("N").Substring(0, 8); // poza folderem dialogow plikow: Mono czyta pliki w nich pokazane
+			string daleko = port + "_far";
+			procesy.Add(Process.Start("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + daleko));
+			Czekaj(() => File.Exists(port) && File.Exists(daleko));
+			if (stanPodzielnika == null) return;
+			string stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/IrHead"));
+			string exe = Path.Combine(stubs, "bin/Debug/net48/IrHead.exe");
+			if (!File.Exists(exe))
+				Process.Start("dotnet", "build -v q \"" + stubs + "\"").WaitForExit();
+			stan = Plik("stan.txt", stanPodzielnika);
+			Process glowica = Process.Start(new ProcessStartInfo("mono", exe + " " + daleko + " " + stan) { UseShellExecute = false, RedirectStandardOutput = true });
+			procesy.Add(glowica);
+			glowica.StandardOutput.ReadLine();
+		}
+
+		static void Czekaj(Func<bool> warunek)
+		{
+			for (int i = 0; i < 200 && !warunek(); i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(25);
+			}
+			Assert.True(warunek());
+		}
+
+		void Start(TabPage zakladka)
+		{
+			okno.Show();
+			okno.blokadaProgramu = false;
+			okno.tabProgram.SelectedTab = zakladka;
+		}
+
+		void OtworzPortIR()
+		{
+			okno.tabProgram.SelectedTab = okno.tabOdczytIR;
+			okno.cboPortIR.Text = port;
+			okno.btWlaczIR.PerformClick();
+		}
+
+		string Wartosc(int kolumna)
+		{
+			return okno.gvOdczytIR[kolumna, 0].Value.ToString().Replace(',', '.');
+		}
+
+		const string Podzielnik = "FW=2.9\nWARIANT=0\nSERIAL=10777777\nSTATUS=0\nDOP=2024-03-05\nUC=512.3\nUC1=500.1\nSTO1=22.40\nUC13=77.7\nSTO13=19.90\n" +
+			"DROR_D=1\nDROR_M=6\nDZOR_D=31\nDZOR_M=5\nRKP_OKRES=60\nRKP_MIES=10\n";
+
+		[Fact]
+		public void OdczytIRWKolumnachTabeliAutozapisIPrzypisanieDoOdczytow()
+		{
+			Glowica(Podzielnik);
+			Start(okno.tabOdczytIR);
+			okno.btOdczytIR.PerformClick();
+			Assert.Equal(frmMain.ed("langWlaczPortIRboWylaczonyJest"), komunikaty.Single());
+			OtworzPortIR();
+			Assert.False(okno.btWlaczIR.Enabled);
+			Assert.Equal(port, Registry.CurrentUser.OpenSubKey(Klucz).GetValue("LastOpenedIRPort"));
+
+			string plik = Path.Combine(folder, "ir.csv");
+			Wybierz(plik);
+			okno.btZapiszGvOdczytyIR.PerformClick();
+			okno.chAutozapisWlacz.Checked = true;
+			okno.btOdczytIR.PerformClick();
+			Czekaj(() => okno.gvOdczytIR.RowCount == 1);
+			Assert.Equal(new[] { "10777777", "OK", "2.9", "2024-03-05", "512.3", "60", "10", "500.1", "77.7", "22.40", "19.90" },
+				new[] { 1, 3, 5, 8, 33, 57, 62, 125, 138, 151, 164 }.Select(k => Wartosc(k)));
+			Assert.Contains(frmMain.ed("langIRDataAktualnaWartoscWskazaniaC").Replace(":", "") + ": 512", okno.rtbOdczytIR.Text);
+			Assert.StartsWith("10777777;", File.ReadAllLines(plik)[1]);
+
+			okno.gvLista.Rows.Add("W1", "10777777", "", "", "", "", "", "");
+			okno.tabProgram.SelectedTab = okno.tabOdczyt;
+			okno.btWczytaj.PerformClick();
+			okno.btOdczytIROdczyty.PerformClick();
+			Czekaj(() => okno.btOdczytIROdczyty.Text == "OK");
+			Assert.Equal(2, okno.gvOdczytIR.RowCount);
+			int[] kolumny = { frmMain.colOdczytyStatus, frmMain.colWersjaPodzielnika, frmMain.colOdczytyDOPlomba, frmMain.colOdczytyWskazanieC,
+				frmMain.colOdczytyWskazaniePoprzedniOkresUCN, frmMain.colWskazanieMiesieczneUC13, frmMain.colOdczytySredniaTempOtoczeniaSTON,
+				frmMain.colSredniaTempKomfortuMiesiecznieSTO13, frmMain.colOdczytyOkresRozliczeniowy };
+			string[] przypisane = { "OK", "2.9", "2024-03-05", "512.3", "500.1", "77.7", "22.40", "19.90", "1/6 - 31/5" };
+			Assert.Equal(przypisane, kolumny.Select(k => okno.odczytyTab.Rows[0][k].ToString().Replace(',', '.')));
+			okno.odczytyTab.Rows[0][frmMain.colOdczytyWskazanieC] = "";
+			okno.btPrzypiszWszystkie.PerformClick();
+			Assert.Equal("512.3", okno.odczytyTab.Rows[0][frmMain.colOdczytyWskazanieC].ToString().Replace(',', '.'));
+
+			okno.tabProgram.SelectedTab = okno.tabOdczytIR;
+			okno.gvOdczytIR.Rows[1].Selected = true;
+			odpowiedzi.Enqueue(f => f.DialogResult = DialogResult.Yes);
+			okno.btUsunOdczytyIRZTabeli.PerformClick();
+			Assert.Equal(1, okno.gvOdczytIR.RowCount);
+			okno.btWylaczPortIR.PerformClick();
+			Assert.True(okno.comm.PortIRIsClosed() && okno.btWlaczIR.Enabled);
+		}
+
+		[Fact]
+		public void KonfiguracjaZaprogramowanaWidacJaWDrugimOdczycieAKluczOMSWPliku()
+		{
+			Glowica(Podzielnik.Replace("WARIANT=0", "WARIANT=2"));
+			Start(okno.tabProgramowanie);
+			OtworzPortIR();
+			okno.tabProgram.SelectedTab = okno.tabProgramowanie;
+			okno.rbFW29.Checked = true;
+			okno.rbOMS.Checked = true;
+			okno.chIndywidualneKluczeAES.Checked = true;
+			okno.chPrzypiszNowyNrSeryjny.Checked = true;
+			okno.mtbNumerSeryjny.Text = "12345678";
+			okno.chAktualizacjaRKP.Checked = true;
+			okno.nudRKPodstep.Value = 120;
+			okno.chAktualizacjaWspKor.Checked = true;
+			okno.nudMocReferencyjna.Value = 1000;
+			okno.nudMocGrzejnika.Value = 750;
+			okno.chFactoryMode.Checked = true;
+			okno.plikAktualnejListy = Path.Combine(folder, "fabryka.15t");
+			okno.btProgramowanie.PerformClick();
+			Czekaj(() => okno.rtbStatusProgramowania.Text.StartsWith("12345678: " + frmMain.ed("langProgramowaniePomyslne")));
+			Assert.Equal("12345678", okno.mtbNumerSeryjny.Text);
+			Assert.Equal("12345678", okno.gvLista[1, 0].Value);
+			Assert.StartsWith(";12345678;", File.ReadAllLines(okno.plikAktualnejListy)[2]);
+			string[] stanPo = File.ReadAllLines(stan);
+			Assert.Contains("SERIAL=12345678", stanPo);
+			Assert.Contains("RKP_OKRES=120", stanPo);
+			Assert.Contains("WMM=0.75", stanPo);
+			Assert.Equal(new[] { "12345678;" + stanPo.Single(l => l.StartsWith("AESKEY=")).Substring(7) }, File.ReadAllLines(okno.comm.PlikKluczyAES));
+
+			okno.tabProgram.SelectedTab = okno.tabOdczytIR;
+			okno.btOdczytIR.PerformClick();
+			Czekaj(() => okno.gvOdczytIR.RowCount == 1);
+			Assert.Equal(new[] { "12345678", "2.9 OMS", "0.75", "120" }, new[] { 1, 5, 54, 57 }.Select(k => Wartosc(k)));
+		}
+
+		[Fact]
+		public void OdmowyProgramowaniaKalkulatorWspolczynnikaILegenda()
+		{
+			Glowica(null);
+			Start(okno.tabProgramowanie);
+			okno.btProgramowanie.PerformClick();
+			OtworzPortIR();
+			okno.tabProgram.SelectedTab = okno.tabProgramowanie;
+			okno.rbOMS.Checked = okno.chIndywidualneKluczeAES.Checked = true;
+			okno.comm.PlikKluczyAES = ""; // jeszcze bez pliku kluczy
+			okno.btProgramowanie.PerformClick();
+			okno.rbRadio.Checked = true;
+
+			okno.tabParametry.SelectedTab = okno.tabParametryPracy;
+			if (!okno.grMoceDoWspolczynnika.Visible) okno.btObliczWsp.PerformClick(); // przycisk pokazuje i chowa kalkulator
+			okno.nudMocReferencyjna.Value = 1000;
+			okno.nudMocGrzejnika.Value = 2500;
+			Assert.Equal(2, okno.nudWMM.Value);
+			okno.btProgramowanie.PerformClick();
+			okno.nudMocGrzejnika.Value = 500;
+			Assert.Equal(0.5m, okno.nudWMM.Value);
+			Assert.False(okno.labSkorygujMoce.Visible);
+
+			okno.nudRKPodgodz.Value = okno.nudRKPdogodz.Value = 0;
+			okno.cbRKPdnitygodnia.Text = okno.ed("langDniTygodniaCodziennie");
+			okno.btProgramowanie.PerformClick();
+			Assert.Equal(new[] { "langWlaczPortIRboWylaczonyJest", "langProgramowanieNiemozliwe", "langObliczWspProgramowanieNiemozliwe", "lang_ProgramowanieNiemozliweBateria" }.Select(k => frmMain.ed(k)), komunikaty);
+			Assert.True(okno.pbBattery.Visible);
+			Assert.False(okno.timerTimeoutProgramowania.Enabled);
+
+			string legenda = null;
+			odpowiedzi.Enqueue(f =>
+			{
+				legenda = f.Controls.OfType<TextBox>().Single().Text;
+				f.Close();
+			});
+			okno.tabParametry.SelectedTab = okno.tabTransmisjaPodstawowa;
+			okno.btWyswietlLegende.PerformClick();
+			Assert.Equal(okno.ZestawKomunikatow().Replace("\n", Environment.NewLine), legenda);
+		}
+
+		[Fact]
+		public void WspolczynnikiLokaliZeSpisuIKasowanieAlarmuOtwarcia()
+		{
+			Glowica(Podzielnik.Replace("STATUS=0", "STATUS=256"));
+			Start(okno.tabOdczytIR);
+			OtworzPortIR();
+			okno.tbOdblokowanieDev.Text = okno.hasloAdmin;
+			okno.tabProgram.SelectedTab = okno.tabProgramowanie;
+			okno.rbFW29.Checked = true;
+			okno.tabProgram.SelectedTab = okno.tabProgramowanieWspolczynnikow;
+			string spis = Path.Combine(folder, "wsp.csv");
+			File.WriteAllText(spis, "Lokal;Ulica;Nr;WMG;WMM\r\n1;Polna;7;1,5;0,75\r\n2;Polna;9;1.25;1.5\r\n", Encoding.Unicode);
+			Wybierz(spis);
+			okno.btWspolczynnikiWczytajSpis.PerformClick();
+			Assert.Equal(2, okno.gvWspolczynniki.RowCount);
+			okno.gvWspolczynniki.CurrentCell = okno.gvWspolczynniki[0, 1];
+			okno.btWspolczynnikiProgramuj.PerformClick();
+			Czekaj(() => "10777777 OK".Equals(okno.gvWspolczynniki[okno.colWspolczynnikiStatus.Index, 1].Value));
+			Assert.Contains("WMG=1.25", File.ReadAllLines(stan));
+			Assert.Contains("WMM=1.5", File.ReadAllLines(stan));
+			string wynik = Path.Combine(folder, "wsp_status.csv");
+			Wybierz(wynik);
+			okno.btWspolczynnikiZapiszSpis.PerformClick();
+			Assert.Equal("2;Polna;9;1.25;1.5;10777777 OK", File.ReadAllLines(wynik)[2]);
+
+			okno.btResetOpenAlarm.PerformClick();
+			Czekaj(() => okno.rtbStatusProgramowania.Text.Contains(frmMain.ed("langUsunietoAlarmOtwarcia")));
+			Assert.Contains("STATUS=0", File.ReadAllLines(stan));
+			Assert.Contains("DOP=-", File.ReadAllLines(stan));
+		}
+
+		[Fact]
+		public void UstawieniaProgramowaniaWRejestrzeIPlikuOrazDomyslne()
+		{
+			Start(okno.tabProgramowanie);
+			okno.nudRKPodstep.Value = 120;
+			okno.tbNazwaKonfiguracji.Text = "Blok A";
+			okno.btZachowajUstawieniaProgramowania.PerformClick();
+			Assert.StartsWith("01 Blok A ", okno.cbListaKonfiguracji.Items[0].ToString());
+			RegistryKey rejestr = Registry.CurrentUser.OpenSubKey(Klucz);
+			string zapisana = (string)rejestr.GetValue("confsettings1");
+			okno.nudRKPodstep.Value = 60;
+			okno.cbListaKonfiguracji.SelectedIndex = 0;
+			Assert.Equal(120, okno.nudRKPodstep.Value);
+
+			string plik = Path.Combine(folder, "ustawienia.acfgs");
+			Wybierz(plik);
+			okno.btZapiszKonfiguracjeDoPliku.PerformClick();
+			Assert.Equal(new[] { "GE726:" + zapisana }, File.ReadAllLines(plik, Encoding.Unicode));
+			okno.btUsunWybranaKonfiguracje.PerformClick();
+			Assert.Empty(okno.cbListaKonfiguracji.Items);
+			Assert.Null(rejestr.GetValue("confsettings1"));
+			Wybierz(plik);
+			okno.btWczytajKonfiguracjeZPliku.PerformClick();
+			Assert.Single(okno.cbListaKonfiguracji.Items);
+			Assert.Equal(zapisana, rejestr.GetValue("confsettings1"));
+
+			okno.btZapamietajParametry.PerformClick();
+			okno.btPrzywrocDomyslneParametryProgramowania.PerformClick();
+			Assert.Equal(30, okno.nudRKPodstep.Value);
+			using (frmMain nowe = new frmMain())
+			{
+				nowe.kluczRejestru = Klucz;
+				nowe.Show();
+				Assert.Equal(120, nowe.nudRKPodstep.Value);
+			}
+		}
+	}
+}
