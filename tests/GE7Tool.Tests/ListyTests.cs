@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -12,83 +11,19 @@ using Xunit;
 
 namespace GE7Tool.Tests
 {
-	// Listy (.15t), import CSV i eksport kluczy OMS uruchamiane z okna programu; okna modalne (także dialogi plików
-	// Mono) obsługuje po kolei kolejka odpowiedzi.
-	public class ListyTests : IDisposable
+	// Listy (.15t), import CSV i eksport kluczy OMS uruchamiane z okna programu.
+	public class ListyTests : Okno
 	{
-		const string Klucz = @"Software\GE7ToolTestListy";
 		const string Lista = "\r\nNr   Radio   Typ   Ulica   Nr   Nazwisko   Imie   Miasto\r\n" +
 			"W1;12345678;CW;Długa;1/2;Kowalski;Jan;Kraków\r\n" +
 			"W2;23456789;ZW;\"Krótka\";3;Nowak;Anna;Łódź\r\n" +
 			"W3;12345678;CW;Długa;5;Wiśniewski;Piotr;Kraków\r\n" +
 			"11111111;HK;Polna;7;Zając;Ewa;Gdańsk\r\n" +
 			"#W9;99999999;CW;Stara;9;Usunięty;Adam;Kraków\r\n";
-		readonly string folder = Path.Combine(Path.GetTempPath(), "GE7ToolTestListy");
-		readonly frmMain okno = new frmMain();
-		readonly Queue<Action<Form>> odpowiedzi = new Queue<Action<Form>>();
-		readonly List<string> komunikaty = new List<string>();
-		readonly HashSet<Form> obsluzone = new HashSet<Form>();
 
-		public ListyTests()
+		public ListyTests() : base("Listy")
 		{
-			Directory.CreateDirectory(folder);
-			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
-			{
-				foreach (string wartosc in new[] { "language=pl", "LastOpenedPort=", "LastOpenedIRPort=", "LastCPExportSelected=1250", "UserManagement=0" })
-					klucz.SetValue(wartosc.Split('=')[0], wartosc.Split('=')[1]);
-				klucz.SetValue("AESKeysFile", Plik("klucze.keys", "12345678;000102030405060708090A0B0C0D0E0F\r\n55555555;FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF\r\n", Encoding.ASCII));
-			}
-			okno.kluczRejestru = Klucz;
-			Application.Idle += Odpowiadaj;
-		}
-
-		public void Dispose()
-		{
-			Application.Idle -= Odpowiadaj;
-			okno.Dispose();
-			Registry.CurrentUser.DeleteSubKeyTree(Klucz, false);
-			Directory.Delete(folder, true);
-		}
-
-		void Odpowiadaj(object sender, EventArgs e)
-		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && obsluzone.Add(f)).ToList())
-			{
-				FieldInfo tekst = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-				if (tekst != null) komunikaty.Add((string)tekst.GetValue(f));
-				if (odpowiedzi.Count > 0) odpowiedzi.Dequeue()(f);
-				else f.DialogResult = DialogResult.OK;
-			}
-		}
-
-		string Plik(string nazwa, string tresc, Encoding kodowanie)
-		{
-			string sciezka = Path.Combine(folder, nazwa);
-			File.WriteAllBytes(sciezka, kodowanie.GetBytes(tresc));
-			return sciezka;
-		}
-
-		// Odpowiedź dla okna plików Mono: wpisuje ścieżkę w pole nazwy i naciska Otwórz/Zapisz.
-		void Wybierz(string sciezka)
-		{
-			odpowiedzi.Enqueue(f =>
-			{
-				ComboBox nazwa = Potomkowie(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
-				nazwa.Text = sciezka;
-				((Button)f.AcceptButton).PerformClick();
-			});
-		}
-
-		static IEnumerable<Control> Potomkowie(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(d => new[] { d }.Concat(Potomkowie(d)));
-		}
-
-		void Start(TabPage zakladka)
-		{
-			okno.Show();
-			okno.blokadaProgramu = false;
-			okno.tabProgram.SelectedTab = zakladka;
+			Rejestr("AESKeysFile=" + Plik("klucze.keys", "12345678;000102030405060708090A0B0C0D0E0F\r\n55555555;FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFF\r\n", Encoding.ASCII));
 		}
 
 		string[] Wiersz(int i)
@@ -135,7 +70,7 @@ namespace GE7Tool.Tests
 			Assert.Equal(new[] { ";11111111;HK;Polna;7;Zając;Ewa;Gdańsk", "#W9;99999999;CW;Stara;9;Usunięty;Adam;Kraków" }, linie.Skip(5).Take(2));
 			Assert.Equal("kopia.15t", okno.tbPlik.Text);
 
-			odpowiedzi.Enqueue(f => f.DialogResult = DialogResult.Yes);
+			Odpowiedz(DialogResult.Yes);
 			okno.btNowaLista.PerformClick();
 			Assert.Equal(0, okno.gvLista.RowCount);
 			Assert.Equal("", okno.plikAktualnejListy + okno.skasowaneRekordy + okno.tbPlik.Text);
@@ -143,7 +78,7 @@ namespace GE7Tool.Tests
 			okno.btNowaLista.PerformClick();
 			Assert.Equal(frmMain.ed("langNalezyZapisacObecna"), komunikaty.Last());
 			string nowa = Path.Combine(folder, "nowa.15t");
-			odpowiedzi.Enqueue(f => f.DialogResult = DialogResult.OK);
+			Odpowiedz(DialogResult.OK);
 			Wybierz(nowa);
 			okno.btZapisz.PerformClick();
 			Assert.Equal(frmMain.ed("langListaNieBylaJeszczeZapisana"), komunikaty.Last());
@@ -157,7 +92,7 @@ namespace GE7Tool.Tests
 			okno.gvLista.Rows.Add("W0");
 			okno.btUsunWodomierz.PerformClick();
 			Assert.Equal(frmMain.ed("langNieWolnoUsuwacBezZapisu"), komunikaty.Last());
-			odpowiedzi.Enqueue(f => f.DialogResult = DialogResult.No);
+			Odpowiedz(DialogResult.No);
 			OtworzListe();
 			Assert.Equal(4, okno.gvLista.RowCount);
 
@@ -186,7 +121,7 @@ namespace GE7Tool.Tests
 
 			PrawyKlik(0);
 			Assert.Equal(new[] { okno.gvLista.Rows[0] }, okno.gvLista.SelectedRows.Cast<DataGridViewRow>());
-			odpowiedzi.Enqueue(f => f.DialogResult = DialogResult.Yes);
+			Odpowiedz(DialogResult.Yes);
 			okno.usuńWodomierzToolStripMenuItem.PerformClick();
 			Assert.Equal(new[] { "W2", "W3", "", "N0" }, okno.gvLista.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value));
 			Assert.Contains("#W1;12345678;CW;Długa;1/2;Kowalski;Jan;Kraków", File.ReadAllLines(okno.plikAktualnejListy));
@@ -229,13 +164,7 @@ namespace GE7Tool.Tests
 				klucz.SetValue("adminpwd", "adm");
 				klucz.CreateSubKey("Users").SetValue("ola", "tajne;1010");
 			}
-			odpowiedzi.Enqueue(f =>
-			{
-				Logowanie logowanie = (Logowanie)f;
-				logowanie.cbUzytkownik.Text = "ola";
-				logowanie.tbHaslo.Text = "tajne";
-				logowanie.btOK.PerformClick();
-			});
+			Zaloguj("ola", "tajne");
 			Start(okno.tabListy);
 			Assert.Same(okno.tabListy, okno.tabProgram.SelectedTab);
 			Assert.False(okno.panelEdycjaList.Enabled || okno.MenuStrip.Enabled);

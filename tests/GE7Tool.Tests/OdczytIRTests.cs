@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PCComm;
@@ -13,35 +11,19 @@ using Xunit;
 
 namespace GE7Tool.Tests
 {
-	// Odczyt IR i programowanie podzielnikow z okna programu; glowica IR to zastepnik stubs/IrHead na parze pty (socat),
-	// okna modalne (komunikaty, dialogi plikow Mono) obsluguje kolejka odpowiedzi.
-	public class OdczytIRTests : IDisposable
+	// Odczyt IR i programowanie podzielnikow z okna programu; glowica IR to zastepnik stubs/IrHead na parze pty (socat).
+	public class OdczytIRTests : Okno
 	{
-		const string Klucz = @"Software\GE7ToolTestOdczytIR";
-		readonly string folder = Path.Combine(Path.GetTempPath(), "GE7ToolTestOdczytIR");
-		readonly frmMain okno = new frmMain();
-		readonly Queue<Action<Form>> odpowiedzi = new Queue<Action<Form>>();
-		readonly List<string> komunikaty = new List<string>();
-		readonly HashSet<Form> obsluzone = new HashSet<Form>();
 		readonly List<Process> procesy = new List<Process>();
 		string port, stan;
 
-		public OdczytIRTests()
+		public OdczytIRTests() : base("OdczytIR")
 		{
-			Directory.CreateDirectory(folder);
-			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
-			{
-				foreach (string wartosc in new[] { "language=pl", "LastOpenedPort=", "LastOpenedIRPort=", "LastCPExportSelected=1250", "UserManagement=0" })
-					klucz.SetValue(wartosc.Split('=')[0], wartosc.Split('=')[1]);
-				klucz.SetValue("AESKeysFile", Plik("klucze.keys", ""));
-			}
-			okno.kluczRejestru = Klucz;
-			Application.Idle += Odpowiadaj;
+			Rejestr("AESKeysFile=" + Plik("klucze.keys", ""));
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			Application.Idle -= Odpowiadaj;
 			okno.comm.ClosePortIR();
 			okno.Dispose();
 			foreach (Process p in procesy)
@@ -61,44 +43,7 @@ namespace GE7Tool.Tests
 				File.Delete(port);
 				File.Delete(port + "_far");
 			}
-			Registry.CurrentUser.DeleteSubKeyTree(Klucz, false);
-			Directory.Delete(folder, true);
-		}
-
-		void Odpowiadaj(object sender, EventArgs e)
-		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && obsluzone.Add(f)).ToList())
-			{
-				FieldInfo tekst = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-				if (tekst != null) komunikaty.Add((string)tekst.GetValue(f));
-				if (odpowiedzi.Count > 0) odpowiedzi.Dequeue()(f);
-				else f.DialogResult = DialogResult.OK;
-			}
-		}
-
-		string Plik(string nazwa, string tresc)
-		{
-			string sciezka = Path.Combine(folder, nazwa);
-			File.WriteAllText(sciezka, tresc);
-			return sciezka;
-		}
-
-		// Odpowiedz dla okna plikow Mono: wpisuje sciezke w pole nazwy i naciska Otworz/Zapisz.
-		void Wybierz(string sciezka)
-		{
-			odpowiedzi.Enqueue(f =>
-			{
-				ComboBox nazwa = Potomkowie(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
-				nazwa.Text = Path.GetDirectoryName(sciezka);
-				((Button)f.AcceptButton).PerformClick();
-				nazwa.Text = sciezka;
-				((Button)f.AcceptButton).PerformClick();
-			});
-		}
-
-		static IEnumerable<Control> Potomkowie(Control c)
-		{
-			return c.Controls.Cast<Control>().SelectMany(d => new[] { d }.Concat(Potomkowie(d)));
+			base.Dispose();
 		}
 
 		// Para pty: strona programu "port"; z glowica zastepcza po drugiej stronie, gdy podano jej stan (klucz=wartosc).
@@ -117,23 +62,6 @@ namespace GE7Tool.Tests
 			Process glowica = Process.Start(new ProcessStartInfo("mono", exe + " " + daleko + " " + stan) { UseShellExecute = false, RedirectStandardOutput = true });
 			procesy.Add(glowica);
 			glowica.StandardOutput.ReadLine();
-		}
-
-		static void Czekaj(Func<bool> warunek)
-		{
-			for (int i = 0; i < 200 && !warunek(); i++)
-			{
-				Application.DoEvents();
-				Thread.Sleep(25);
-			}
-			Assert.True(warunek());
-		}
-
-		void Start(TabPage zakladka)
-		{
-			okno.Show();
-			okno.blokadaProgramu = false;
-			okno.tabProgram.SelectedTab = zakladka;
 		}
 
 		void OtworzPortIR()
@@ -190,7 +118,7 @@ namespace GE7Tool.Tests
 
 			okno.tabProgram.SelectedTab = okno.tabOdczytIR;
 			okno.gvOdczytIR.Rows[1].Selected = true;
-			odpowiedzi.Enqueue(f => f.DialogResult = DialogResult.Yes);
+			Odpowiedz(DialogResult.Yes);
 			okno.btUsunOdczytyIRZTabeli.PerformClick();
 			Assert.Equal(1, okno.gvOdczytIR.RowCount);
 			okno.btWylaczPortIR.PerformClick();
@@ -334,9 +262,8 @@ namespace GE7Tool.Tests
 			okno.btZapamietajParametry.PerformClick();
 			okno.btPrzywrocDomyslneParametryProgramowania.PerformClick();
 			Assert.Equal(30, okno.nudRKPodstep.Value);
-			using (frmMain nowe = new frmMain())
+			using (frmMain nowe = NoweOkno())
 			{
-				nowe.kluczRejestru = Klucz;
 				nowe.Show();
 				Assert.Equal(120, nowe.nudRKPodstep.Value);
 			}

@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PCComm;
@@ -12,9 +10,8 @@ using Xunit;
 namespace GE7Tool.Tests
 {
 	// Radio readings through the main window as the program joins it (J5-J16); the licence lock is lifted by the test's own call.
-	public class OdczytyRadioweTests : IDisposable
+	public class OdczytyRadioweTests : Okno
 	{
-		const string Klucz = @"Software\GE7ToolTestOdczytyRadiowe";
 		// ramki z przykladu stand-inu RadioTransceiver: FW 2.4 RKP jawny, FW 2.6 typ 13, OMS typ 18 (klucz 00..0F), FW 2.9 spoza listy
 		const string Fw24 = "2A44B00931D400000E08A0130008004A30584D09039A022B02BC01E907B7079E078507442F011F01000008";
 		const string Fw26 = "3044B009785634121008780F00133000014A308C46102798082B026608900134082C01C8000208D0074F2F011F01000008";
@@ -28,28 +25,9 @@ namespace GE7Tool.Tests
 			+ "W-2;12345678;GE7;Klonowa;5;Wisniewski;Piotr;Torun\r\nW-3;12345679;GE7 OMS;Debowa;4;Lewandowska;Maria;Torun\r\nW-4;55555555;GE7;Debowa;6;Zielinski;Tomasz;Torun\r\n"
 			+ "W-5;00001234;GE7;Lipowa;1;Kowalski;Jan;Torun\r\n";
 
-		readonly string katalog = Path.Combine(Path.GetTempPath(), "OdczytyRadiowe" + Process.GetCurrentProcess().Id);
-		readonly Queue<KeyValuePair<string, int>> pliki = new Queue<KeyValuePair<string, int>>();
-		readonly HashSet<Form> obsluzone = new HashSet<Form>();
-		readonly frmMain okno;
-
-		public OdczytyRadioweTests()
+		public OdczytyRadioweTests() : base("OdczytyRadiowe")
 		{
-			Directory.CreateDirectory(katalog);
-			// okno plikow Mono zaczyna w ostatnim folderze, czesto "Desktop://", i odmawia, gdy ~/Desktop nie istnieje
-			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
-			Registry.CurrentUser.DeleteSubKeyTree(Klucz, false);
-			using (RegistryKey k = Registry.CurrentUser.CreateSubKey(Klucz))
-			{
-				foreach (string nazwa in new[] { "LastOpenedPort", "LastOpenedIRPort" }) k.SetValue(nazwa, "");
-				k.SetValue("language", "pl");
-				k.SetValue("LastCPExportSelected", "1250");
-				k.SetValue("UserManagement", "0");
-				k.SetValue("KompletDanych29", "31");
-			}
-			Application.Idle += Odpowiedz;
-			okno = new frmMain();
-			okno.kluczRejestru = Klucz;
+			Rejestr("KompletDanych29=31");
 			okno.Show();
 			okno.blokadaProgramu = false;
 			foreach (System.Collections.ArrayList l in new[] { okno.comm.listaOdczytow, okno.comm.listaOdczytowRKR1, okno.comm.listaOdczytowRKR2, okno.comm.listaOdczytowRKR3 })
@@ -57,43 +35,19 @@ namespace GE7Tool.Tests
 			okno.comm.dodajKluczDoListy("12345679", Enumerable.Range(0, 16).Select(i => (byte)i).ToArray());
 		}
 
-		public void Dispose()
-		{
-			okno.Dispose();
-			Application.Idle -= Odpowiedz;
-			Registry.CurrentUser.DeleteSubKeyTree(Klucz, false);
-			Directory.Delete(katalog, true);
-		}
-
 		// okno pliku: nazwa i rodzaj z kolejki; komunikaty: Tak; formatka dopisania do listy: OK
-		void Odpowiedz(object s, EventArgs e)
+		protected override void Reaguj(Form f)
 		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && obsluzone.Add(f)).ToList())
-			{
-				ComboBox[] cb = f.Controls.OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ToArray();
-				if (cb.Length == 2)
-				{
-					KeyValuePair<string, int> plik = pliki.Dequeue();
-					cb[0].SelectedIndex = plik.Value - 1;
-					cb[1].Text = plik.Key;
-					((Button)f.AcceptButton).PerformClick();
-				}
-				else if (f is formDodajWodomierz) ((formDodajWodomierz)f).btOK.PerformClick();
-				else f.DialogResult = DialogResult.Yes;
-			}
+			if (f.Controls.OfType<ComboBox>().Count(c => c.GetType() == typeof(ComboBox)) == 2) base.Reaguj(f);
+			else if (f is formDodajWodomierz) ((formDodajWodomierz)f).btOK.PerformClick();
+			else f.DialogResult = DialogResult.Yes;
 		}
 
 		string Plik(string nazwa, int rodzaj = 1)
 		{
-			string sciezka = Path.Combine(katalog, nazwa);
-			pliki.Enqueue(new KeyValuePair<string, int>(sciezka, rodzaj));
+			string sciezka = Path.Combine(folder, nazwa);
+			Wybierz(sciezka, rodzaj);
 			return sciezka;
-		}
-
-		void Czekaj(Func<bool> warunek)
-		{
-			for (DateTime koniec = DateTime.Now.AddSeconds(10); !warunek() && DateTime.Now < koniec; Thread.Sleep(20))
-				Application.DoEvents();
 		}
 
 		void Wstrzyknij(params string[] ramki)
@@ -127,7 +81,7 @@ namespace GE7Tool.Tests
 		[Fact]
 		public void OdbiorZPortuWypelniaWierszeListyIObcychSpozaListy()
 		{
-			string port = "/dev/ttyUSB42", daleki = Path.Combine(katalog, "far");
+			string port = "/dev/ttyUSB42", daleki = Path.Combine(folder, "far");
 			Process socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + daleki) { UseShellExecute = false });
 			try
 			{
@@ -193,12 +147,11 @@ namespace GE7Tool.Tests
 		public void BuforZrzuconyPrzyWyjsciuWracaPrzyStarcie()
 		{
 			Wstrzyknij(Fw24, Fw26, Oms);
-			string zrzut = Path.Combine(katalog, "bmtempc.buff");
+			string zrzut = Path.Combine(folder, "bmtempc.buff");
 			okno.plikBufora = zrzut;
 			okno.Close();
-			using (frmMain drugie = new frmMain())
+			using (frmMain drugie = NoweOkno())
 			{
-				drugie.kluczRejestru = Klucz;
 				drugie.Show();
 				drugie.plikBufora = zrzut;
 				drugie.ladujBufor();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -16,69 +15,23 @@ using Xunit;
 namespace GE7Tool.Tests
 {
 	// Licencja, użytkownicy, ustawienia, wyjście, aktualizacja, dekoder i narzędzia serwisowe uruchamiane z okna programu.
-	// Zadania za blokadą licencji test otwiera sam (blokadaProgramu = false). Okna modalne obsługuje kolejka odpowiedzi
-	// z timera, bo Application.Idle nie przychodzi w oknach otwartych w czasie Application.DoEvents (Mono).
-	public class UstawieniaTests : IDisposable
+	// Zadania za blokadą licencji test otwiera sam (blokadaProgramu = false).
+	public class UstawieniaTests : Okno
 	{
-		const string Klucz = @"Software\GE7ToolTestUstawien";
-		readonly string folder = Path.Combine(Path.GetTempPath(), "GE7ToolTestUstawien") + Path.DirectorySeparatorChar;
-		readonly List<frmMain> okna = new List<frmMain>();
-		readonly Queue<Action<Form>> odpowiedzi = new Queue<Action<Form>>();
-		readonly List<string> komunikaty = new List<string>();
-		readonly HashSet<Form> obsluzone = new HashSet<Form>();
-		readonly Timer odpowiadacz = new Timer { Interval = 10 };
-
-		public UstawieniaTests()
+		public UstawieniaTests() : base("Ustawien", false)
 		{
-			Directory.CreateDirectory(folder);
-			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
-				foreach (string wartosc in new[] { "language=pl", "LastOpenedPort=", "LastOpenedIRPort=", "LastCPExportSelected=1250", "UserManagement=0", "AESKeysFile=" + folder + "k.keys" })
-					klucz.SetValue(wartosc.Split('=')[0], wartosc.Split('=')[1]);
-			odpowiadacz.Tick += Odpowiadaj;
-			odpowiadacz.Start();
+			Rejestr("AESKeysFile=" + folder + "k.keys");
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
-			odpowiadacz.Dispose();
 			foreach (Form f in Application.OpenForms.OfType<formPodgladBuforow>().ToList()) f.Close();
-			okna.ForEach(o => o.Dispose());
-			Registry.CurrentUser.DeleteSubKeyTree(Klucz, false);
-			Directory.Delete(folder, true);
-		}
-
-		void Odpowiadaj(object sender, EventArgs e)
-		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && obsluzone.Add(f)).ToList())
-			{
-				FieldInfo tekst = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
-				if (tekst != null) komunikaty.Add((string)tekst.GetValue(f));
-				if (odpowiedzi.Count > 0) odpowiedzi.Dequeue()(f);
-				else f.DialogResult = DialogResult.OK;
-			}
-		}
-
-		void Odpowiedz(params DialogResult[] wyniki)
-		{
-			foreach (DialogResult wynik in wyniki) odpowiedzi.Enqueue(f => f.DialogResult = wynik);
-		}
-
-		void Zaloguj(string uzytkownik, string haslo)
-		{
-			odpowiedzi.Enqueue(f =>
-			{
-				Logowanie okno = (Logowanie)f;
-				okno.cbUzytkownik.Text = uzytkownik;
-				okno.tbHaslo.Text = haslo;
-				okno.btOK.PerformClick();
-			});
+			base.Dispose();
 		}
 
 		frmMain Otworz()
 		{
-			frmMain okno = new frmMain();
-			okna.Add(okno);
-			okno.kluczRejestru = Klucz;
+			frmMain okno = NoweOkno();
 			okno.Show();
 			okno.plikBufora = folder + "bufor.buff";
 			okno.folderPlikowWelnoTix = folder + "upd";
@@ -89,12 +42,6 @@ namespace GE7Tool.Tests
 		{
 			okno.blokadaProgramu = false;
 			foreach (TabPage zakladka in zakladki) ((TabControl)zakladka.Parent).SelectedTab = zakladka;
-		}
-
-		static void Czekaj(Func<bool> warunek)
-		{
-			DateTime koniec = DateTime.Now.AddSeconds(10);
-			while (!warunek() && DateTime.Now < koniec) Application.DoEvents();
 		}
 
 		static char Nacisnij(Control pole, char znak)
@@ -197,11 +144,7 @@ namespace GE7Tool.Tests
 		[Fact]
 		public void WyjsciePytaONiezapisanaListeIZapisujeBuforOrazLog()
 		{
-			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
-			{
-				klucz.SetValue("Logging", "1");
-				klucz.SetValue("LogFolder", folder);
-			}
+			Rejestr("Logging=1", "LogFolder=" + folder);
 			frmMain okno = Otworz();
 			okno.gvLista.Rows.Add("W1", "12345678", "", "", "", "", "", "");
 			okno.comm.listaOdczytow.Clear();
