@@ -135,33 +135,25 @@ namespace PCComm
 		internal void UstawKolumnyWgCiagu(string ciag)
 		{
 			for (int i = 0; i + 1 < ciag.Length; i += 2)
-				przeniesKolumne(ciag.Substring(i, 2), lbExportAll, lbExportSelected);
+				if (zaznaczKolumne(lbExportAll, ciag.Substring(i, 2))) NaLewo(lbExportSelected, lbExportAll);
 			if (ciag.Length % 2 == 1) chNiezaznaczoneUkrywaj.Checked = ciag[ciag.Length - 1] == '1';
 		}
 
 		internal void UstawKolumnyKompletWgCiagu(string ciag)
 		{
 			for (int i = 0; i + 1 < ciag.Length; i += 2)
-			{
-				for (int j = 0; j < lbWszystkieKolumnyDoUkrywania.Items.Count; j++)
-					if (lbWszystkieKolumnyDoUkrywania.Items[j].ToString().StartsWith(ciag.Substring(i, 2)))
-					{
-						lbWszystkieKolumnyDoUkrywania.SelectedIndex = j;
-						NaPrawo(lbWszystkieKolumnyDoUkrywania, lbWybraneDoUkrywania);
-						break;
-					}
-			}
+				if (zaznaczKolumne(lbWszystkieKolumnyDoUkrywania, ciag.Substring(i, 2))) NaPrawo(lbWszystkieKolumnyDoUkrywania, lbWybraneDoUkrywania);
 		}
 
-		private void przeniesKolumne(string numer, ListBox skad, ListBox dokad)
+		private bool zaznaczKolumne(ListBox lista, string numer)
 		{
-			for (int j = 0; j < skad.Items.Count; j++)
-				if (skad.Items[j].ToString().StartsWith(numer))
+			for (int j = 0; j < lista.Items.Count; j++)
+				if (lista.Items[j].ToString().StartsWith(numer))
 				{
-					dokad.Items.Add(skad.Items[j]);
-					skad.Items.RemoveAt(j);
-					return;
+					lista.SelectedIndex = j;
+					return true;
 				}
+			return false;
 		}
 
 		internal void wczytajStringiDoComboTypy26(ComboBox cb)
