@@ -360,8 +360,9 @@ namespace PCComm
 			}
 		}
 
-		// Layout of AktualizujDaneProgramowania (family, variant, config id, function id, sections): OMS key and clock filled in
-		// now; a coefficient-only or alarm-reset run sends the same header with only that section or function.
+		// Layout of AktualizujDaneProgramowania (family, variant, config id, function id, sections), rebuilt by
+		// KonfigurujPodzielnik just before sending; the OMS key is filled in here. A coefficient-only or alarm-reset run sends
+		// the same header with only that section or function.
 		private byte[] DaneKonfiguracji()
 		{
 			byte[] p = (byte[])daneProgramowania.Clone();
@@ -384,13 +385,6 @@ namespace PCComm
 					using (RandomNumberGenerator los = RandomNumberGenerator.Create())
 						los.GetBytes(kluczWyslany);
 				kluczWyslany.CopyTo(p, (p[2] & 0x80) != 0 ? 8 : 4);
-			}
-			if ((p[2] & 0x01) != 0)
-			{
-				DateTime t = DateTime.Now;
-				int[] v = { t.Day, (int)t.DayOfWeek, t.Month, t.Year % 100, t.Hour, t.Minute, t.Second };
-				for (int i = 0; i < 7; i++)
-					p[p.Length - 7 + i] = (byte)(v[i] / 10 << 4 | v[i] % 10);
 			}
 			return p;
 		}
