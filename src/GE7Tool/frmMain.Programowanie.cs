@@ -4,7 +4,7 @@ namespace PCComm
 {
 	public partial class frmMain
 	{
-		// Uklad danych: /work/coord/programowanie.md. Naglowek: rodzina FW, wariant, identyfikator konfiguracji
+		// Naglowek: rodzina FW, wariant, identyfikator konfiguracji
 		// (FW1: slowo 16-bit), identyfikator funkcji; potem sekcje w kolejnosci bitow identyfikatora od najstarszego.
 		internal void AktualizujDaneProgramowania()
 		{

@@ -10,7 +10,7 @@ namespace GE7Tool.Tests
 {
 	public class ProgramowanieTests
 	{
-		// Wybiera rodzine FW i wariant, zaznacza tylko podane pola wyboru programowania (uklad: /work/coord/programowanie.md).
+		// Wybiera rodzine FW i wariant, zaznacza tylko podane pola wyboru programowania.
 		static frmMain Okno(Func<frmMain, RadioButton> fw, Func<frmMain, RadioButton> wariant, params Func<frmMain, CheckBox>[] zaznaczone)
 		{
 			frmMain o = new frmMain();
