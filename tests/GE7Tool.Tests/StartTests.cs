@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PCComm;
@@ -110,7 +112,11 @@ namespace GE7Tool.Tests
 				string angielski = okno.ed("langUwaga");
 				okno.comm.wybranyJezyk = 2;
 				Assert.NotEqual(polski, angielski);
-				Assert.Equal(angielski, okno.ed("langUwaga"));
+				Assert.NotEqual(angielski, okno.ed("langUwaga"));
+				// pusta komorka pliku: tekst angielski
+				((Dictionary<string, string[]>)typeof(frmMain).GetField("tlumaczenia", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))["langPusty"] =
+					new[] { "pl", "en", "", "", "", "", "", "" };
+				Assert.Equal("en", okno.ed("langPusty"));
 				Assert.Equal("langNieMaTakiegoKlucza", frmMain.ed("langNieMaTakiegoKlucza"));
 			}
 		}

@@ -16,12 +16,12 @@ namespace GE7Tool.Tests
 			return Path.Combine(d.FullName, "src");
 		}
 
-		// klucz -> teksty pl, en, it, fr, es, cz, tur, slo (puste = angielski, jak w ed)
+		// klucz -> teksty pl, en, it, fr, es, cz, tur, slo
 		static Dictionary<string, string[]> Plik()
 		{
 			return File.ReadAllLines(Path.Combine(KatalogSrc(), "GE7Tool.lang"), Encoding.UTF8).Skip(1)
 				.Select(l => l.Split('\t')).ToDictionary(p => p[0], p => Enumerable.Range(1, 8)
-				.Select(j => j < p.Length && p[j].Length > 0 ? p[j] : (j > 2 && p.Length > 2 ? p[2] : "")).ToArray());
+				.Select(j => j < p.Length ? p[j] : "").ToArray());
 		}
 
 		static string Zrodla(string wzorzec)
@@ -30,11 +30,11 @@ namespace GE7Tool.Tests
 		}
 
 		[Fact]
-		public void KazdyKluczMaTekstPolskiIAngielski()
+		public void KazdyKluczMaTekstWeWszystkichJezykach()
 		{
 			Dictionary<string, string[]> plik = Plik();
 			string[] braki = Regex.Matches(Zrodla("*.cs"), "\\bed\\(\"([^\"]+)\"\\)").Cast<Match>().Select(m => m.Groups[1].Value)
-				.Distinct().Where(k => !plik.ContainsKey(k) || plik[k][0].Length == 0 || plik[k][1].Length == 0).ToArray();
+				.Distinct().Where(k => !plik.ContainsKey(k) || plik[k].Any(t => t.Length == 0)).ToArray();
 			Assert.Empty(braki);
 		}
 
