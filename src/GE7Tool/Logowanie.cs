@@ -31,8 +31,8 @@ namespace PCComm
 			StartPosition = FormStartPosition.CenterScreen;
 			ClientSize = new System.Drawing.Size(330, 300);
 			bool bezHasla = frm.hasloAdmina == "brak";
-			DodajEtykiete("Użytkownik:", 10, 13);
-			DodajEtykiete(bezHasla ? "Nowe hasło administratora:" : "Hasło:", 10, 41);
+			DodajEtykiete(frmMain.ed("langLogowanieUzytkownik"), 10, 13);
+			DodajEtykiete(bezHasla ? frmMain.ed("langLogowanieNoweHasloAdministratora") : frmMain.ed("langLogowanieHaslo"), 10, 41);
 			cbUzytkownik.SetBounds(165, 10, 155, 20);
 			cbUzytkownik.Enabled = !bezHasla;
 			tbHaslo.SetBounds(165, 38, 155, 20);
@@ -41,7 +41,7 @@ namespace PCComm
 			btOK.SetBounds(155, 66, 80, 25);
 			btOK.Click += (s, e) => Zaloguj();
 			Button btAnuluj = new Button();
-			btAnuluj.Text = "Anuluj";
+			btAnuluj.Text = frmMain.ed("langAnuluj");
 			btAnuluj.SetBounds(240, 66, 80, 25);
 			btAnuluj.DialogResult = DialogResult.Cancel;
 			AcceptButton = btOK;
@@ -49,15 +49,16 @@ namespace PCComm
 			Controls.AddRange(new Control[] { cbUzytkownik, tbHaslo, btOK, btAnuluj });
 
 			GroupBox grAdmin = new GroupBox();
-			grAdmin.Text = "Użytkownicy (wymaga hasła administratora)";
+			grAdmin.Text = frmMain.ed("langLogowanieUzytkownicy");
 			grAdmin.SetBounds(10, 100, 310, 190);
 			grAdmin.Enabled = !bezHasla;
-			string[] prawa = { "Programowanie", "Edycja list", "Import danych", "Konfiguracja programu" };
+			string[] prawa = { frmMain.ed("langProgramowanieTabName"), frmMain.ed("langUprawnienieEdycjaList"), frmMain.ed("langUprawnienieImportDanych"), frmMain.ed("langUprawnienieKonfiguracjaProgramu") };
 			Label lab = new Label();
-			lab.Text = "Nazwa / hasło:";
+			lab.Text = frmMain.ed("langLogowanieNazwaHaslo");
 			lab.SetBounds(10, 23, 90, 20);
 			tbNowyUzytkownik.SetBounds(100, 20, 100, 20);
 			tbNoweHaslo.SetBounds(205, 20, 95, 20);
+			tbNoweHaslo.PasswordChar = '*';
 			grAdmin.Controls.AddRange(new Control[] { lab, tbNowyUzytkownik, tbNoweHaslo });
 			for (int i = 0; i < 4; i++)
 			{
@@ -66,10 +67,10 @@ namespace PCComm
 				chUprawnienia[i].SetBounds(10, 48 + i * 24, 200, 20);
 				grAdmin.Controls.Add(chUprawnienia[i]);
 			}
-			btDodaj.Text = "Dodaj";
+			btDodaj.Text = frmMain.ed("langDodaj");
 			btDodaj.SetBounds(135, 150, 80, 25);
 			btDodaj.Click += (s, e) => ZmienUzytkownika(true);
-			btUsun.Text = "Usuń";
+			btUsun.Text = frmMain.ed("langUsun");
 			btUsun.SetBounds(220, 150, 80, 25);
 			btUsun.Click += (s, e) => ZmienUzytkownika(false);
 			grAdmin.Controls.AddRange(new Control[] { btDodaj, btUsun });
@@ -128,7 +129,7 @@ namespace PCComm
 				}
 			if (flagi == null)
 			{
-				MessageBox.Show("Błędna nazwa użytkownika lub hasło.", frmMain.ed("langUwaga"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show(frmMain.ed("langBlednyUzytkownikLubHaslo"), frmMain.ed("langUwaga"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
 			}
 			UstawUprawnienia(flagi);
@@ -141,7 +142,7 @@ namespace PCComm
 			string nazwa = tbNowyUzytkownik.Text.Trim();
 			if (!JestAdministrator() || nazwa.Length == 0 || nazwa == Administrator)
 			{
-				MessageBox.Show("Podaj hasło administratora i nazwę użytkownika.", frmMain.ed("langUwaga"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				MessageBox.Show(frmMain.ed("langPodajHasloAdministratoraINazwe"), frmMain.ed("langUwaga"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return;
 			}
 			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(kluczUzytkownikow))

@@ -47,7 +47,7 @@ namespace PCComm
 				DialogResult = DialogResult.OK;
 			};
 			Button btAnuluj = new Button();
-			btAnuluj.Text = "Anuluj";
+			btAnuluj.Text = frmMain.ed("langAnuluj");
 			btAnuluj.SetBounds(240, 240, 80, 25);
 			btAnuluj.DialogResult = DialogResult.Cancel;
 			AcceptButton = btOK;

@@ -8,7 +8,7 @@ namespace PCComm
 	{
 		public formLegendaTypow(frmMain frm)
 		{
-			Text = "Legenda";
+			Text = frmMain.ed("langLegenda");
 			StartPosition = FormStartPosition.CenterParent;
 			ClientSize = new System.Drawing.Size(400, 500);
 			TextBox tbLegenda = new TextBox();
@@ -18,7 +18,7 @@ namespace PCComm
 			tbLegenda.Text = frm.ZestawKomunikatow().Replace("\n", Environment.NewLine);
 			tbLegenda.SetBounds(10, 10, 380, 445);
 			Button btZamknij = new Button();
-			btZamknij.Text = "Zamknij";
+			btZamknij.Text = frmMain.ed("langZamknij");
 			btZamknij.SetBounds(310, 465, 80, 25);
 			btZamknij.Click += (s, e) => Close();
 			CancelButton = btZamknij;

@@ -17,7 +17,7 @@ namespace PCComm
 			lbSkasowane.CheckOnClick = true;
 			lbSkasowane.SetBounds(10, 10, 480, 285);
 			lbSkasowane.Items.AddRange(frm.skasowaneRekordy.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
-			btPrzywroc.Text = "Przywróć";
+			btPrzywroc.Text = frmMain.ed("langPrzywroc");
 			btPrzywroc.SetBounds(325, 300, 80, 25);
 			btPrzywroc.Click += (s, e) =>
 			{
@@ -36,7 +36,7 @@ namespace PCComm
 				DialogResult = DialogResult.OK;
 			};
 			Button btZamknij = new Button();
-			btZamknij.Text = "Zamknij";
+			btZamknij.Text = frmMain.ed("langZamknij");
 			btZamknij.SetBounds(410, 300, 80, 25);
 			btZamknij.DialogResult = DialogResult.Cancel;
 			CancelButton = btZamknij;

@@ -7,7 +7,7 @@ namespace PCComm
 	{
 		public formPodgladBuforow(frmMain frm)
 		{
-			Text = "Bufor radio / Bufor IR";
+			Text = frmMain.ed("langPodgladBuforow");
 			ClientSize = new System.Drawing.Size(600, 420);
 			TextBox tbBufor = new TextBox();
 			TextBox tbBuforIR = new TextBox();

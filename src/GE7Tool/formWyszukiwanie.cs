@@ -34,10 +34,10 @@ namespace PCComm
 						return;
 					}
 				}
-				MessageBox.Show("Nie znaleziono.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				MessageBox.Show(frmMain.ed("langNieZnaleziono"), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 			};
 			Button btZamknij = new Button();
-			btZamknij.Text = "Zamknij";
+			btZamknij.Text = frmMain.ed("langZamknij");
 			btZamknij.SetBounds(210, 38, 80, 25);
 			btZamknij.DialogResult = DialogResult.Cancel;
 			AcceptButton = btSzukaj;
