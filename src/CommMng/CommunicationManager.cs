@@ -18,7 +18,7 @@ namespace PCComm
 		public const int polski = 0, angielski = 1, wloski = 2, francuski = 3, hiszpanski = 4, czeski = 5, turecki = 6, slowacki = 7;
 	}
 
-	// Radio transceiver (raw wM-Bus frames, L first) and IR head link; both ports 9600 8N1, polled every 50 ms.
+	// Nadajnik-odbiornik radiowy (surowe ramki wM-Bus, najpierw L) i łącze z głowicą IR; oba porty 9600 8N1, odpytywane co 50 ms.
 	public class CommunicationManager
 	{
 		public enum TransmissionType { Text, Hex }
@@ -39,7 +39,7 @@ namespace PCComm
 		public ArrayList listaBezposrednia = new ArrayList(), listaBezposredniaRKR1 = new ArrayList(), listaBezposredniaRKR2 = new ArrayList(), listaBezposredniaRKR3 = new ArrayList();
 		public int rozmiarBufora = 2000;
 		public bool blokadaStosu, OdczytZapisBufora, wrzucajWszystko, czekboks, pobierajZProgramowania;
-		public bool pokazuj27jako26 = true, ZamianaBlednychDanychDo23;
+		public bool pokazuj27jako26 = true, ZamianaBlednychDanychDo23 = true;
 		private List<KeyValuePair<DateTime, byte[]>> stos = new List<KeyValuePair<DateTime, byte[]>>();
 
 		public int wybranyJezyk;
@@ -145,7 +145,7 @@ namespace PCComm
 			return true;
 		}
 
-		// Mono's SerialPort.Open sets DTR, which a pseudo-terminal (socat) refuses: build its stream the same way without that step.
+		// SerialPort.Open w Mono ustawia DTR, czego pseudoterminal (socat) odmawia: strumień budowany tak samo, bez tego kroku.
 		private static bool OtworzBezDTR(SerialPort port)
 		{
 			BindingFlags bf = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
@@ -187,11 +187,11 @@ namespace PCComm
 			}
 			catch (Exception)
 			{
-				// a port that vanished: the keep-alive WriteData reports it to the user
+				// port, który zniknął: zgłasza go użytkownikowi WriteData podtrzymujące połączenie
 			}
 		}
 
-		// Lists are read by the UI thread, so the radio is handled there when a window is known.
+		// Listy czyta wątek interfejsu, więc radio jest obsługiwane w nim, gdy okno jest znane.
 		private void ZlecObsluge()
 		{
 			RichTextBox okno = DisplayWindow;
@@ -249,7 +249,7 @@ namespace PCComm
 			}
 		}
 
-		// The rules of wczytajZTXT: list by firmware and packet type, replacing the older record of the same allocator and kind.
+		// Zasady wczytajZTXT: lista wg firmware i typu pakietu; nowy wpis zastępuje starszy tego samego podzielnika i rodzaju.
 		private void PrzydzielRamke(byte[] b, DateTime czas)
 		{
 			if (b.Length < 15 || b[1] != 0x44 || b[2] != 0xB0 || b[3] != 0x09 || b[9] != 0x08)
@@ -313,7 +313,7 @@ namespace PCComm
 			DodajDoListy(sn, frame, list, live, DateTime.Now);
 		}
 
-		// live: frame just received, so it also goes to the direct list the UI sweeps
+		// live: ramka właśnie odebrana, więc trafia też na listę bezpośrednią przeglądaną przez interfejs
 		public void DodajDoListy(string sn, byte[] frame, int list, bool live, DateTime time)
 		{
 			ArrayList lista = Lista(list, false);
@@ -335,17 +335,18 @@ namespace PCComm
 			Wyslij(TrybOdpowiedziIRReq);
 		}
 
-		// Hidden "ogofwp" unlock: the head has no such firmware switch, nothing to send.
+		// Zmiana firmware ("ogofwp"): tryb 5 z danymi [rodzina][wariant] wybranymi do programowania, własny wybór tego projektu.
 		public void wywolajZmianeFirmwareOGO()
 		{
+			Wyslij(5);
 		}
 
-		// request: [L][0x53][mode][payload][CRC16 hi, lo], L = number of bytes after L
+		// żądanie: [L][0x53][tryb][dane][CRC16 starszy, młodszy], L = liczba bajtów po L
 		private void Wyslij(byte tryb)
 		{
 			if (!comPortIR.IsOpen)
 				return;
-			byte[] dane = tryb == 1 || tryb == 2 ? DaneKonfiguracji() : new byte[0];
+			byte[] dane = tryb == 1 || tryb == 2 ? DaneKonfiguracji() : tryb == 5 ? subArray(daneProgramowania, 0, 2) : new byte[0];
 			byte[] ramka = new byte[dane.Length + 5];
 			ramka[0] = (byte)(ramka.Length - 1);
 			ramka[1] = 0x53;
@@ -360,9 +361,9 @@ namespace PCComm
 			}
 		}
 
-		// Layout of AktualizujDaneProgramowania (family, variant, config id, function id, sections), rebuilt by
-		// KonfigurujPodzielnik just before sending; the OMS key is filled in here. A coefficient-only or alarm-reset run sends
-		// the same header with only that section or function.
+		// Układ AktualizujDaneProgramowania (rodzina, wariant, id konfiguracji, id funkcji, sekcje), odbudowany przez
+		// KonfigurujPodzielnik tuż przed wysłaniem; klucz OMS jest wpisywany tutaj. Same współczynniki albo kasowanie alarmu
+		// wysyłają ten sam nagłówek tylko z tą sekcją albo funkcją.
 		private byte[] DaneKonfiguracji()
 		{
 			byte[] p = (byte[])daneProgramowania.Clone();
@@ -403,8 +404,8 @@ namespace PCComm
 			}
 		}
 
-		// answer: [L][0x61][ID4][ver][0x08][block][data][CRC16]; block 0 = ack [result (1 = wrong version)][ATK][ATT],
-		// mode 4 = blocks 1 and 2. ver: low 5 bits as radio byte 8, 0x80 OMS, 0x40 opto.
+		// odpowiedź: [L][0x61][ID4][wer][0x08][blok][dane][CRC16]; blok 0 = potwierdzenie [wynik (1 = zła wersja)][ATK][ATT],
+		// tryb 4 = bloki 1 i 2. wer: młodsze 5 bitów jak bajt 8 radia, 0x80 OMS, 0x40 opto.
 		private void AnalizujIR()
 		{
 			List<byte[]> ramki = new List<byte[]>();
@@ -522,8 +523,8 @@ namespace PCComm
 		private static readonly string[] dniTygodnia = { "langDniTygodniaPon", "langDniTygodniaPonWto", "langDniTygodniaPonSro",
 			"langDniTygodniaPonCzwa", "langDniTygodniaPonPia", "langDniTygodniaPonSob", "langDniTygodniaCodziennie" };
 
-		// komunikatRTB of a user-data read: "label: value" per gvOdczytIR column. Blocks 1+2 carry the values in polaIR order
-		// as their letter says: 2 bytes LE, 4 for L and T (date, 2-s time), 1 for B, P, Y; N, X, V come from the header / PC.
+		// komunikatRTB odczytu danych użytkowych: "etykieta: wartość" dla każdej kolumny gvOdczytIR. Bloki 1+2 niosą wartości w
+		// kolejności polaIR, jak mówi ich litera: 2 bajty LE, 4 dla L i T (data, czas w 2 s), 1 dla B, P, Y; N, X, V z nagłówka / PC.
 		private string OpisOdczytu(string sn, byte[] r1, byte[] r2)
 		{
 			byte[] d = subArray(Polacz(subArray(r1, 9, r1.Length - 11), subArray(r2, 9, r2.Length - 11)), 0, 512);
@@ -597,7 +598,7 @@ namespace PCComm
 			zapiszPlikKluczy(PlikKluczyAES, new ArrayList(kluczeAES.Keys));
 		}
 
-		// .keys file: one line "SERIAL;32HEX" per allocator that has a key
+		// plik .keys: jedna linia "NUMER;32HEX" na każdy podzielnik, który ma klucz
 		public void zapiszPlikKluczy(string file, ArrayList serials)
 		{
 			StringBuilder sb = new StringBuilder();
@@ -623,14 +624,14 @@ namespace PCComm
 			}
 		}
 
-		// Own derivation (firmware rule unknown): MD5 of the 4 ID bytes as sent by the allocator.
+		// Własne wyprowadzenie (reguła firmware nieznana): MD5 z 4 bajtów ID w kolejności wysyłanej przez podzielnik.
 		public byte[] getBrireraAESKey(uint serialLE)
 		{
 			using (MD5 md5 = MD5.Create())
 				return md5.ComputeHash(BitConverter.GetBytes(serialLE));
 		}
 
-		// OMS mode 5: AES-128-CBC, IV = B0 09 + ID + version + type + 8 x ACC; key null = this allocator's key, else AES_Key.
+		// OMS tryb 5: AES-128-CBC, IV = B0 09 + ID + wersja + typ + 8 x ACC; key null = klucz tego podzielnika, inaczej AES_Key.
 		public byte[] decodeDataAES128(byte[] cipher, byte acc, byte[] id4, byte version, byte devType, byte[] key)
 		{
 			if (key == null)
@@ -659,7 +660,7 @@ namespace PCComm
 			return decodeData(d, keyCnt, key, serial);
 		}
 
-		// Own cipher (firmware one unknown): XOR with an LCG keystream seeded by key, serial and keyCnt; key 0 = plain.
+		// Własny szyfr (ten z firmware nieznany): XOR ze strumieniem LCG zasianym kluczem, numerem i keyCnt; klucz 0 = jawnie.
 		public byte[] decodeData(byte[] d, byte keyCnt, ushort key, uint serial)
 		{
 			byte[] wynik = (byte[])d.Clone();
@@ -697,7 +698,7 @@ namespace PCComm
 			return BitConverter.ToString(b).Replace("-", "");
 		}
 
-		// bytes outside the array read as 0xFF
+		// bajty spoza tablicy czytane jako 0xFF
 		public byte[] subArray(byte[] a, int index, int count)
 		{
 			byte[] wynik = new byte[count];
@@ -731,7 +732,7 @@ namespace PCComm
 			}
 		}
 
-		// EN 13757-4 CRC: polynomial 0x3D65, init 0, final XOR 0xFFFF, high byte first.
+		// CRC wg EN 13757-4: wielomian 0x3D65, start 0, końcowy XOR 0xFFFF, starszy bajt pierwszy.
 		public byte[] CRC16(byte[] data)
 		{
 			int crc = 0;
@@ -741,7 +742,7 @@ namespace PCComm
 			return new byte[] { (byte)(crc >> 8), (byte)crc };
 		}
 
-		// date word: (year-2000)<<9 | day of a 365-day year
+		// słowo daty: (rok-2000)<<9 | dzień roku 365-dniowego
 		public string PodajDate(uint v)
 		{
 			uint dzien = v & 0x1FF;
@@ -796,7 +797,7 @@ namespace PCComm
 			return (ushort)maska;
 		}
 
-		// signed hundredths of a degree; 0x8000 = not available ("#")
+		// setne części stopnia ze znakiem; 0x8000 = brak ("#")
 		public string wartoscTemperatury(ushort raw)
 		{
 			return raw == 0x8000 ? "#" : ((short)raw / 100.0).ToString("0.00");
@@ -809,7 +810,7 @@ namespace PCComm
 			return (ushort)(short)Math.Round(double.Parse(s.Replace(',', '.'), CultureInfo.InvariantCulture) * 100);
 		}
 
-		// No correction rule is known for the old "command 23" values: the average is only put in the temperature format.
+		// Reguła korekty starych wartości "komendy 23" jest nieznana: średnia jest tylko zapisywana w formacie temperatury.
 		public string PodmianaDanych(double t)
 		{
 			return t.ToString("0.00");

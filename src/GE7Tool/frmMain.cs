@@ -255,6 +255,7 @@ namespace PCComm
             
 			if (comm.odczytaj_nr_zaprogramowanego_radia)
 			{
+				timerTimeoutProgramowania.Enabled = false;
 				mtbNumerSeryjny.Text = comm.nr_zaprogramowanego_radia;
 				 rtbStatusProgramowania.AppendText(comm.nr_zaprogramowanego_radia + ": " + ed("langProgramowaniePomyslne") + "\n");
 				comm.nr_zaprogramowanego_radia = "";

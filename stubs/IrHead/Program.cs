@@ -1,7 +1,7 @@
 // Stand-in for the GE7 IR optical head with one heat-cost allocator in front of it (no real device can be had here).
 // It speaks the IR protocol of PCComm.CommunicationManager (wywolajIRREQ / AnalizujIR) on a pseudo-terminal, takes the
 // allocator's state from a key=value file, answers every request from that state and writes a received configuration
-// (layout of frmMain.AktualizujDaneProgramowania) back to the file, so that a later readout shows it.
+// (layout of frmMain.AktualizujDaneProgramowania) and a firmware change back to the file, so that a later readout shows them.
 // Usage: mono IrHead.exe <pty> <state-file>   (start.sh makes the socat pair).
 using System;
 using System.Collections.Generic;
@@ -85,9 +85,9 @@ namespace IrHead
 				return Ramka(1, b1).Concat(Ramka(2, b2)).ToArray();
 			}
 			byte wynik = 0;
-			if (tryb == 1 || tryb == 2)
+			if (tryb == 1 || tryb == 2 || tryb == 5)
 			{
-				wynik = Konfiguruj(dane, tryb == 2);
+				wynik = tryb == 5 ? ZmienFirmware(dane) : Konfiguruj(dane, tryb == 2);
 				if (wynik == 0)
 					ZapiszStan();
 			}
@@ -198,6 +198,16 @@ namespace IrHead
 					Sekcja(nazwa, s, rodzina);
 			}
 			stan["DZMIANY"] = DateTime.Now.ToString("yyyy-MM-dd");
+			return 0;
+		}
+
+		// Firmware change (mode 5, GE7Tool's own request "ogofwp"): [family][variant] as in the programming layout; 1 = unknown family.
+		private static byte ZmienFirmware(byte[] p)
+		{
+			if (p.Length != 2 || Array.IndexOf(new byte[] { 0x10, 0x22, 0x26, 0x29 }, p[0]) < 0 || p[1] > 2)
+				return 1;
+			stan["FW"] = (p[0] >> 4) + "." + (p[0] & 0x0F);
+			stan["WARIANT"] = p[1].ToString();
 			return 0;
 		}
 

@@ -123,7 +123,6 @@ namespace GE7Tool.Tests
 		{
 			using (frmMain o = Okno("12345678"))
 			{
-				o.comm.ZamianaBlednychDanychDo23 = true;
 				o.przypiszPojedynczyOdczytDoListy(Rek("12345678", "44B009785634121008A0" + "1800" + string.Concat(Enumerable.Range(0, 12).Select(i => Hex16(1900 + i * 10)))), 0, 3);
 				o.przypiszPojedynczyOdczytDoListy(Rek("12345678", "44B009785634121008A0" + "1400" + "0000" + "50305046" + "1027" + "9808"), 0, 1);
 				Assert.Equal(19.55.ToString(), Pole(o, frmMain.colSredniaTempOtoczeniaSTOU));

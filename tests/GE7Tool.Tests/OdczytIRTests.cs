@@ -146,6 +146,7 @@ namespace GE7Tool.Tests
 			okno.plikAktualnejListy = Path.Combine(folder, "fabryka.15t");
 			okno.btProgramowanie.PerformClick();
 			Czekaj(() => okno.rtbStatusProgramowania.Text.StartsWith("12345678: " + frmMain.ed("langProgramowaniePomyslne")));
+			Assert.False(okno.timerTimeoutProgramowania.Enabled);
 			Assert.Equal("12345678", okno.mtbNumerSeryjny.Text);
 			Assert.Equal("12345678", okno.gvLista[1, 0].Value);
 			Assert.StartsWith(";12345678;", File.ReadAllLines(okno.plikAktualnejListy)[2]);
@@ -159,6 +160,22 @@ namespace GE7Tool.Tests
 			okno.btOdczytIR.PerformClick();
 			Czekaj(() => okno.gvOdczytIR.RowCount == 1);
 			Assert.Equal(new[] { "12345678", "2.9 OMS", "0.75", "120" }, new[] { 1, 5, 54, 57 }.Select(k => Wartosc(k)));
+		}
+
+		[Fact]
+		public void ZmianaFirmwareOgofwpWidacWKolejnymOdczycie()
+		{
+			Glowica(Podzielnik);
+			Start(okno.tabProgramowanie);
+			OtworzPortIR();
+			okno.tabProgram.SelectedTab = okno.tabProgramowanie;
+			okno.rbFW22.Checked = true;
+			okno.tbOdblokowanieDev.Text = "ogofwp";
+			Czekaj(() => File.ReadAllLines(stan).Contains("FW=2.2"));
+			okno.tabProgram.SelectedTab = okno.tabOdczytIR;
+			okno.btOdczytIR.PerformClick();
+			Czekaj(() => okno.gvOdczytIR.RowCount == 1);
+			Assert.Equal("2.2", Wartosc(5));
 		}
 
 		[Fact]

@@ -161,6 +161,7 @@ namespace GE7Tool.Tests
 			Assert.Single(Directory.GetFiles(folder, "Log *.raw"));
 		}
 
+		// Serwer podaje wersję z pierwszego segmentu adresu: nowsza jest proponowana (odpowiedź "Nie" zamyka program), ta sama nie.
 		[Fact]
 		public void SprawdzenieAktualizacjiPobieraWersjeZSerwera()
 		{
@@ -172,21 +173,26 @@ namespace GE7Tool.Tests
 			{
 				serwer.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				serwer.Start();
-				serwer.BeginGetContext(w =>
+				AsyncCallback odpowiedz = w =>
 				{
 					HttpListenerContext zapytanie = serwer.EndGetContext(w);
-					byte[] tresc = Encoding.ASCII.GetBytes("9.0.0.0\r\n");
+					byte[] tresc = Encoding.ASCII.GetBytes(zapytanie.Request.Url.Segments[1].TrimEnd('/') + "\r\n");
 					zapytanie.Response.OutputStream.Write(tresc, 0, tresc.Length);
 					zapytanie.Response.Close();
-				}, null);
-				frmMain okno = Otworz();
-				okno.update_patch_pl = "http://127.0.0.1:" + port + "/";
-				okno.sprawdz_nowsza_wersje();
-				Assert.False(okno.IsDisposed);
-				Czekaj(() => okno.IsDisposed);
-				Assert.Equal("9.0.0.0", File.ReadAllText(okno.folderPlikowWelnoTix + "\\GE7Tool_version.txt").Trim());
-				// wersja hosta testow (Application.ProductVersion) nie ma postaci a.b.c.d: bez propozycji, program sie zamyka
-				Assert.True(okno.IsDisposed);
+				};
+				serwer.BeginGetContext(odpowiedz, null);
+				serwer.BeginGetContext(odpowiedz, null);
+				Odpowiedz(DialogResult.No);
+				foreach (string wersja in new[] { "9.0.0.0", typeof(frmMain).Assembly.GetName().Version.ToString() })
+				{
+					frmMain okno = Otworz();
+					okno.update_patch_pl = "http://127.0.0.1:" + port + "/" + wersja + "/";
+					typeof(frmMain).GetMethod("sprawdz_nowsza_wersje", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(okno, null);
+					Assert.False(okno.IsDisposed);
+					Czekaj(() => okno.IsDisposed);
+					Assert.Equal(wersja, File.ReadAllText(okno.folderPlikowWelnoTix + "\\GE7Tool_version.txt").Trim());
+				}
+				Assert.Equal(new[] { frmMain.ed("langWykrytoNowszaWersje") + " (9.0.0.0), " + frmMain.ed("langCzyPobracIUruchomicInstalator") }, komunikaty);
 			}
 		}
 
@@ -300,8 +306,12 @@ namespace GE7Tool.Tests
 			DataRow wiersz = okno.odczytyTab.NewRow();
 			wiersz[frmMain.colOdczytySredniaTempOtoczeniaSTO] = "21.5";
 			okno.odczytyTab.Rows.Add(wiersz);
+			DataRow historia = okno.odczytyTab.NewRow();
+			for (int m = 0; m < 12; m++) historia[frmMain.colSredniaTempKomfortuMiesiecznieSTO13 + m] = (17 + m / 2.0).ToString();
+			okno.odczytyTab.Rows.Add(historia);
 			okno.btRecalculateTU.PerformClick();
 			Assert.Equal((21.5).ToString("0.00"), wiersz[frmMain.colOdczytySredniaTempOtoczeniaSTO]);
+			Assert.Equal((19.75).ToString(), historia[frmMain.colSredniaTempOtoczeniaSTOU]);
 		}
 	}
 }

@@ -169,9 +169,9 @@ namespace PCComm {
                 System.Diagnostics.Process pr = new System.Diagnostics.Process();
                 // ustawiam opcje procesu
                 (pr).StartInfo.FileName = "msiexec.exe";
-
-                (pr).StartInfo.WorkingDirectory = folderPlikowWelnoTix;
-                (pr).StartInfo.Arguments = "/package " + folderPlikowWelnoTix + "\\GE7Tool.msi";
+                // bez katalogu roboczego i ze ścieżką w cudzysłowie: Mono zamienia w katalogu '\' na '/' (takiego nie ma),
+                // a argumenty dzieli jak powłoka, gubiąc '\' poza cudzysłowem
+                (pr).StartInfo.Arguments = "/package \"" + folderPlikowWelnoTix + "\\GE7Tool.msi\"";
                 pr.Start();
 
                 // ustawiam rodzaj sciagania na zmiany
@@ -204,8 +204,7 @@ namespace PCComm {
                 // uruchamiam notatnik z pobranym plikiem release.txt
                 System.Diagnostics.Process pr = new System.Diagnostics.Process();
                 (pr).StartInfo.FileName = "notepad.exe";
-                (pr).StartInfo.WorkingDirectory = folderPlikowWelnoTix;
-                (pr).StartInfo.Arguments = " " + folderPlikowWelnoTix + "\\release.txt";
+                (pr).StartInfo.Arguments = " \"" + folderPlikowWelnoTix + "\\release.txt\"";
                 pr.Start();
 
                 // zamykam aplikację bieżąca.
