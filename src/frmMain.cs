@@ -2,7 +2,7 @@ namespace PCComm
 {
 public partial class frmMain : System.Windows.Forms.Form 
 {
-internal void setLanguage()
+private void setLanguage()
 {
 if(comm.wybranyJezyk != 0)
 {

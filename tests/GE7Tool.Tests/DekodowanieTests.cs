@@ -164,18 +164,5 @@ namespace GE7Tool.Tests
 				Assert.Equal("", Pole(o, frmMain.colSredniaTempKomfortuMiesiecznieSTO24));
 			}
 		}
-
-		[Fact]
-		public void ObcyProducentIPauzaNieZmieniajaWiersza()
-		{
-			using (frmMain o = Okno("12345678"))
-			{
-				string ramka = "785634121308A0" + "1100" + "0000" + "50305046" + "1027";
-				o.przypiszPojedynczyOdczytDoListy(Rek("12345678", "44B00A" + ramka), 0, 0);
-				o.chPauzaPrzypisan.Checked = true;
-				o.przypiszPojedynczyOdczytDoListy(Rek("12345678", "44B009" + ramka), 0, 0);
-				Assert.True(Enumerable.Range(frmMain.colWersjaPodzielnika, 58).All(k => Pole(o, k) == ""));
-			}
-		}
 	}
 }

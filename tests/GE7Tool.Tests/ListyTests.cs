@@ -134,6 +134,7 @@ namespace GE7Tool.Tests
 				odzysk.btPrzywroc.PerformClick();
 			});
 			okno.btOdzyskSkasowanych.PerformClick();
+			Assert.True(okno.bylaZmiana);
 			Assert.Equal("W1", okno.gvLista[0, 4].Value);
 			Assert.Equal("#W9;99999999;CW;Stara;9;Usunięty;Adam;Kraków" + Environment.NewLine, okno.skasowaneRekordy);
 			Assert.Equal(frmMain.ed("langNaLiscieObecneZdublowaneRekordy"), komunikaty.Last());

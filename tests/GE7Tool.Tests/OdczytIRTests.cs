@@ -268,5 +268,41 @@ namespace GE7Tool.Tests
 				Assert.Equal(120, nowe.nudRKPodstep.Value);
 			}
 		}
+
+		[Fact]
+		public void AutoOdczytCzytaRazZaRazemAzDoWylaczenia()
+		{
+			Glowica(Podzielnik + "TMIN=#\nRKP_OD=07:00:00\nRKP_MOC=197\n");
+			Start(okno.tabOdczytIR);
+			OtworzPortIR();
+			okno.tbOdblokowanieDev.Text = okno.hasloAdmin;
+			okno.chDublowanie.Checked = true;
+			// przy 500 ms odpowiedz kolejnego odczytu przychodzi w trakcie wyswietlania poprzedniego, ktore ja kasuje (pusty komunikat: wyjatek w timerWyswietlDane)
+			okno.timerNaciskacz.Interval = 2000;
+			okno.btAutoClick.PerformClick();
+			Czekaj(() => okno.gvOdczytIR.RowCount >= 2);
+			okno.btAutoClick.PerformClick();
+			Assert.False(okno.timerNaciskacz.Enabled);
+			Assert.Equal(new[] { "-", "#", "07:00:00", "10 dBm" }, new[] { 9, 10, 58, 64 }.Select(k => Wartosc(k)));
+		}
+
+		[Fact]
+		public void AutoProgramowanieProgramujeRazZaRazemAzDoWylaczenia()
+		{
+			Glowica(Podzielnik + "ATK=31.40\n");
+			Start(okno.tabOdczytIR);
+			OtworzPortIR();
+			okno.tbOdblokowanieDev.Text = okno.hasloSuperAdmin;
+			okno.rbFW29.Checked = okno.chAktualizacjaRKP.Checked = true;
+			okno.nudRKPodstep.Value = 120;
+			okno.btAutoProgramowanie.PerformClick();
+			// status "ATT=.. ATK=.." po odpowiedzi glowicy, czyli po zapisie jej stanu
+			string atk = "ATK=" + 31.4.ToString("0.00");
+			Czekaj(() => okno.rtbStatusProgramowania.Text.Contains(atk) && File.ReadAllText(stan).Contains("RKP_OKRES=120"));
+			okno.nudRKPodstep.Value = 90;
+			Czekaj(() => okno.rtbStatusProgramowania.Text.Contains(atk) && File.ReadAllText(stan).Contains("RKP_OKRES=90"));
+			okno.btAutoProgramowanie.PerformClick();
+			Assert.False(okno.timerAutoProgramowanie.Enabled);
+		}
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using PCComm;
@@ -137,6 +138,7 @@ namespace GE7Tool.Tests
 			File.WriteAllLines(Plik("ramki.txt", 1), new[] { Fw26, Obcy, InnyProducent });
 			okno.btBufferLoad.PerformClick();
 			Assert.Equal(new[] { "77777777" }, Numery(okno.comm.listaOdczytow));
+			Assert.DoesNotContain("77777777", Numery(okno.comm.listaBezposrednia));
 			Assert.Equal(new[] { "12345678" }, Numery(okno.comm.listaOdczytowRKR1));
 			File.WriteAllLines(Plik("rfm.txt", 2), new[] { Fw24, InnyProducent }.Select(r => "1,1700000000,0,0,0,\"" + r.Substring(2) + "\""));
 			okno.btBufferLoad.PerformClick();
@@ -239,7 +241,8 @@ namespace GE7Tool.Tests
 			okno.chFiltrujUlice.Checked = true;
 			Assert.Equal(new[] { "12345679", "55555555" }, okno.gvOdczyty.Rows.Cast<DataGridViewRow>().Select(w => w.Cells[frmMain.colOdczytyRadioNR].Value));
 			// sortowanie klikiem w naglowek "Nr" nie gubi wierszy ukrytych filtrem
-			okno.gvOdczyty_ColumnHeaderMouseClick(okno.gvOdczyty, new DataGridViewCellMouseEventArgs(frmMain.colOdczytyNr, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+			typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(okno.gvOdczyty,
+				new object[] { new DataGridViewCellMouseEventArgs(frmMain.colOdczytyNr, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
 			Assert.Equal(5, okno.odczytyTab.Rows.Count);
 		}
 

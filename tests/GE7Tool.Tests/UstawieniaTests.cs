@@ -78,11 +78,7 @@ namespace GE7Tool.Tests
 		[Fact]
 		public void AdministratorUstalaHasloUzytkownikMaSwojeUprawnienia()
 		{
-			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
-			{
-				klucz.SetValue("UserManagement", "1");
-				klucz.CreateSubKey("Users").SetValue("jan", "j1;1100");
-			}
+			Rejestr("UserManagement=1");
 			Zaloguj("Administrator", "admin1");
 			frmMain okno = Otworz();
 			Assert.Equal("admin1", Registry.CurrentUser.OpenSubKey(Klucz).GetValue("adminpwd"));
@@ -90,7 +86,19 @@ namespace GE7Tool.Tests
 			Assert.True(okno.btZarzadzanieUzytkownikami.Enabled);
 
 			Pokaz(okno, okno.tabOProgramie);
-			Zaloguj("jan", "j1");
+			odpowiedzi.Enqueue(f =>
+			{
+				Logowanie logowanie = (Logowanie)f;
+				logowanie.tbHaslo.Text = "admin1";
+				logowanie.tbNowyUzytkownik.Text = "jan";
+				logowanie.tbNoweHaslo.Text = "j;1";
+				logowanie.chUprawnienia[0].Checked = logowanie.chUprawnienia[1].Checked = true;
+				logowanie.btDodaj.PerformClick();
+				f.DialogResult = DialogResult.Cancel;
+			});
+			okno.btWyloguj.PerformClick();
+			Assert.False(okno.uprawnienia_Programowanie || okno.btZarzadzanieUzytkownikami.Enabled);
+			Zaloguj("jan", "j;1");
 			okno.btWyloguj.PerformClick();
 			Assert.Equal("jan", okno.labZalogowanyUzytkownik.Text);
 			Assert.True(okno.uprawnienia_Programowanie && okno.uprawnienia_EdycjaList);
@@ -126,6 +134,9 @@ namespace GE7Tool.Tests
 			okno.chLogowanieBufora.Checked = true;
 			okno.chSprawdzajUpdaty.Checked = true;
 			okno.tbKeyAES.Text = "000102030405060708090A0B0C0D0E0F";
+			okno.chNiezaznaczoneUkrywaj.Checked = true;
+			okno.lbExportSelected.Items.Add(okno.lbExportSelected.Items[0]);
+			okno.lbExportSelected.Items.RemoveAt(0);
 			okno.btZapiszUstawienia.PerformClick();
 			Assert.Equal(new[] { frmMain.ed("langZrestartujProgram") }, komunikaty);
 			okno.Dispose();
@@ -137,7 +148,8 @@ namespace GE7Tool.Tests
 			Assert.Equal(3000, okno.comm.rozmiarBufora);
 			Assert.Equal(4660, okno.comm.DecodeKey);
 			Assert.Equal(folder, okno.tbFolderLogow.Text);
-			Assert.True(okno.chLogowanieBufora.Checked && okno.chSprawdzajUpdaty.Checked);
+			Assert.True(okno.chLogowanieBufora.Checked && okno.chSprawdzajUpdaty.Checked && okno.chNiezaznaczoneUkrywaj.Checked);
+			Assert.StartsWith("00", (string)okno.lbExportSelected.Items[66]);
 			Assert.Equal(15, okno.comm.AES_Key[15]);
 		}
 
@@ -181,7 +193,7 @@ namespace GE7Tool.Tests
 				}, null);
 				frmMain okno = Otworz();
 				okno.update_patch_pl = "http://127.0.0.1:" + port + "/";
-				okno.sprawdz_nowsza_wersje();
+				typeof(frmMain).GetMethod("sprawdz_nowsza_wersje", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(okno, null);
 				Assert.False(okno.IsDisposed);
 				Czekaj(() => okno.IsDisposed);
 				Assert.Equal("9.0.0.0", File.ReadAllText(okno.folderPlikowWelnoTix + "\\GE7Tool_version.txt").Trim());
@@ -259,6 +271,8 @@ namespace GE7Tool.Tests
 			Assert.Equal(5, okno.nudRKPodstep.Minimum);
 			okno.tbOdblokowanieDev.Text = "showbuf";
 			okno.tbOdblokowanieDev.Text = "showbuf ";
+			Assert.Single(Application.OpenForms.OfType<formPodgladBuforow>()).Close();
+			okno.tbOdblokowanieDev.Text = "showbuf";
 			Assert.Single(Application.OpenForms.OfType<formPodgladBuforow>());
 			Assert.False(okno.comm.TrybAdministrator);
 
@@ -287,9 +301,9 @@ namespace GE7Tool.Tests
 
 			okno.tbOdblokowanieDev.Text = okno.hasloSuperAdmin + "9888" + okno.hasloProgi;
 			Pokaz(okno, okno.tabKonfiguracja, okno.tabKonfiguracjaPodstawowa);
-			okno.tbCipheredString.Text = ramka;
+			okno.tbCipheredString.Text = ramka + "A1A2";
 			okno.devDecodeTest.PerformClick();
-			Assert.Equal(okno.comm.ByteToHexWithoutSpace(jawne), okno.tbCipheredString.Text.Replace(" ", "").Substring(30));
+			Assert.Equal(okno.comm.ByteToHexWithoutSpace(jawne) + "A1A2", okno.tbCipheredString.Text.Replace(" ", "").Substring(30));
 			okno.tbCipheredString.Text = "1E44";
 			okno.devDecodeTest.PerformClick();
 			Assert.Equal("wrong data", okno.tbCipheredString.Text);

@@ -669,7 +669,7 @@ namespace PCComm
             e.KeyChar = '\0';
         }
 
-        internal void gvOdczyty_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        private void gvOdczyty_ColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             bool kluczPauza = chPauzaPrzypisan.Checked;
             chPauzaPrzypisan.Checked = true;

@@ -103,7 +103,7 @@ namespace PCComm {
         /// <summary>
         /// Sprawdzanie nowszej wersji
         /// </summary>
-        internal void sprawdz_nowsza_wersje() {
+        private void sprawdz_nowsza_wersje() {
             // ustawiam rodzaj downloadu na sprawdzenie wersji
             rodzajDownloadu = RodzajDownloadu.sprawdzenie_wersji;
             try {
