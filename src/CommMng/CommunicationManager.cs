@@ -399,9 +399,14 @@ namespace PCComm
 					return; // wziete przez rownolegly przebieg zegara: Read(0) czekalby na nowe bajty z zablokowanym portem
 				int ile = comPortIR.Read(nowe, 0, nowe.Length);
 				buforIR = Polacz(buforIR, subArray(nowe, 0, ile));
-				if (trybIR != 0)
-					AnalizujIR();
 			}
+			// odpowiedź analizuje wątek interfejsu, który czyta komunikatRTB i flagi (jak radio w ZlecObsluge)
+			RichTextBox okno = DisplayWindow;
+			MethodInvoker analiza = delegate { lock (comPortIR) if (trybIR != 0) AnalizujIR(); };
+			if (okno == null || !okno.IsHandleCreated)
+				analiza();
+			else
+				okno.BeginInvoke(analiza);
 		}
 
 		// odpowiedź: [L][0x61][ID4][wer][0x08][blok][dane][CRC16]; blok 0 = potwierdzenie [wynik (1 = zła wersja)][ATK][ATT],
