@@ -290,8 +290,6 @@ namespace GE7Tool.Tests
 			okno.tbSerialNo.Text = "123";
 			okno.btOMSKeyGenerate.PerformClick();
 			Assert.Equal("Serial must be 8 digit number", okno.tbSerialNo.Text);
-			okno.devPodajDate.PerformClick();
-			Assert.Equal("2016-02-02", okno.devPodajDate.Text);
 
 			okno.tbKeyAES.Text = "000102030405060708090A0B0C0D0E0F";
 			byte[] jawne = Enumerable.Range(0, 16).Select(i => (byte)(i * 3)).ToArray(), szyfr;
@@ -307,6 +305,8 @@ namespace GE7Tool.Tests
 
 			okno.tbOdblokowanieDev.Text = okno.hasloSuperAdmin + "9888" + okno.hasloProgi;
 			Pokaz(okno, okno.tabKonfiguracja, okno.tabKonfiguracjaPodstawowa);
+			okno.devPodajDate.PerformClick();
+			Assert.Equal("2016-02-02", okno.devPodajDate.Text);
 			okno.tbCipheredString.Text = ramka + "A1A2";
 			okno.devDecodeTest.PerformClick();
 			Assert.Equal(okno.comm.ByteToHexWithoutSpace(jawne) + "A1A2", okno.tbCipheredString.Text.Replace(" ", "").Substring(30));
