@@ -1771,7 +1771,7 @@ namespace PCComm
 			this.grStartPodzielnika.Controls.Add(this.labMiesiaceOkresuLetniego);
 			this.labMiesiaceWylKomfort.Name = "labMiesiaceWylKomfort";
 			this.labMiesiaceWylKomfort.Location = new System.Drawing.Point(414, 102);
-			this.labMiesiaceWylKomfort.Size = new System.Drawing.Size(130, 30);
+			this.labMiesiaceWylKomfort.Size = new System.Drawing.Size(140, 30);
 			this.labMiesiaceWylKomfort.Text = "labMiesiaceWylKomfort";
 			this.grStartPodzielnika.Controls.Add(this.labMiesiaceWylKomfort);
 			this.nudStartRok.Name = "nudStartRok";
