@@ -138,16 +138,15 @@ namespace PCComm
 					{
 						stou = v;
 						if (comm.ZamianaBlednychDanychDo23)
-						{
-							if (odczytyTab.Rows[wiersz][colSredniaTempKomfortuMiesiecznieSTO13].ToString().Length > 0)
-								w = STOU_WG_HISTORII_RADIO(wiersz).ToString();
-							else w = comm.PodmianaDanych(Convert.ToDouble(w));
-						}
+							w = comm.PodmianaDanych(Convert.ToDouble(w));
 					}
 					int c = Array.IndexOf(kolumnyCRC, kol);
 					if (c >= 0) crc = uzupelnijCRC(crc, (czescCRC)c, comm.ByteToHexWithoutSpace(c == 4 ? new byte[] { d[0], d[2], d[3] } : d));
 					odczytyTab.Rows[wiersz][kol] = w;
 				}
+				// STOU wg historii STO13..STO24, gdy wiersz ma obie, niezaleznie od kolejnosci ramek (jak przekodowanie i "Przelicz TU")
+				if (comm.ZamianaBlednychDanychDo23 && odczytyTab.Rows[wiersz][colSredniaTempOtoczeniaSTOU].ToString().Length > 0 && odczytyTab.Rows[wiersz][colSredniaTempKomfortuMiesiecznieSTO13].ToString().Length > 0)
+					odczytyTab.Rows[wiersz][colSredniaTempOtoczeniaSTOU] = STOU_WG_HISTORII_RADIO(wiersz).ToString();
 				odczytyTab.Rows[wiersz][colOdczytyCzasOdczytu] = odczyt.Substring(8, 19);
 				odczytyTab.Rows[wiersz][colWersjaPodzielnika] = wersja.ToString("0.0", CultureInfo.InvariantCulture) + (oms ? " OMS" : "");
 				for (int g = 0; g < 4; g++)

@@ -65,7 +65,7 @@ namespace GE7Tool.Tests
 				Assert.Equal(o.comm.PodajDate(0x3050) + " " + o.comm.PodajCzas(36000), Pole(o, frmMain.colOdczytyAktualnyCzas, 1));
 				Assert.Equal("1." + o.comm.MiesiaceTransmisji(0x100) + " - 31." + o.comm.MiesiaceTransmisji(0x80), Pole(o, frmMain.colOdczytyOkresRozliczeniowy, 1));
 				Assert.Equal("200", Pole(o, frmMain.colOdczytyLTUliczbaSumowan, 1));
-				Assert.Equal(o.comm.wartoscTemperatury(2200), Pole(o, frmMain.colSredniaTempOtoczeniaSTOU, 1));
+				Assert.Equal(19.55.ToString(), Pole(o, frmMain.colSredniaTempOtoczeniaSTOU, 1));
 				Assert.Equal("120", Pole(o, frmMain.colWskazanieMiesieczneUC24, 1));
 				Assert.Equal(o.comm.wartoscTemperatury(1900), Pole(o, frmMain.colSredniaTempKomfortuMiesiecznieSTO13, 1));
 				Assert.Equal(Czas, Pole(o, frmMain.colOdczytyCzasOdczytu, 1));

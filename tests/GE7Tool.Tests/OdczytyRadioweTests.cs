@@ -16,6 +16,8 @@ namespace GE7Tool.Tests
 		// ramki z przykladu stand-inu RadioTransceiver: FW 2.4 RKP jawny, FW 2.6 typ 13, OMS typ 18 (klucz 00..0F), FW 2.9 spoza listy
 		const string Fw24 = "2A44B00931D400000E08A0130008004A30584D09039A022B02BC01E907B7079E078507442F011F01000008";
 		const string Fw26 = "3044B009785634121008780F00133000014A308C46102798082B026608900134082C01C8000208D0074F2F011F01000008";
+		// historia STO13..STO24 (typ 18) podzielnika z Fw26, w buforze na liscie RKR3, wiec przypisywana po STOU z typu 13
+		const string Historia26 = "2644B009785634121008780F001880AE06B806C206CC06D606E006EA06F406FE0612071C072607";
 		const string Oms = "2E44B0097956341253087A0C0020051F1EC25443DCDC5E0B359F463A376177E52AD2CA5E5AF3601A53A30CF64D84EA";
 		const string Obcy = "3044B009777777771308780F00111000004A30404732003408340800000000000000000000000000000F00011F20001000";
 		// FW 2.2 RKP numeru 00001234 szyfrem wlasnym (klucz 4660, licznik 5), C = 123.4
@@ -124,17 +126,20 @@ namespace GE7Tool.Tests
 		[Fact]
 		public void BuforZapisCzyszczenieIWczytanieRawTxtRfmC2()
 		{
-			Wstrzyknij(Fw24, Fw26, Oms);
+			Wstrzyknij(Fw24, Fw26, Oms, Historia26);
 			okno.tabProgram.SelectedTab = okno.tabOdczyt;
 			string raw = Plik("bufor.raw");
 			okno.btBufferSave.PerformClick();
-			Assert.Equal(new[] { "1:00054321", "1:12345679", "2:12345678" }, File.ReadLines(raw).Skip(1).Select(l => l.Substring(0, 10)));
+			Assert.Equal(new[] { "1:00054321", "1:12345679", "2:12345678", "4:12345678" }, File.ReadLines(raw).Skip(1).Select(l => l.Substring(0, 10)));
 			okno.btCzyscBufor.PerformClick();
 			Assert.Empty(Numery(okno.comm.listaOdczytow).Concat(Numery(okno.comm.listaOdczytowRKR1)));
 			Plik("bufor.raw", 3);
 			okno.btBufferLoad.PerformClick();
 			Assert.Equal(new[] { "00054321", "12345679" }, Numery(okno.comm.listaOdczytow));
 			Assert.Equal("3", Registry.CurrentUser.OpenSubKey(Klucz).GetValue("defaultBufferFormat"));
+			okno.tabProgram.SelectedTab = okno.tabStart;
+			WczytajListe();
+			Assert.Equal(17.68.ToString(), Pole("12345678", frmMain.colSredniaTempOtoczeniaSTOU));
 			File.WriteAllLines(Plik("ramki.txt", 1), new[] { Fw26, Obcy, InnyProducent });
 			okno.btBufferLoad.PerformClick();
 			Assert.Equal(new[] { "77777777" }, Numery(okno.comm.listaOdczytow));
