@@ -654,7 +654,8 @@ namespace PCComm
                         string[] SplittedLine;
 
                         byte[] fileContent = File.ReadAllBytes(plik);
-                        string sFileText = enc1250.GetString(fileContent);
+                        string sFileText = enc1250.GetString(fileContent).Replace("\r\n", "\n").Replace("\n", "\r\n");
+                        if (sFileText.Length > 0 && !sFileText.EndsWith("\r\n")) sFileText += "\r\n";
 
                         int licznik = 0;
                         while (sFileText.Length != 0)
@@ -738,9 +739,8 @@ namespace PCComm
                     }
 					
 
-					TextWriter tw = new StreamWriter(saveFileDialog1.FileName);
-					tw.Write(plikDoZapisu);
-					tw.Close();
+					using (TextWriter tw = new StreamWriter(saveFileDialog1.FileName))
+						tw.Write(plikDoZapisu);
 					plikAktualnejListy = saveFileDialog1.FileName;
 					FileInfo fi = new FileInfo(plikAktualnejListy);
 					tbPlik.Text = fi.Name;

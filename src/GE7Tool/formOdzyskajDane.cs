@@ -22,8 +22,9 @@ namespace PCComm
 			btPrzywroc.Click += (s, e) =>
 			{
 				string pozostale = "";
+				int i = 0;
 				foreach (string linia in lbSkasowane.Items)
-					if (lbSkasowane.CheckedItems.Contains(linia))
+					if (lbSkasowane.GetItemChecked(i++))
 					{
 						string[] wartosci = linia.Substring(1).Split(';');
 						Array.Resize(ref wartosci, 8);

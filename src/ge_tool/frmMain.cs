@@ -87,6 +87,7 @@ public partial class frmMain : System.Windows.Forms.Form
                             }
                             else
                             {
+                                Array.Resize(ref list_vodicov, 8);
                                 gvLista.Rows.Add(
                                     list_vodicov[0],
                                     list_vodicov[1],

@@ -217,11 +217,21 @@ namespace GE7Tool.Tests
 			Assert.Equal(new[] { "2", "87654321", "", "Polna", "", "Żak", "", "Łódź" }, Wiersz(1));
 
 			okno.tabProgram.SelectedTab = okno.tabImport;
-			okno.rbKodowanieImportUnicode.Checked = true;
+			okno.rbKodowanieImportDOS.Checked = true;
 			Wybierz(csv);
 			okno.btOtworzPlikDoImportu.PerformClick();
 			Assert.Equal("02 Nazwisko", okno.cbKolumnaNazwisko.Text);
 			Assert.True(okno.rbKodowanieImportWin.Checked);
+
+			okno.tbImportSeparator.Text = ";";
+			Wybierz(Plik("naglowek.csv", "Nr;Radio"));
+			okno.btOtworzPlikDoImportu.PerformClick();
+			Assert.Equal(new[] { "-", "00 Nr", "01 Radio" }, okno.cbKolumnaTyp.Items.Cast<string>());
+			Assert.Equal("01 Radio", okno.cbKolumnaRadioNr.Text);
+			Wybierz(Plik("lf.csv", "Nr;Radio\n1;5\n"));
+			okno.btOtworzPlikDoImportu.PerformClick();
+			okno.btImportPodglad.PerformClick();
+			Assert.Equal("00000005", okno.gvPodglad[1, 0].Value);
 		}
 
 		[Fact]
@@ -237,6 +247,10 @@ namespace GE7Tool.Tests
 			okno.btImport.PerformClick();
 			Assert.Equal(new[] { "", "12345678", "CW", "Długa", "5", "Kowalski", "Jan", "Kraków" }, Wiersz(0));
 			Assert.Equal(1, okno.gvLista.RowCount);
+			okno.gvLista.Rows.Clear();
+			Wybierz(Plik("lf.csv", "Raport\nLp\n1,ABCD12345678,Jan,Kowalski,Długa,5,Kraków,CW\n2,ABCD87654321,Ewa,Nowak,Polna,7,Łódź,HK"));
+			okno.btImport.PerformClick();
+			Assert.Equal("87654321", okno.gvLista[1, 1].Value);
 		}
 
 		[Fact]

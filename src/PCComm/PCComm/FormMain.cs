@@ -186,9 +186,8 @@ namespace PCComm
 							dane.Append(Environment.NewLine.ToString());
 						}
 						dane.Append(skasowaneRekordy + Environment.NewLine.ToString());
-						TextWriter tw = new StreamWriter(plikAktualnejListy);
-						tw.Write(dane);
-						tw.Close();
+						using (TextWriter tw = new StreamWriter(plikAktualnejListy))
+							tw.Write(dane);
 
 						bylaZmiana = false;
 
@@ -284,9 +283,8 @@ namespace PCComm
 					dane.Append(Environment.NewLine.ToString());
 				}
 				dane.Append(skasowaneRekordy + Environment.NewLine.ToString());
-				TextWriter tw = new StreamWriter(plikAktualnejListy);
-				tw.Write(dane);
-				tw.Close();
+				using (TextWriter tw = new StreamWriter(plikAktualnejListy))
+					tw.Write(dane);
 				bylaZmiana = false;
 				labZapisano.Visible = true;
 				timerZapisKomunikat.Enabled = true;

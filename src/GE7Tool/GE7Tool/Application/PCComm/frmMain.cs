@@ -378,9 +378,10 @@ namespace PCComm
                     try
                     {
                         byte[] buffer = File.ReadAllBytes(openFileDialog1.FileName);
-                        string text = enc.GetString(buffer);
+                        string text = enc.GetString(buffer).Replace("\r\n", "\n").Replace("\n", "\r\n");
                         if (buffer.Length > 0)
                         {
+                            if (!text.EndsWith("\r\n")) text += "\r\n";
                             String[] values;
                             int linia = text.IndexOf("\r\n");
                             int length = text.Length;
@@ -455,6 +456,7 @@ namespace PCComm
                 separator = reg.GetValue("importSeparator").ToString();
             }
             catch { }
+            if (reg != null) reg.Close();
             tbImportSeparator.Text = separator;
         }
 
@@ -462,17 +464,20 @@ namespace PCComm
         {
             bool ok = true;
             string value = "";
+            string separator = tbImportSeparator.Text;
             RegistryKey reg;
             reg = Registry.CurrentUser.OpenSubKey(kluczRejestru, false);
             try
             {
                 value = reg.GetValue("importSetup").ToString();
+                separator = reg.GetValue("importSeparator").ToString(); // układ zapisany z tym separatorem
             }
             catch { }
+            if (reg != null) reg.Close();
 
             if (value.Length > 0)
             {
-                string[] values = value.Split(tbImportSeparator.Text.ToCharArray());
+                string[] values = value.Split(separator.ToCharArray());
 
                 ok &= WpiszDoKombo(cbKolumnaNrWodomierza, values[0]);
                 ok &= WpiszDoKombo(cbKolumnaRadioNr, values[1]);
@@ -541,7 +546,7 @@ namespace PCComm
                     }
 
                     byte[] buffer = File.ReadAllBytes(tbPlikDoImportu.Text);
-                    string text = enc.GetString(buffer);
+                    string text = enc.GetString(buffer).Replace("\r\n", "\n").Replace("\n", "\r\n");
                     if (text.Length > 0 && !text.EndsWith("\r\n")) text += "\r\n";
                     String[] values;
                     int linia = 0;
