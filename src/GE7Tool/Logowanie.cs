@@ -1,10 +1,12 @@
+using System;
+using System.Security.Cryptography;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
 namespace PCComm
 {
-	// Logowanie: administrator (hasło frm.hasloAdmina, rejestr "adminpwd") ma wszystkie uprawnienia,
-	// pozostali użytkownicy te zapisane w HKCU\<kluczRejestru>\Users jako "haslo;PEIK" (flagi 0/1:
+	// Logowanie: administrator (skrót hasła frm.hasloAdmina, rejestr "adminpwd") ma wszystkie uprawnienia,
+	// pozostali użytkownicy te zapisane w HKCU\<kluczRejestru>\Users jako "skrót hasła;PEIK" (flagi 0/1:
 	// Programowanie, EdycjaList, ImportDanych, KonfiguracjaProgramu). Administrator dodaje i usuwa użytkowników.
 	public class Logowanie : Form
 	{
@@ -103,9 +105,18 @@ namespace PCComm
 				if (klucz != null) cbUzytkownik.Items.AddRange(klucz.GetValueNames());
 		}
 
+		// skrót hasła "sól:skrót" (Base64, PBKDF2 z SHA-256): z solą zapisanego skrótu, a bez niego z nową
+		internal static string Skrot(string haslo, string zapisany)
+		{
+			int dwukropek = (zapisany ?? "").IndexOf(':');
+			using (Rfc2898DeriveBytes pbkdf2 = dwukropek < 0 ? new Rfc2898DeriveBytes(haslo, 16, 10000, HashAlgorithmName.SHA256)
+				: new Rfc2898DeriveBytes(haslo, Convert.FromBase64String(zapisany.Remove(dwukropek)), 10000, HashAlgorithmName.SHA256))
+				return Convert.ToBase64String(pbkdf2.Salt) + ":" + Convert.ToBase64String(pbkdf2.GetBytes(32));
+		}
+
 		bool JestAdministrator()
 		{
-			return cbUzytkownik.Text == Administrator && tbHaslo.Text == frm.hasloAdmina;
+			return cbUzytkownik.Text == Administrator && Skrot(tbHaslo.Text, frm.hasloAdmina) == frm.hasloAdmina;
 		}
 
 		void Zaloguj()
@@ -113,9 +124,9 @@ namespace PCComm
 			if (frm.hasloAdmina == "brak")
 			{
 				if (tbHaslo.Text.Length == 0) return;
+				frm.hasloAdmina = Skrot(tbHaslo.Text, null);
 				using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(frm.kluczRejestru))
-					klucz.SetValue("adminpwd", tbHaslo.Text);
-				frm.hasloAdmina = tbHaslo.Text;
+					klucz.SetValue("adminpwd", frm.hasloAdmina);
 			}
 			string flagi = null;
 			if (JestAdministrator())
@@ -124,7 +135,7 @@ namespace PCComm
 				using (RegistryKey klucz = Registry.CurrentUser.OpenSubKey(kluczUzytkownikow))
 				{
 					string wpis = klucz == null ? null : klucz.GetValue(cbUzytkownik.Text) as string;
-					if (wpis != null && wpis.Substring(0, wpis.LastIndexOf(';')) == tbHaslo.Text)
+					if (wpis != null && wpis.Substring(0, wpis.LastIndexOf(';')) == Skrot(tbHaslo.Text, wpis))
 						flagi = wpis.Substring(wpis.LastIndexOf(';') + 1);
 				}
 			if (flagi == null)
@@ -150,7 +161,7 @@ namespace PCComm
 				{
 					string flagi = "";
 					foreach (CheckBox ch in chUprawnienia) flagi += ch.Checked ? "1" : "0";
-					klucz.SetValue(nazwa, tbNoweHaslo.Text + ";" + flagi);
+					klucz.SetValue(nazwa, Skrot(tbNoweHaslo.Text, null) + ";" + flagi);
 				}
 				else
 					klucz.DeleteValue(nazwa, false);

@@ -342,6 +342,7 @@ namespace PCComm
             
             try { ciagZKolumanmiKompletDanych = klucz2.GetValue("KompletDanych29").ToString(); }
             catch { }
+            klucz2.Close();
             UstawKolumnyKompletWgCiagu(ciagZKolumanmiKompletDanych);
             
             zbudujListeKompletnosci();

@@ -91,7 +91,12 @@ namespace PCComm
 			if (plik.Length == 0) plik = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\OMSkeys.keys";
 			comm.PlikKluczyAES = plik;
 			if (File.Exists(plik)) comm.wczytajPlikKluczy();
-			else File.WriteAllText(plik, "");
+			else
+			{
+				// folderu pliku (domyślnego lub z rejestru) może jeszcze nie być
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(plik)));
+				File.WriteAllText(plik, "");
+			}
 			tbPlikKluczyAES.Text = plik;
 		}
 

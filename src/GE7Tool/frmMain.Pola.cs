@@ -114,10 +114,10 @@ namespace PCComm
 			{ 0xF1, 0x4C, 0x26, 0xA8, 0x5F, 0x03 }, { 0x06, 0xDA, 0x73, 0xE1, 0x28, 0x9C }, { 0xB5, 0x39, 0xCE, 0x50, 0x87, 0x1D }, { 0x48, 0x92, 0x0B, 0xF6, 0x3D, 0xA5 },
 			{ 0xD7, 0x6A, 0x15, 0x2C, 0xB0, 0x89 }, { 0x7C, 0x01, 0x8E, 0xB3, 0x46, 0xFA }, { 0x23, 0xBF, 0x54, 0x99, 0xEA, 0x61 }, { 0xAE, 0x77, 0xE8, 0x1F, 0x6B, 0x32 } };
 
-		// hasla narzedzi serwisowych
-		internal string hasloAdmin = "ge7serwis";
-		internal string hasloSuperAdmin = "ge7fabryka";
-		internal string hasloProgi = "ge7progi";
+		// hasla narzedzi serwisowych (App.config, bez wpisu te domyslne)
+		internal string hasloAdmin = System.Configuration.ConfigurationManager.AppSettings["hasloAdmin"] ?? "ge7serwis";
+		internal string hasloSuperAdmin = System.Configuration.ConfigurationManager.AppSettings["hasloSuperAdmin"] ?? "ge7fabryka";
+		internal string hasloProgi = System.Configuration.ConfigurationManager.AppSettings["hasloProgi"] ?? "ge7progi";
 
 		// uzytkownicy
 		internal string hasloAdmina = "";

@@ -162,8 +162,8 @@ namespace GE7Tool.Tests
 			using (RegistryKey klucz = Registry.CurrentUser.CreateSubKey(Klucz))
 			{
 				klucz.SetValue("UserManagement", "1");
-				klucz.SetValue("adminpwd", "adm");
-				klucz.CreateSubKey("Users").SetValue("ola", "tajne;1010");
+				klucz.SetValue("adminpwd", Logowanie.Skrot("adm", null));
+				klucz.CreateSubKey("Users").SetValue("ola", Logowanie.Skrot("tajne", null) + ";1010");
 			}
 			Zaloguj("ola", "tajne");
 			Start(okno.tabListy);

@@ -81,7 +81,8 @@ namespace GE7Tool.Tests
 			Rejestr("UserManagement=1");
 			Zaloguj("Administrator", "admin1");
 			frmMain okno = Otworz();
-			Assert.Equal("admin1", Registry.CurrentUser.OpenSubKey(Klucz).GetValue("adminpwd"));
+			string adminpwd = (string)Registry.CurrentUser.OpenSubKey(Klucz).GetValue("adminpwd");
+			Assert.Equal(adminpwd, Logowanie.Skrot("admin1", adminpwd));
 			Assert.Equal("Administrator", okno.labZalogowanyUzytkownik.Text);
 			Assert.True(okno.btZarzadzanieUzytkownikami.Enabled);
 
@@ -97,6 +98,7 @@ namespace GE7Tool.Tests
 				f.DialogResult = DialogResult.Cancel;
 			});
 			okno.btWyloguj.PerformClick();
+			Assert.DoesNotContain("j;1", (string)Registry.CurrentUser.OpenSubKey(Klucz + @"\Users").GetValue("jan"));
 			Assert.False(okno.uprawnienia_Programowanie || okno.btZarzadzanieUzytkownikami.Enabled);
 			Zaloguj("jan", "j;1");
 			okno.btWyloguj.PerformClick();
@@ -127,7 +129,7 @@ namespace GE7Tool.Tests
 			okno.rbDOS.Checked = true;
 			okno.chAutozapisOdczytow.Checked = true;
 			okno.chIndywidualneKluczeAES.Checked = false;
-			okno.tbPlikKluczyAES.Text = folder + "inne.keys";
+			okno.tbPlikKluczyAES.Text = folder + "klucze/inne.keys";
 			okno.nudWielkoscBufora.Value = 3000;
 			okno.nudKluczDeszyfrujacyOdczyty.Value = 4660;
 			okno.tbFolderLogow.Text = folder;
@@ -144,7 +146,7 @@ namespace GE7Tool.Tests
 			okno = Otworz();
 			Assert.Equal(1, okno.comm.wybranyJezyk);
 			Assert.True(okno.rbAngielski.Checked && okno.rbDOS.Checked && okno.chAutozapisOdczytow.Checked && okno.chGlobalnyKluczAES.Checked);
-			Assert.Equal(folder + "inne.keys", okno.comm.PlikKluczyAES);
+			Assert.Equal(folder + "klucze/inne.keys", okno.comm.PlikKluczyAES);
 			Assert.Equal(3000, okno.comm.rozmiarBufora);
 			Assert.Equal(4660, okno.comm.DecodeKey);
 			Assert.Equal(folder, okno.tbFolderLogow.Text);
@@ -205,6 +207,14 @@ namespace GE7Tool.Tests
 					Assert.Equal(wersja, File.ReadAllText(okno.folderPlikowWelnoTix + "\\GE7Tool_version.txt").Trim());
 				}
 				Assert.Equal(new[] { frmMain.ed("langWykrytoNowszaWersje") + " (9.0.0.0), " + frmMain.ed("langCzyPobracIUruchomicInstalator") }, komunikaty);
+
+				// "Tak", ale pakietu nie da się pobrać (serwer już nie odpowiada): bez instalatora (msiexec.exe, którego tu nie ma), program się zamyka
+				serwer.BeginGetContext(odpowiedz, null);
+				frmMain bezPakietu = Otworz();
+				bezPakietu.update_patch_pl = "http://127.0.0.1:" + port + "/9.0.0.0/";
+				odpowiedzi.Enqueue(f => { bezPakietu.update_patch_pl = "http://127.0.0.1:1/"; f.DialogResult = DialogResult.Yes; });
+				typeof(frmMain).GetMethod("sprawdz_nowsza_wersje", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bezPakietu, null);
+				Czekaj(() => bezPakietu.IsDisposed);
 			}
 		}
 

@@ -160,6 +160,11 @@ namespace PCComm {
         }
 
         private void webClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e) {
+            // pobieranie nieudane lub przerwane: nie uruchamiam niczego z brakującego lub niepełnego pliku, zwyczajnie zamykam
+            if (e.Error != null || e.Cancelled) {
+                this.Close();
+                return;
+            }
             // ściąganie pakietu
             // downlodaing package
             if (rodzajDownloadu == RodzajDownloadu.download) {
