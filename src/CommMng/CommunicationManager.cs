@@ -288,8 +288,8 @@ namespace PCComm
 			int indeks = -1;
 			for (int j = 0; j < l.Count && !wrzucajWszystko; j++)
 			{
-				string wpis = l[j].ToString();
-				if (wpis.Substring(0, 8) == sn && (poz < 0 || wpis.Substring(27 + 2 * poz, 2) == b[poz].ToString("X2")))
+				string wpis = l[j].ToString(); // numer (ponad 8 cyfr, gdy ID starego firmware to przekracza), czas yyyy-MM-dd HH:mm:ss, ramka
+				if (wpis.StartsWith(sn) && wpis.IndexOf('-') == sn.Length + 4 && (poz < 0 || wpis.Substring(sn.Length + 19 + 2 * poz, 2) == b[poz].ToString("X2")))
 				{
 					indeks = j;
 					if (poz >= 0)

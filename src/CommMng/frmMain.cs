@@ -33,6 +33,7 @@ namespace PCComm
 			catch (Exception e) 
 			{
 				MessageBox.Show(e.Message);
+				return;
 			}
 
 
@@ -44,7 +45,7 @@ namespace PCComm
 				{
 
 					byte[] dataBytes = comm.HexToByte(zapisaneOdczyty[i].ToString());
-					if (!(((dataBytes.Length > 3) && (dataBytes[3] == 0x09) && (dataBytes[2] == 0xb0) && dataBytes[1] == 0x44) && (dataBytes[9] == 8)))
+					if (!(((dataBytes.Length > 14) && (dataBytes[3] == 0x09) && (dataBytes[2] == 0xb0) && dataBytes[1] == 0x44) && (dataBytes[9] == 8)))
 						continue;
 
 					//ilosc danych jest rozna w zaleznosci od wersji fw
@@ -62,7 +63,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytow.Count; j++)
 							{
-								if ((comm.listaOdczytow[j].ToString().Substring(0, 8).CompareTo(sn) == 0) && (dataBytes[14] == comm.HexToByte(comm.listaOdczytow[j].ToString().Substring(55, 2))[0]))
+								if (comm.listaOdczytow[j].ToString().StartsWith(sn) && comm.listaOdczytow[j].ToString().IndexOf('-') == sn.Length + 4 && (dataBytes[14] == comm.HexToByte(comm.listaOdczytow[j].ToString().Substring(sn.Length + 47, 2))[0]))
 								{
 									index = j;
 									break;
@@ -81,7 +82,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR1.Count; j++)
 							{
-								if (comm.listaOdczytowRKR1[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytowRKR1[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR1[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 2, false);
@@ -96,7 +97,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR2.Count; j++)
 							{
-								if (comm.listaOdczytowRKR2[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytowRKR2[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR2[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 3, false);
@@ -111,7 +112,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR3.Count; j++)
 							{
-								if (comm.listaOdczytowRKR3[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytowRKR3[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR3[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 4, false);
@@ -303,6 +304,8 @@ namespace PCComm
 			catch (Exception e)
 			{
 				MessageBox.Show(e.ToString(), ed("langOperacjaNieudana"));
+				comm.OdczytZapisBufora = false;
+				return;
 			}
 
 			comm.OdczytZapisBufora = true;
@@ -334,7 +337,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytow.Count; j++)
 							{
-								if (comm.listaOdczytow[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytow[j].ToString().StartsWith(sn) && comm.listaOdczytow[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 1, false, reqTime);
@@ -349,7 +352,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR1.Count; j++)
 							{
-								if (comm.listaOdczytowRKR1[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytowRKR1[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR1[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 2, false, reqTime);
@@ -364,7 +367,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR2.Count; j++)
 							{
-								if (comm.listaOdczytowRKR2[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytowRKR2[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR2[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 3, false, reqTime);
@@ -379,7 +382,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR3.Count; j++)
 							{
-								if (comm.listaOdczytowRKR3[j].ToString().Substring(0, 8).CompareTo(sn) == 0) index = j;
+								if (comm.listaOdczytowRKR3[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR3[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 4, false, reqTime);

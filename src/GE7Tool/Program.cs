@@ -572,10 +572,10 @@ namespace PCComm
 				rbAmber.Enabled = false;
 				rbRadiocraft.Enabled = false;
 				timerSprawdzPort.Enabled = true;
+				cmdOpen.Enabled = false;
+				btPortRefresh.Enabled = false;
+				cmdClose.Enabled = true;
 			}
-			cmdOpen.Enabled = false;
-			btPortRefresh.Enabled = false;
-			cmdClose.Enabled = true;
 		}
 		private void SetDefaults()
 		{

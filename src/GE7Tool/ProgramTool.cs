@@ -487,7 +487,7 @@ namespace PCComm
 				}
 				indeksWiersza++;
 			}
-			eksportujZaznaczone.Remove(eksportujZaznaczone.Length-1,1);
+			eksportujZaznaczone.Remove(eksportujZaznaczone.Length-Environment.NewLine.Length,Environment.NewLine.Length);
 			eksportujZaznaczone.Append(Environment.NewLine.ToString());
 			StreamWriter tw1;
 			if (comm.wybranyJezyk==0)
@@ -558,7 +558,7 @@ namespace PCComm
 					{
 						string pole="";
 						if (mojWiersz[Convert.ToByte(lbExportSelected.Items[kol].ToString().Substring(0,2))].ToString().Length>0)
-							pole=mojWiersz[Convert.ToByte(lbExportSelected.Items[kol].ToString().Substring(0,2))].ToString();
+							pole=mojWiersz[Convert.ToByte(lbExportSelected.Items[kol].ToString().Substring(0,2))].ToString().Replace("&","&amp;").Replace("<","&lt;").Replace(">","&gt;");
 						string rodzajPola="String";
 						string formatPola="{0}";
 						if(lbExportSelected.Items[kol].ToString().Substring(0,2)==colOdczytyWskazaniePoprzedniOkresUCN.ToString("D2") 
@@ -733,12 +733,12 @@ namespace PCComm
 			if (sz.ShowDialog() == DialogResult.OK)
 			{
 				string plik="";
-				plik="RAW "+Environment.NewLine.ToString();
 				bool done=false;
 				while (!done)
 				{
 					try
 					{
+						plik="RAW "+Environment.NewLine.ToString();
 						for (int i=0;i<comm.listaOdczytow.Count;i++)
 						{
 							plik+=comm.listaOdczytow[i].ToString();

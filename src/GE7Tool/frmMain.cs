@@ -36,12 +36,13 @@ namespace PCComm
 					byte[]data = File.ReadAllBytes(filename);
 					string dataString = dosEncoding.GetString(data);
 					int iRecno = 0; 
+					if (!dataString.EndsWith("\n")) dataString += "\n"; // ostatni wiersz bez znaku końca wiersza
 					while (dataString.Length != 0)
 					{
-						int iPosEol = dataString.IndexOf("\r\n");
+						int iPosEol = dataString.IndexOf("\n");
 						int iTempLength= dataString.Length ;
-						string sLine = dataString.Substring(0,iPosEol);
-						dataString = dataString.Substring(iPosEol + 2, iTempLength - iPosEol - 2);
+						string sLine = dataString.Substring(0,iPosEol).TrimEnd('\r');
+						dataString = dataString.Substring(iPosEol + 1, iTempLength - iPosEol - 1);
 						iRecno++;						
 						if (iRecno > 1)
 						{
@@ -507,7 +508,7 @@ namespace PCComm
                 gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO16].ToolTipText = ed("langColToolTipSTOs");
                 gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO17].ToolTipText = ed("langColToolTipSTOs");
                 gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO18].ToolTipText = ed("langColToolTipSTOs");
-                gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO18].ToolTipText = ed("langColToolTipSTOs");
+                gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO19].ToolTipText = ed("langColToolTipSTOs");
                 gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO20].ToolTipText = ed("langColToolTipSTOs");
                 gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO21].ToolTipText = ed("langColToolTipSTOs");
                 gvOdczyty.Columns[colSredniaTempKomfortuMiesiecznieSTO22].ToolTipText = ed("langColToolTipSTOs");

@@ -190,12 +190,14 @@ namespace PCComm
     {
       StringBuilder bufto = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine.ToString());
       bool bufto2 = false;
+      int naglowek = bufto.Length;
       comm.blokadaStosu = true;
       comm.OdczytZapisBufora = true;
       while (!bufto2)
       {
 	try
 	{
+	  bufto.Length = naglowek; // ponowna próba od nagłówka, bez wpisów z nieudanej
 	  for (int i = 0; i < comm.listaOdczytow.Count; i++)
 	  {
 	    bufto.Append("1:" + comm.listaOdczytow[i].ToString());

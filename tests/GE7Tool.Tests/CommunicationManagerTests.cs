@@ -33,6 +33,11 @@ namespace GE7Tool.Tests
 			Assert.Equal(new[] { "10444444", "00000001" }, c.listaOdczytowRKR1.Cast<string>().Select(w => w.Substring(0, 8)));
 			Assert.Equal(4, c.listaBezposrednia.Count);
 			Assert.Equal("0A44", c.ByteToHexWithoutSpace(c.bufor));
+			// ID starego firmware ponad 8 cyfr: nowsza ramka tez zastepuje starsza
+			string duzy = Ramka("44B009 FFFFFFFF 0C 08 A0 16 00 00 00 00 00");
+			c.bufor = c.HexToByte(duzy + duzy);
+			c.ObslugaPrzerwania();
+			Assert.Single(c.listaOdczytowRKR1.Cast<string>(), w => w.StartsWith("4294967295"));
 
 			c.blokadaStosu = true;
 			c.bufor = c.HexToByte(Ramka("44B009 55555510 13 08 78 0F 00 17 01 02 03"));

@@ -126,6 +126,9 @@ namespace GE7Tool.Tests
 				o.przypiszPojedynczyOdczytDoListy(Rek("12345678", "44B009785634121008A0" + "1800" + string.Concat(Enumerable.Range(0, 12).Select(i => Hex16(1900 + i * 10)))), 0, 3);
 				o.przypiszPojedynczyOdczytDoListy(Rek("12345678", "44B009785634121008A0" + "1400" + "0000" + "50305046" + "1027" + "9808"), 0, 1);
 				Assert.Equal(19.55.ToString(), Pole(o, frmMain.colSredniaTempOtoczeniaSTOU));
+				// STON odczytu z marca za okres z kwietnia: 10 miesiecy po okresie, poza zmiana czasu, wiec podmiana
+				object ston = System.Enum.ToObject(typeof(frmMain).GetNestedType("rodzajDanych", BindingFlags.NonPublic), 1);
+				Assert.True((bool)typeof(frmMain).GetMethod("podmienDane", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new[] { new System.DateTime(2024, 3, 15), new System.DateTime(2023, 4, 1), ston }));
 			}
 		}
 

@@ -174,22 +174,32 @@ namespace GE7Tool.Tests
 			Wstrzyknij(Fw24, Fw26, Oms);
 			okno.btPrzypiszOdczytyZBufora.PerformClick();
 			Czekaj(() => Pole("00054321", frmMain.colOdczytyOdczytanePakiety) == "1");
+			okno.odczytyTab.Rows[0][frmMain.colOdczytyNazwisko] = "Nowak & <Syn>";
 			string[][] przed = Tabela();
 			string csv = Plik("odczyty.csv");
 			okno.btZapiszWlasnyFormatOdczytow.PerformClick();
 			string xml = Plik("odczyty.xml", 2);
 			okno.btZapiszWlasnyFormatOdczytow.PerformClick();
 			Assert.Contains("<ss:Data ss:Type=\"Number\">66.6</ss:Data>", File.ReadAllText(xml, System.Text.Encoding.GetEncoding(1250)));
+			new System.Xml.XmlDocument().Load(xml);
 			File.Delete(csv);
 			okno.chAutozapisOdczytow.Checked = true;
 			okno.timerAutozapisOdczyty.Interval = 50;
 			Czekaj(() => File.Exists(csv));
 			okno.chAutozapisOdczytow.Checked = false;
 			okno.tabProgram.SelectedTab = okno.tabStart;
+			System.Text.Encoding cp1250 = System.Text.Encoding.GetEncoding(1250);
+			File.WriteAllText(csv, File.ReadAllText(csv, cp1250).TrimEnd('\r', '\n'), cp1250);
 			Plik("odczyty.csv");
 			okno.btPrzypiszOdczytyZPliku.PerformClick();
 			Assert.Equal(przed, Tabela());
 			Assert.Same(okno.tabOdczyt, okno.tabProgram.SelectedTab);
+			// wiersz z mniej niz 67 polami: komunikat, wiersze przed nim wczytane
+			File.AppendAllText(csv, Environment.NewLine + "W-9;1;2", cp1250);
+			okno.tabProgram.SelectedTab = okno.tabStart;
+			Plik("odczyty.csv");
+			okno.btPrzypiszOdczytyZPliku.PerformClick();
+			Assert.Equal(przed, Tabela());
 		}
 
 		[Fact]
@@ -249,6 +259,7 @@ namespace GE7Tool.Tests
 			typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(okno.gvOdczyty,
 				new object[] { new DataGridViewCellMouseEventArgs(frmMain.colOdczytyNr, -1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
 			Assert.Equal(5, okno.odczytyTab.Rows.Count);
+			Assert.Equal(new[] { "55555555", "12345679", "12345678", "00054321", "00001234" }, okno.odczytyTab.Rows.Cast<System.Data.DataRow>().Select(r => r[frmMain.colOdczytyRadioNR]));
 		}
 
 		[Fact]

@@ -326,6 +326,10 @@ namespace GE7Tool.Tests
 			okno.btRecalculateTU.PerformClick();
 			Assert.Equal((21.5).ToString("0.00"), wiersz[frmMain.colOdczytySredniaTempOtoczeniaSTO]);
 			Assert.Equal((19.75).ToString(), historia[frmMain.colSredniaTempOtoczeniaSTOU]);
+			// CSV serwisowy (btLoad): ostatni wiersz bez konca linii tez trafia do bufora
+			Wybierz(Plik("serwis.csv", "naglowek\r\n12345678;" + new string('0', 70)));
+			okno.btLoad.PerformClick();
+			Assert.StartsWith("12345678 | 00 | ", okno.comm.listaOdczytow.Cast<string>().Last());
 		}
 	}
 }

@@ -696,7 +696,7 @@ namespace PCComm
                 }
                 else
                 {
-                    roznicaMiesiace = (dataOkresu.Month - (12 - dataOdczytu.Month));
+                    roznicaMiesiace = (dataOdczytu.Month + 12 - dataOkresu.Month);                 // odczyt w następnym roku
                 }
 
                 if (roznicaMiesiace > 0)

@@ -200,6 +200,7 @@ namespace PCComm
 			  {
           byte[] currentFile = System.IO.File.ReadAllBytes(ofd.FileName);              // read the text file...
           string str = encoding.GetString(currentFile);			  
+          if (!str.EndsWith("\r") && !str.EndsWith("\n")) str += "\n"; // ostatni wiersz bez znaku końca wiersza
  
 
 			    string[] arr;
@@ -232,7 +233,7 @@ namespace PCComm
                 string czesc2 = czesc.Replace("\"", "");
 						    arr = czesc2.Split(new char[] {';'});
 						    
-                if (arr.Length > odczytyTab.Columns.Count) //jeżeli jest więcej danych else to powinno zostać obcięte ale pojawiają się błędy ze ścieżką
+                if (arr.Length > odczytyTab.Columns.Count || arr.Length < 67) //jeżeli jest więcej danych (lub mniej niż 67 pól) else to powinno zostać obcięte ale pojawiają się błędy ze ścieżką
 						    {
                   zaMalo = true;
                   break;
@@ -288,11 +289,13 @@ namespace PCComm
           StringBuilder sb = new StringBuilder("GE7Tool buffer RAW " + DateTime.Now.ToString() + Environment.NewLine.ToString());
 
           bool ok = false;
+          int naglowek = sb.Length;
           comm.blokadaStosu = true;
           while (!ok)
           {
             try
             {
+              sb.Length = naglowek; // ponowna próba od nagłówka, bez wpisów z nieudanej
 
               for (int iter = 0; iter < comm.listaOdczytow.Count; iter++)
               {

@@ -101,8 +101,7 @@ namespace PCComm
             {
                 OdlaczDane();
                 DataView dv = odczytyTab.DefaultView;
-                dv.Sort = "[" + odczytyTab.Columns[colOdczytyNr].ColumnName + "] DESC";
-                dv.Sort = "[" + odczytyTab.Columns[colOdczytyUlica].ColumnName + "] ASC";
+                dv.Sort = "[" + odczytyTab.Columns[colOdczytyUlica].ColumnName + "] ASC, [" + odczytyTab.Columns[colOdczytyNr].ColumnName + "] DESC";
                 odczytyTab = dv.ToTable();
                 PodlaczDane();
             }
