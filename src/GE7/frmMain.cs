@@ -593,8 +593,8 @@ namespace PCComm
             if (nudWMG.Value > 4)
             {
                 nudWMG.Value = (Decimal)(4);
-                nudWMG.Maximum = (Decimal)(4);
             }
+            nudWMG.Maximum = (Decimal)(4);
         }
 
         private void ustaw_max_wspolczynnika_WMG_FW22()

@@ -334,7 +334,7 @@ namespace PCComm
                         liczbaRokow++;
                     }
 
-                    int bateriaProcent = (liczbaRokow + liczbaMiesiecy / 12) * 10;
+                    int bateriaProcent = (liczbaRokow * 12 + liczbaMiesiecy) * 10 / 12;
 
                     if (bateriaProcent > 150)
                         bateriaProcent = 150;
@@ -632,7 +632,7 @@ namespace PCComm
                         liczbaRokow++;
                     }
 
-                    int bateriaProcent = (liczbaRokow + liczbaMiesiecy / 12) * 10;
+                    int bateriaProcent = (liczbaRokow * 12 + liczbaMiesiecy) * 10 / 12;
 
                     if (bateriaProcent > 150)
                         bateriaProcent = 150;
@@ -1013,7 +1013,7 @@ namespace PCComm
                         liczbaRokow++;
                     }
 
-                    int bateriaProcent = (liczbaRokow + liczbaMiesiecy / 12) * 10;
+                    int bateriaProcent = (liczbaRokow * 12 + liczbaMiesiecy) * 10 / 12;
 
                     if (bateriaProcent > 150)
                         bateriaProcent = 150;

@@ -115,6 +115,9 @@ namespace GE7Tool.Tests
 			okno.odczytyTab.Rows[0][frmMain.colOdczytyWskazanieC] = "";
 			okno.btPrzypiszWszystkie.PerformClick();
 			Assert.Equal("512.3", okno.odczytyTab.Rows[0][frmMain.colOdczytyWskazanieC].ToString().Replace(',', '.'));
+			okno.gvOdczytIR[okno.gvOdczytIR.Columns.Cast<DataGridViewColumn>().First(c => c.HeaderText == frmMain.ed("langIRDataDzienRozpOkresuRozlDROR")).Index, 1].Value = null;
+			okno.btPrzypiszWszystkie.PerformClick();
+			Assert.Equal("/6 - 31/5", okno.odczytyTab.Rows[0][frmMain.colOdczytyOkresRozliczeniowy]);
 
 			okno.tabProgram.SelectedTab = okno.tabOdczytIR;
 			okno.gvOdczytIR.Rows[1].Selected = true;
@@ -230,10 +233,11 @@ namespace GE7Tool.Tests
 			okno.rbFW29.Checked = true;
 			okno.tabProgram.SelectedTab = okno.tabProgramowanieWspolczynnikow;
 			string spis = Path.Combine(folder, "wsp.csv");
-			File.WriteAllText(spis, "Lokal;Ulica;Nr;WMG;WMM\r\n1;Polna;7;1,5;0,75\r\n2;Polna;9;1.25;1.5\r\n", Encoding.Unicode);
+			File.WriteAllText(spis, "Lokal;Ulica;Nr;WMG;WMM\r\n1;Polna;7;1,5;0,75\r\n2;Polna;9;1.25;1.5\r\n3;Polna;11;abc;1\r\n", Encoding.Unicode);
 			Wybierz(spis);
 			okno.btWspolczynnikiWczytajSpis.PerformClick();
-			Assert.Equal(2, okno.gvWspolczynniki.RowCount);
+			Assert.Equal(3, okno.gvWspolczynniki.RowCount);
+			okno.gvWspolczynniki.CurrentCell = okno.gvWspolczynniki[0, 2];
 			okno.gvWspolczynniki.CurrentCell = okno.gvWspolczynniki[0, 1];
 			okno.btWspolczynnikiProgramuj.PerformClick();
 			Czekaj(() => "10777777 OK".Equals(okno.gvWspolczynniki[okno.colWspolczynnikiStatus.Index, 1].Value));

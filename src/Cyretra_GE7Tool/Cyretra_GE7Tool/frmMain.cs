@@ -399,7 +399,7 @@ namespace PCComm
             {
                 try
                 {
-                    TimeKoniec = new DateTime(2000, miesiac, dzien);
+                    TimeKoniec = new DateTime(2001, miesiac, dzien);
                     czyNormalizacjaDaty = true;
                 }
                 catch

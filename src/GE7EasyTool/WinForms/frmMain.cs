@@ -256,6 +256,8 @@ namespace PCComm
 					MessageBox.Show(ed("langOperacjaNieudana"), ex.ToString());
 				}
 			}
+			else
+				wycz.Dispose();
 		}
 
 		private void btWspolczynnikiProgramuj_Click(object sender, EventArgs e)
@@ -284,17 +286,17 @@ namespace PCComm
 
 		private void gvWspolczynniki_SelectionChanged(object sender, EventArgs e)
 		{
-			if (gvWspolczynniki.RowCount > 0)
+			if (gvWspolczynniki.RowCount > 0 && gvWspolczynniki.CurrentCell != null)
 			{
 				this.btWspolczynnikiProgramuj.Enabled = true;
-				if (gvWspolczynniki[colWspolczynnikiWMG.Index, gvWspolczynniki.CurrentCell.RowIndex].Value != null)
-					comm.KonfiguracjaWspolczynnikowWMG = Convert.ToDouble(gvWspolczynniki[colWspolczynnikiWMG.Index, gvWspolczynniki.CurrentCell.RowIndex].Value.ToString()
+				if (gvWspolczynniki[colWspolczynnikiWMG.Index, gvWspolczynniki.CurrentCell.RowIndex].Value != null && double.TryParse(gvWspolczynniki[colWspolczynnikiWMG.Index, gvWspolczynniki.CurrentCell.RowIndex].Value.ToString()
 						.Replace(',', Convert.ToChar(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
-						.Replace('.', Convert.ToChar(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
-				if (gvWspolczynniki[colWspolczynnikiWMM.Index, gvWspolczynniki.CurrentCell.RowIndex].Value != null)
-					comm.KonfiguracjaWspolczynnikowWMM = Convert.ToDouble(gvWspolczynniki[colWspolczynnikiWMM.Index, gvWspolczynniki.CurrentCell.RowIndex].Value.ToString()
+						.Replace('.', Convert.ToChar(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)), out double wmg))
+					comm.KonfiguracjaWspolczynnikowWMG = wmg;
+				if (gvWspolczynniki[colWspolczynnikiWMM.Index, gvWspolczynniki.CurrentCell.RowIndex].Value != null && double.TryParse(gvWspolczynniki[colWspolczynnikiWMM.Index, gvWspolczynniki.CurrentCell.RowIndex].Value.ToString()
 						.Replace(',', Convert.ToChar(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator))
-						.Replace('.', Convert.ToChar(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)));
+						.Replace('.', Convert.ToChar(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator)), out double wmm))
+					comm.KonfiguracjaWspolczynnikowWMM = wmm;
 			}
 			else
 			{
@@ -345,7 +347,7 @@ namespace PCComm
 
 		public void ZapiszStatusWspolczynnikow(String sciezkaPliku)
 		{
-			if (gvOdczytIR.ColumnCount > 0)
+			if (gvWspolczynniki.ColumnCount > 0)
 			{
 				Encoding kodowanie = System.Text.Encoding.GetEncoding(System.Text.Encoding.Unicode.CodePage);
 				if (comm.wybranyJezyk == 0)

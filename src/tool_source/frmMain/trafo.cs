@@ -25,7 +25,7 @@ namespace PCComm
                         sb.Append('"' + gvOdczytIR.Columns[x].HeaderText + '"' +
                             separator);
                 }
-                sb.Remove(sb.Length - 1, 1);
+                sb.Remove(sb.Length - separator.Length, separator.Length);
                 sb.Append(Environment.NewLine.ToString());
                 //EKSPORT WARTOSCI
 
@@ -33,10 +33,11 @@ namespace PCComm
                 {
                     for (int x = 1; x < gvOdczytIR.Columns.Count; x++)
                     {
-                            if (gvOdczytIR[x, y].Value != null) sb.Append(gvOdczytIR[x, y].Value.ToString() + separator);
+                            if (gvOdczytIR[x, y].Value != null && separator.Length > 0 && gvOdczytIR[x, y].Value.ToString().Contains(separator)) sb.Append('"' + gvOdczytIR[x, y].Value.ToString() + '"' + separator);
+                            else if (gvOdczytIR[x, y].Value != null) sb.Append(gvOdczytIR[x, y].Value.ToString() + separator);
                             else sb.Append(separator);
                     }
-                    sb.Remove(sb.Length - 1, 1);
+                    sb.Remove(sb.Length - separator.Length, separator.Length);
                     sb.Append(Environment.NewLine.ToString());
                 }
 
@@ -266,7 +267,7 @@ namespace PCComm
             int iRozpD = indeksKolumny(ed("langIRDataDzienRozpOkresuRozlDROR"), 1);
             int iZakD = indeksKolumny(ed("langIRDataDzienZakOkresuRozlDZOR"), 1);
 
-            gvOdczyty[colOdczytyOkresRozliczeniowy, x].Value = gvOdczytIR[iRozpD, i].Value.ToString() + "/" + gvOdczytIR[iRozpM, i].Value.ToString() + " - " + gvOdczytIR[iZakD, i].Value.ToString() + "/" + gvOdczytIR[iZakM, i].Value.ToString();
+            if (iRozpM > -1 && iZakM > -1 && iRozpD > -1 && iZakD > -1) gvOdczyty[colOdczytyOkresRozliczeniowy, x].Value = gvOdczytIR[iRozpD, i].Value + "/" + gvOdczytIR[iRozpM, i].Value + " - " + gvOdczytIR[iZakD, i].Value + "/" + gvOdczytIR[iZakM, i].Value;
         }
 
         private void PrzypiszWszystkie()
