@@ -505,8 +505,8 @@ namespace PCComm
 			}
 			else
 				tw1 = new StreamWriter(sciezkaPliku,false,System.Text.Encoding.Unicode);
-			tw1.Write(eksportujZaznaczone);
-			tw1.Close();
+			using (tw1)
+				tw1.Write(eksportujZaznaczone);
 			PlikOdczytow=sciezkaPliku;
 		}
 
@@ -587,8 +587,8 @@ namespace PCComm
 				tw1 = new StreamWriter (sciezkaPliku,false,System.Text.Encoding.GetEncoding(1254));
 			else
 				tw1 = new StreamWriter(sciezkaPliku,false,System.Text.Encoding.GetEncoding(1250));
-			tw1.Write(eksportujZaznaczone);
-			tw1.Close();
+			using (tw1)
+				tw1.Write(eksportujZaznaczone);
 		}
 
 		private string RevString(string wyraz)
