@@ -288,8 +288,8 @@ namespace PCComm
 			int indeks = -1;
 			for (int j = 0; j < l.Count && !wrzucajWszystko; j++)
 			{
-				string wpis = l[j].ToString(); // numer (ponad 8 cyfr, gdy ID starego firmware to przekracza), czas yyyy-MM-dd HH:mm:ss, ramka
-				if (wpis.StartsWith(sn) && wpis.IndexOf('-') == sn.Length + 4 && (poz < 0 || wpis.Substring(sn.Length + 19 + 2 * poz, 2) == b[poz].ToString("X2")))
+				string wpis = l[j].ToString();
+				if (WpisNumeru(wpis, sn) && (poz < 0 || wpis.Substring(sn.Length + 19 + 2 * poz, 2) == b[poz].ToString("X2")))
 				{
 					indeks = j;
 					if (poz >= 0)
@@ -770,6 +770,12 @@ namespace PCComm
 		public string PodajCzas(long s)
 		{
 			return string.Format("{0:D2}:{1:D2}:{2:D2}", s / 3600 % 24, s / 60 % 60, s % 60);
+		}
+
+		// wpis listy: numer (ponad 8 cyfr, gdy ID starego firmware to przekracza), czas yyyy-MM-dd HH:mm:ss, ramka
+		public bool WpisNumeru(string wpis, string sn)
+		{
+			return wpis.StartsWith(sn) && wpis.IndexOf('-') == sn.Length + 4;
 		}
 
 		public bool leapYear(int year)

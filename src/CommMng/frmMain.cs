@@ -63,7 +63,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytow.Count; j++)
 							{
-								if (comm.listaOdczytow[j].ToString().StartsWith(sn) && comm.listaOdczytow[j].ToString().IndexOf('-') == sn.Length + 4 && (dataBytes[14] == comm.HexToByte(comm.listaOdczytow[j].ToString().Substring(sn.Length + 47, 2))[0]))
+								if (comm.WpisNumeru(comm.listaOdczytow[j].ToString(), sn) && (dataBytes[14] == comm.HexToByte(comm.listaOdczytow[j].ToString().Substring(sn.Length + 47, 2))[0]))
 								{
 									index = j;
 									break;
@@ -82,7 +82,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR1.Count; j++)
 							{
-								if (comm.listaOdczytowRKR1[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR1[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytowRKR1[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 2, false);
@@ -97,7 +97,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR2.Count; j++)
 							{
-								if (comm.listaOdczytowRKR2[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR2[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytowRKR2[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 3, false);
@@ -112,7 +112,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR3.Count; j++)
 							{
-								if (comm.listaOdczytowRKR3[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR3[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytowRKR3[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 4, false);
@@ -337,7 +337,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytow.Count; j++)
 							{
-								if (comm.listaOdczytow[j].ToString().StartsWith(sn) && comm.listaOdczytow[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytow[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 1, false, reqTime);
@@ -352,7 +352,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR1.Count; j++)
 							{
-								if (comm.listaOdczytowRKR1[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR1[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytowRKR1[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 2, false, reqTime);
@@ -367,7 +367,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR2.Count; j++)
 							{
-								if (comm.listaOdczytowRKR2[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR2[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytowRKR2[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 3, false, reqTime);
@@ -382,7 +382,7 @@ namespace PCComm
 							int index = -1;
 							for (int j = 0; j < comm.listaOdczytowRKR3.Count; j++)
 							{
-								if (comm.listaOdczytowRKR3[j].ToString().StartsWith(sn) && comm.listaOdczytowRKR3[j].ToString().IndexOf('-') == sn.Length + 4) index = j;
+								if (comm.WpisNumeru(comm.listaOdczytowRKR3[j].ToString(), sn)) index = j;
 							}
 							if (index == -1)
 								comm.DodajDoListy(sn, dataBytes, 4, false, reqTime);
