@@ -165,7 +165,7 @@ namespace IrHead
 			}
 		}
 
-		// Applies a configuration in the layout AktualizujDaneProgramowania builds (src/GE7Tool/frmMain.Programowanie.cs); 1 = not for this device (wrong version).
+		// Applies a configuration in the layout AktualizujDaneProgramowania builds (src/frmMain.Programowanie.cs); 1 = not for this device (wrong version).
 		private static byte Konfiguruj(byte[] p, bool tylkoRadio)
 		{
 			int wariant = int.Parse(Wartosc("WARIANT"));

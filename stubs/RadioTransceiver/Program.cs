@@ -1,6 +1,6 @@
 // Stand-in for the USB radio transceiver (Amber / Radiocraft wM-Bus receiver) with GE7 heat-cost allocators around it:
 // no real dongle or allocator can be had here. It writes, on a pseudo-terminal, the telegrams that the allocators named
-// in an input file would send (frame layout: comment of przypiszPojedynczyOdczytDoListy, src/GE7Tool/frmMain.Dekodowanie.cs;
+// in an input file would send (frame layout: comment of przypiszPojedynczyOdczytDoListy, src/frmMain.Dekodowanie.cs;
 // on the wire [L][frame], no CRC), one after another with a short pause, over and over (Ctrl+C ends).
 // Bytes the program writes (0x37 probes) are read and dropped.
 // Usage: mono RadioTransceiver.exe <pty> <input-file> [.keys file] [pause ms]   (start.sh makes the socat pair).

@@ -45,7 +45,7 @@ namespace GE7Tool.Tests
 		public void RozneKluczeNaglowkowMajaRozneTeksty(string siatka)
 		{
 			Dictionary<string, string[]> plik = Plik();
-			string[] klucze = Regex.Matches(Zrodla("frmMain.cs"), siatka + "\\.Columns\\[\\w+\\]\\.HeaderText = this\\.ed\\(\"([^\"]+)\"\\)")
+			string[] klucze = Regex.Matches(Zrodla("frmMain.Jezyk.cs"), siatka + "\\.Columns\\[\\w+\\]\\.HeaderText = this\\.ed\\(\"([^\"]+)\"\\)")
 				.Cast<Match>().Select(m => m.Groups[1].Value).Distinct().ToArray();
 			Assert.True(klucze.Length > 60);
 			for (int j = 0; j < 8; j++)
