@@ -75,9 +75,8 @@ namespace PCComm
 
 		#region porty
 
-		public void SetPortNameValues(object comboBox)
+		public void SetPortNameValues(ComboBox lista)
 		{
-			ComboBox lista = (ComboBox)comboBox;
 			lista.Items.Clear();
 			foreach (string nazwa in SerialPort.GetPortNames())
 				lista.Items.Add(nazwa);

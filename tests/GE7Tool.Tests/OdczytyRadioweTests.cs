@@ -10,7 +10,7 @@ using Xunit;
 
 namespace GE7Tool.Tests
 {
-	// Radio readings through the main window as the program joins it (J5-J16); the licence lock is lifted by the test's own call.
+	// Radio readings through the main window as the program joins it; the licence lock is lifted by the test's own call.
 	public class OdczytyRadioweTests : Okno
 	{
 		// ramki z przykladu stand-inu RadioTransceiver: FW 2.4 RKP jawny, FW 2.6 typ 13, OMS typ 18 (klucz 00..0F), FW 2.9 spoza listy
