@@ -510,7 +510,7 @@ namespace PCComm
                 if (start_miesiac == koniec_miesiac)
                 {
                     if (start_dzien <= koniec_dzien)
-                        dostepneMiesiace.Add((UInt16)start_miesiac);
+                        dostepneMiesiace.Add(start_miesiac);
                     else
                     {
                         for (int i = 1; i <= 12; i++)

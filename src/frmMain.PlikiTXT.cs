@@ -49,7 +49,7 @@ namespace PCComm
 						continue;
 
 					//ilosc danych jest rozna w zaleznosci od wersji fw
-					double wersja = (double)((dataBytes[8] & 0x1F) / 10.0) + 1;
+					double wersja = ((dataBytes[8] & 0x1F) / 10.0) + 1;
 					// warunek ze nie pokazujemy 2.7 jako 2.6!
 					// oraz nie jestesmy w trybie superadministratora
 					if (wersja == 2.7 && comm.pokazuj27jako26 && !comm.TrybSuperAdministrator) wersja = 2.6;
@@ -323,7 +323,7 @@ namespace PCComm
 						continue;
 
 					//ilosc danych jest rozna w zaleznosci od wersji fw
-					double wersja = (double)((dataBytes[8] & 0x1F) / 10.0) + 1;
+					double wersja = ((dataBytes[8] & 0x1F) / 10.0) + 1;
 					// warunek ze nie pokazujemy 2.7 jako 2.6!
 					// oraz nie jestesmy w trybie superadministratora
 					if (wersja == 2.7 && comm.pokazuj27jako26 && !comm.TrybSuperAdministrator) wersja = 2.6;
@@ -653,7 +653,7 @@ namespace PCComm
 			byte[] bytesNrSer;
 			if (rbFW26decoder.Checked || rbFW26OMSdecoder.Checked)
 			{
-				bytesNrSer = comm.HexToByte(ciagPodzielnikaBCD(tbDecoderAllocNr.Text.ToString()));
+				bytesNrSer = comm.HexToByte(ciagPodzielnikaBCD(tbDecoderAllocNr.Text));
 				NrSeryjny = (uint)(bytesNrSer[0] + (bytesNrSer[1] * 256) + (bytesNrSer[2] * 65536) + (bytesNrSer[3] * 16777216));
 			}
 
@@ -669,7 +669,7 @@ namespace PCComm
 			byte[] bytesHexReading = comm.HexToByte(readingHex);
 			uint Reading = (uint)(bytesHexReading[0] * 16777216 + bytesHexReading[1] * 65536 + bytesHexReading[2] * 256 + bytesHexReading[3]);
 
-			ushort decodeResult = calcControlReverse((uint)Reading, NrSeryjny, devRev, devType);
+			ushort decodeResult = calcControlReverse(Reading, NrSeryjny, devRev, devType);
 			
 			tbReading.Text = ((double)decodeResult / 10).ToString();
 		}
@@ -827,7 +827,7 @@ namespace PCComm
 			}
 			textDozapisu = textDozapisu +
 				"Log time" +
-				Environment.NewLine.ToString();
+				Environment.NewLine;
 			
 			System.IO.StreamWriter zapis;
 			if(rbDOS.Checked)
@@ -863,7 +863,7 @@ namespace PCComm
 							textDozapisu.Append(Wiersz.Cells[i].Value.ToString());
 						textDozapisu.Append(separatorWWierszu);
 					}
-					textDozapisu.Append(DateTime.Now.ToString() + Environment.NewLine.ToString());
+					textDozapisu.Append(DateTime.Now.ToString() + Environment.NewLine);
 				}
 			}
 			
