@@ -242,30 +242,22 @@ namespace PCComm
 
         private byte dzienRozpoczeciaTransmisjiRKP()
             {
-            byte dzien = (byte)nudRKPdnimiesiaca_od.Value;
-
-            return dzien;
+            return (byte)nudRKPdnimiesiaca_od.Value;
             }
 
         private byte dzienZakonczeniaTransmisjiRKP()
             {
-            byte dzien = (byte)nudRKPdnimiesiaca_do.Value;
-
-            return dzien;
+            return (byte)nudRKPdnimiesiaca_do.Value;
             }
 
         private byte dzienRozpoczeciaTransmisjiRKR()
             {
-            byte dzien = (byte)nudRKRdnimiesiaca_od.Value;
-
-            return dzien;
+            return (byte)nudRKRdnimiesiaca_od.Value;
             }
 
         private byte dzienZakonczeniaTransmisjiRKR()
             {
-            byte dzien = (byte)nudRKRdnimiesiaca_do.Value;
-
-            return dzien;
+            return (byte)nudRKRdnimiesiaca_do.Value;
             }
 
         private byte[] okresTransmisjiRKP()
@@ -422,13 +414,11 @@ namespace PCComm
 
         private byte dzienRozpoczeciaOkresuRozliczeniowegoDROR()
             {
-            byte dzien = (byte)nudStartOkresDzien.Value;
-            return dzien;
+            return (byte)nudStartOkresDzien.Value;
             }
         private byte dzienZakonczeniaOkresuRozliczeniowegoDZOR()
             {
-            byte dzien = (byte)nudKoniecOkresDzien.Value;
-            return dzien;
+            return (byte)nudKoniecOkresDzien.Value;
             }
 
         private byte[] miesiac(byte numer)
@@ -682,29 +672,25 @@ namespace PCComm
         private byte[] wspolczynnikGrzejnikaWMG()
             {
             ushort wspolczynnik = (ushort)Math.Round(((double)nudWMG.Value) * 256.0, 0);
-            byte[] data = { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
-            return data;
+            return new byte[] { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
             }
 
         private byte[] wspolczynnikLokaluWMM()
             {
             ushort wspolczynnik = (ushort)Math.Round(((double)nudWMM.Value) * 1024.0, 0);
-            byte[] data = { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
-            return data;
+            return new byte[] { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
             }
 
         private byte[] wspolczynnikGrzejnikaWMG_FW26()
             {
             ushort wspolczynnik = (ushort)Math.Round(((double)nudWMG.Value)*1024.0, 0);
-            byte[] data = { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
-            return data;
+            return new byte[] { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
             }
 
         private byte[] wspolczynnikLokaluWMM_FW26()
             {
             ushort wspolczynnik = (ushort)Math.Round(((double)nudWMM.Value)*1024.0, 0);
-            byte[] data = { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
-            return data;
+            return new byte[] { (byte)(wspolczynnik & 0xFF), (byte)(wspolczynnik >> 8) };
             }
 
         private byte[] ciagPodzielnika(uint serial)
@@ -713,9 +699,7 @@ namespace PCComm
             byte bajt2 = (byte)(serial >> 8);
             byte bajt3 = (byte)(serial >> 16);
             byte bajt4 = (byte)(serial >> 24);
-            byte[] data = {bajt1, bajt2, bajt3, bajt4};
-
-            return data;
+            return new byte[] {bajt1, bajt2, bajt3, bajt4};
             }
 
         private string ciagPodzielnikaBCD(string serial)
@@ -729,8 +713,7 @@ namespace PCComm
             ushort key = Convert.ToUInt16(nudPrivateKey.Value);
             byte bajt1 = (byte)key;
             byte bajt2 = (byte)(key >> 8);
-            byte[] data = { bajt1, bajt2 };
-            return data;
+            return new byte[] { bajt1, bajt2 };
         }
     }
 }
