@@ -955,13 +955,13 @@ namespace PCComm
 
 		private string szerokosciKolumn()
 		{
-			StringBuilder wykonczenie = new StringBuilder("");
+			StringBuilder szerokosci = new StringBuilder("");
 			for (int i = 0;  i < gvOdczyty.ColumnCount;  i++)
 			{
-				wykonczenie.Append(gvOdczyty.Columns[i].Width.ToString() + ";");
+				szerokosci.Append(gvOdczyty.Columns[i].Width.ToString() + ";");
 			}
 
-			return wykonczenie.ToString();
+			return szerokosci.ToString();
 		}
 
 		private void btZapiszKonfiguracjeSzerokosciKolumn_Click(object sender, EventArgs e)
