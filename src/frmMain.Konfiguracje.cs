@@ -318,7 +318,7 @@ namespace PCComm
             {
                 try
                 {
-                    byte[] podzielnik = comm.HexToByte(ciagPodzielnikaBCD(tbSerialNo.Text.ToString()));
+                    byte[] podzielnik = comm.HexToByte(ciagPodzielnikaBCD(tbSerialNo.Text));
                     uint j = podzielnik[0] + (uint)(podzielnik[1] * 256) + (uint)(podzielnik[2] * 65536) + (uint)(podzielnik[3] * 16777216);
                     tbSerialNo.Text = comm.ByteToHex(comm.getBrireraAESKey(j));
                 }
@@ -363,7 +363,7 @@ namespace PCComm
             string zapisywanaLinia = wersjaKonfiguracji + ":" + spisKonfiguracji[zapisywana - 1].ToString() + "\n";
 
             StreamWriter sw = new StreamWriter(nazwaPliku, false, Encoding.Unicode);
-            sw.Write(zapisywanaLinia.ToString());
+            sw.Write(zapisywanaLinia);
             sw.Close();
         }
 
@@ -527,8 +527,7 @@ namespace PCComm
 
         private void tbKeyAES_Leave(object sender, EventArgs e)
         {
-            string a = tbKeyAES.Text.PadLeft(32, '0');
-            tbKeyAES.Text = a;
+            tbKeyAES.Text = tbKeyAES.Text.PadLeft(32, '0');
         }
 
         #region SIMPLY
