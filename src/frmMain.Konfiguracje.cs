@@ -237,9 +237,9 @@ namespace PCComm
                 cbListaKonfiguracji.Items.Clear();
                 cbListaKonfiguracji.Text = "";
 
-                Encoding iso = Encoding.GetEncoding(Encoding.Unicode.CodePage);
+                Encoding kodowanie = Encoding.GetEncoding(Encoding.Unicode.CodePage);
 
-                using (StreamReader sr = new StreamReader(openFileDialog.FileName, iso))
+                using (StreamReader sr = new StreamReader(openFileDialog.FileName, kodowanie))
                 {
                     string line;
 
@@ -278,8 +278,8 @@ namespace PCComm
                 cbListaKonfiguracji.Items.Clear();
                 cbListaKonfiguracji.Text = "";
 
-                var iso = Encoding.GetEncoding(Encoding.Unicode.CodePage);
-                using (var sr = new StreamReader(openFileDialog.FileName, iso))
+                var kodowanie = Encoding.GetEncoding(Encoding.Unicode.CodePage);
+                using (var sr = new StreamReader(openFileDialog.FileName, kodowanie))
                 {
                     string line;
                     while ((line = sr.ReadLine()) != null)

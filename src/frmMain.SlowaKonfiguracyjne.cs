@@ -464,9 +464,9 @@ namespace PCComm
                 zakrescalkowaniaOPzuzycia |= (byte)(0x01);
             }
 
-            byte okresRozliczeniowy = (byte)(nudOkresPracyUrzadzenia.Value);
+            byte okresPracyUrzadzenia = (byte)(nudOkresPracyUrzadzenia.Value);
 
-            return new byte[] { zakrescalkowaniaOPzuzycia, okresRozliczeniowy };
+            return new byte[] { zakrescalkowaniaOPzuzycia, okresPracyUrzadzenia };
         }
 
         private byte[] slowoKonfiguracyjneParametrowPracy_fw26()
@@ -497,9 +497,9 @@ namespace PCComm
                 zakrescalkowaniaOPzuzycia |= (byte)(0x01);
             }
 
-            byte okresRozliczeniowy = (byte)(nudOkresPracyUrzadzenia.Value);
+            byte okresPracyUrzadzenia = (byte)(nudOkresPracyUrzadzenia.Value);
 
-            return new byte[] { zakrescalkowaniaOPzuzycia, okresRozliczeniowy };
+            return new byte[] { zakrescalkowaniaOPzuzycia, okresPracyUrzadzenia };
         }
 
         private byte[] slowoKonfiguracyjneParametrowPracy_fw27()
