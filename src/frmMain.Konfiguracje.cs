@@ -237,9 +237,9 @@ namespace PCComm
                 cbListaKonfiguracji.Items.Clear();
                 cbListaKonfiguracji.Text = "";
 
-                Encoding iso = Encoding.GetEncoding(Encoding.Unicode.CodePage);
+                Encoding kodowanie = Encoding.GetEncoding(Encoding.Unicode.CodePage);
 
-                using (StreamReader sr = new StreamReader(openFileDialog.FileName, iso))
+                using (StreamReader sr = new StreamReader(openFileDialog.FileName, kodowanie))
                 {
                     string line;
 
@@ -278,8 +278,8 @@ namespace PCComm
                 cbListaKonfiguracji.Items.Clear();
                 cbListaKonfiguracji.Text = "";
 
-                var iso = Encoding.GetEncoding(Encoding.Unicode.CodePage);
-                using (var sr = new StreamReader(openFileDialog.FileName, iso))
+                var kodowanie = Encoding.GetEncoding(Encoding.Unicode.CodePage);
+                using (var sr = new StreamReader(openFileDialog.FileName, kodowanie))
                 {
                     string line;
                     while ((line = sr.ReadLine()) != null)
@@ -318,7 +318,7 @@ namespace PCComm
             {
                 try
                 {
-                    byte[] podzielnik = comm.HexToByte(ciagPodzielnikaBCD(tbSerialNo.Text.ToString()));
+                    byte[] podzielnik = comm.HexToByte(ciagPodzielnikaBCD(tbSerialNo.Text));
                     uint j = podzielnik[0] + (uint)(podzielnik[1] * 256) + (uint)(podzielnik[2] * 65536) + (uint)(podzielnik[3] * 16777216);
                     tbSerialNo.Text = comm.ByteToHex(comm.getBrireraAESKey(j));
                 }
@@ -363,7 +363,7 @@ namespace PCComm
             string zapisywanaLinia = wersjaKonfiguracji + ":" + spisKonfiguracji[zapisywana - 1].ToString() + "\n";
 
             StreamWriter sw = new StreamWriter(nazwaPliku, false, Encoding.Unicode);
-            sw.Write(zapisywanaLinia.ToString());
+            sw.Write(zapisywanaLinia);
             sw.Close();
         }
 
@@ -527,8 +527,7 @@ namespace PCComm
 
         private void tbKeyAES_Leave(object sender, EventArgs e)
         {
-            string a = tbKeyAES.Text.PadLeft(32, '0');
-            tbKeyAES.Text = a;
+            tbKeyAES.Text = tbKeyAES.Text.PadLeft(32, '0');
         }
 
         #region SIMPLY
