@@ -23,12 +23,12 @@ namespace PCComm
             BlokadaAktualizacji = true;
             try{
                 bool japoniaKorea = false;
-                int ile_przec = 0;
+                int ileSrednikow = 0;
                 for (int i = 0; i < parametry.Length; i++)
                 {
-                    if (parametry[i] == ';') ile_przec++;
+                    if (parametry[i] == ';') ileSrednikow++;
                 }
-                if (ile_przec > 25) japoniaKorea = true;
+                if (ileSrednikow > 25) japoniaKorea = true;
                 if (!japoniaKorea)
                 {
                     if (comm.wybranyJezyk != JezykKomunikacji.polski && trybProsty) PrzelaczTrybProsty();//jezeli nie wybrano poslkiego i zaznaczony jest tryb prosty
