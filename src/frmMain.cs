@@ -175,9 +175,9 @@ namespace PCComm
                         if (wiersz.Length > 5)
                         {
                             if (wiersz.Substring(0, 3).CompareTo("...") == 0) continue; //pomiń komunikat
-                            int pozycjaPrzecinka = wiersz.IndexOf(":");
-                            opis.Add(wiersz.Substring(0, pozycjaPrzecinka).Trim());
-                            dane.Add(wiersz.Substring(pozycjaPrzecinka + 1, wiersz.Length - pozycjaPrzecinka - 1).Trim());
+                            int pozycjaDwukropka = wiersz.IndexOf(":");
+                            opis.Add(wiersz.Substring(0, pozycjaDwukropka).Trim());
+                            dane.Add(wiersz.Substring(pozycjaDwukropka + 1, wiersz.Length - pozycjaDwukropka - 1).Trim());
                         }
                         else
                         {
