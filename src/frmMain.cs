@@ -268,9 +268,9 @@ namespace PCComm
 					double ATTd = Convert.ToDouble(comm.ATT);
 					double wartoscAbdolutna = Math.Abs(ATKd - ATTd);
 					string wartoscZaokraglona = wartoscAbdolutna.ToString("00.00");
-					double n = 2;
+					double dopuszczalnaRoznica = 2;
 					rtbStatusProgramowania.AppendText("ATT=" +comm.ATT + "  ATK=" + comm.ATK + "  |Δ|=" + wartoscZaokraglona   +"\n");
-					if (wartoscAbdolutna > n)
+					if (wartoscAbdolutna > dopuszczalnaRoznica)
 					{
 						rtbStatusProgramowania.BackColor = Color.Red;
                     timerKolorowaniePoProgramowaniu.Enabled = true;
