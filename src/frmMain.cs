@@ -25,7 +25,7 @@ namespace PCComm
             dialog.RestoreDirectory = true;
             dialog.Title = ed("langListaDoWczytania");
             dialog.InitialDirectory = "C:/";
-            System.Text.Encoding dosEncoding = Encoding.GetEncoding(1250);
+            System.Text.Encoding kodowanieWin = Encoding.GetEncoding(1250);
             if (dialog.ShowDialog() == DialogResult.OK)
             {
 				string filename = dialog.FileName;	
@@ -34,7 +34,7 @@ namespace PCComm
 				try
 				{
 					byte[]data = File.ReadAllBytes(filename);
-					string dataString = dosEncoding.GetString(data);
+					string dataString = kodowanieWin.GetString(data);
 					int iRecno = 0; 
 					if (!dataString.EndsWith("\n")) dataString += "\n"; // ostatni wiersz bez znaku końca wiersza
 					while (dataString.Length != 0)
@@ -218,7 +218,7 @@ namespace PCComm
 					if (!koniec)
 					{
 						bool czyJestJuzOdczyt = false;
-						int iRekordStartowy=-1;
+						int iIstniejacyRekord=-1;
 						
 						if (dane[0].ToString().CompareTo("4294967295")!=0)
 							if (!chDublowanie.Checked)
@@ -229,7 +229,7 @@ namespace PCComm
 								if (gvOdczytIR[colOdczytyIRRadioNr, i].Value.ToString().Trim().CompareTo(dane[0].ToString()) == 0)
 								{
 									czyJestJuzOdczyt = true;
-									iRekordStartowy = i;
+									iIstniejacyRekord = i;
 									break;
 								}
 							}
@@ -242,7 +242,7 @@ namespace PCComm
 						}
 						else
 						{
-							gvOdczytIR.CurrentCell = gvOdczytIR[0, iRekordStartowy];
+							gvOdczytIR.CurrentCell = gvOdczytIR[0, iIstniejacyRekord];
 						}
 
 						for (int n = 1; n < dane.Count + 1; n++)
