@@ -64,39 +64,39 @@ public partial class frmMain : System.Windows.Forms.Form
                             if (line == null) break;
                             if (line == "") continue;
                             string linia = line.Replace("\"", "");
-                            string[] list_vodicov = linia.Split(";".ToCharArray());
-                            if ((list_vodicov[0].Length > 0) && (list_vodicov[0].Substring(0, 1) == "#"))
+                            string[] pola = linia.Split(";".ToCharArray());
+                            if ((pola[0].Length > 0) && (pola[0].Substring(0, 1) == "#"))
                             {
-                                if (list_vodicov.Length == 7)
+                                if (pola.Length == 7)
                                     skasowaneRekordy = skasowaneRekordy + "#;" + line.Substring(1, line.Length - 1) + Environment.NewLine.ToString();
                                 else
                                     skasowaneRekordy = skasowaneRekordy + line + Environment.NewLine.ToString();
                                 continue;
                             }
 
-                            if (list_vodicov.Length == 7)
+                            if (pola.Length == 7)
                             {
                                 gvLista.Rows.Add("",
-                                    list_vodicov[0],
-                                    list_vodicov[1],
-                                    list_vodicov[2],
-                                    list_vodicov[3],
-                                    list_vodicov[4],
-                                    list_vodicov[5],
-                                    list_vodicov[6]);
+                                    pola[0],
+                                    pola[1],
+                                    pola[2],
+                                    pola[3],
+                                    pola[4],
+                                    pola[5],
+                                    pola[6]);
                             }
                             else
                             {
-                                Array.Resize(ref list_vodicov, 8);
+                                Array.Resize(ref pola, 8);
                                 gvLista.Rows.Add(
-                                    list_vodicov[0],
-                                    list_vodicov[1],
-                                    list_vodicov[2],
-                                    list_vodicov[3],
-                                    list_vodicov[4],
-                                    list_vodicov[5],
-                                    list_vodicov[6],
-                                    list_vodicov[7]);
+                                    pola[0],
+                                    pola[1],
+                                    pola[2],
+                                    pola[3],
+                                    pola[4],
+                                    pola[5],
+                                    pola[6],
+                                    pola[7]);
                             }
                         }
                     }
