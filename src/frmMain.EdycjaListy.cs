@@ -386,7 +386,7 @@ namespace PCComm
 					if (chLogowanieBufora.Checked && (comm.listaOdczytowRKR1.Count > 0 || comm.listaOdczytowRKR2.Count > 0 || comm.listaOdczytowRKR3.Count > 0 || comm.listaOdczytow.Count > 0))
 						ZapiszLogOdczytow();
 
-					if (chSprawdzajUpdaty.Checked && ((comm.wybranyJezyk == 0 && update_patch_pl.Length > 0) || (comm.wybranyJezyk != 0 && update_patch_en.Length > 0)))
+					if (chSprawdzajUpdaty.Checked && ((comm.wybranyJezyk == JezykKomunikacji.polski && update_patch_pl.Length > 0) || (comm.wybranyJezyk != JezykKomunikacji.polski && update_patch_en.Length > 0)))
 					{
 						if (!skonczono_sprawdzenie_updatu)
 						{
@@ -410,7 +410,7 @@ namespace PCComm
 			{
 				using (WebClient client = new WebClient())
 				{
-					using (var stream = client.OpenRead(comm.wybranyJezyk == 0 ? "http://vendor-pl.example" : "http://vendor.example"))
+					using (var stream = client.OpenRead(comm.wybranyJezyk == JezykKomunikacji.polski ? "http://vendor-pl.example" : "http://vendor.example"))
 					{
 						return true;
 					}

@@ -34,7 +34,7 @@ namespace PCComm
 		                rbPanWloski_26_28OMS.Checked=true;
 	                }
                 }
-                if ((comm.wybranyJezyk!=0) && rbFW29.Checked && !rbOMS.Checked) rbFW26.Checked=true;
+                if ((comm.wybranyJezyk!=JezykKomunikacji.polski) && rbFW29.Checked && !rbOMS.Checked) rbFW26.Checked=true;
                 if (rbFW1.Checked && !trybProsty) rbPanWloskiVer1_lub_29OMS.Checked=true;
                 if (rbFW22.Checked && !trybProsty) rbPanWloskiv23_25.Checked=true;
                 if (rbFW26.Checked && !trybProsty && !rbOMS.Checked) rbPanWloskiv26_28.Checked=true;
@@ -133,7 +133,7 @@ namespace PCComm
 		        if (tbOdblokowanieDev.Text.IndexOf(hasloSuperAdmin)>-1) grNowyNumerSeryjny.Visible=true; grKluczPrywatny.Visible=true;
 		        chDezaktywacjaCzasuLetniego.Visible=true; nudOkresPracyUrzadzenia.Visible=true; labOkresPracyUrzadzenia.Visible=true;
 		        chSzyfrowanieRKP.Visible=true; chSzyfrowanieRKR1.Visible=true; chSzyfrowanieRKR2.Visible=true; chSzyfrowanieRKR3.Visible=true;
-                if (comm.wybranyJezyk==0) {
+                if (comm.wybranyJezyk==JezykKomunikacji.polski) {
                     if (nudPrivateKey.Value!=0)
                     {
                         chSzyfrowanieRKP.Checked=true; chSzyfrowanieRKR1.Checked=true; chSzyfrowanieRKR2.Checked=true; chSzyfrowanieRKR3.Checked=true;
@@ -171,7 +171,7 @@ namespace PCComm
                     chPakietyKompatybilne.Visible=true;
                 }
                 btWyswietlLegende.Visible=true; btWyswietlLegende2.Visible=true; chSzyfrowanieFW26.Visible=true; chSzyfrowanieFW26_.Visible=true;
-		        if (comm.wybranyJezyk==0) {
+		        if (comm.wybranyJezyk==JezykKomunikacji.polski) {
                     if (nudPrivateKey.Value!=0)
                         chSzyfrowanieFW26.Checked=true;
                     else
@@ -214,7 +214,7 @@ namespace PCComm
                     panDeaktywacja2Czujnikowej.Visible=true;
                 }
                 btWyswietlLegende.Visible=true; btWyswietlLegende2.Visible=true; chSzyfrowanieFW26.Visible=true; chSzyfrowanieFW26_.Visible=true;
-                if (comm.wybranyJezyk==0) {
+                if (comm.wybranyJezyk==JezykKomunikacji.polski) {
                     if (nudPrivateKey.Value!=0)
                         chSzyfrowanieFW26.Checked=true;
                     else
@@ -281,7 +281,7 @@ namespace PCComm
 
 
 	        if (!wczytywanie_parametrow_z_listy) {
-	            if (comm.wybranyJezyk!=0) {
+	            if (comm.wybranyJezyk!=JezykKomunikacji.polski) {
                     chRKPStyczen.Checked=true; chRKPLuty.Checked=true; chRKPMarzec.Checked=true; chRKPKwiecien.Checked=true; chRKPMaj.Checked=true; chRKPCzerwiec.Checked=true;
                     chRKPLipiec.Checked=true; chRKPSierpien.Checked=true; chRKPWrzesien.Checked=(rbOMS.Checked ? true : false); chRKPPazdziernik.Checked=true; chRKPListopad.Checked=true; chRKPGrudzien.Checked=true;
                     
