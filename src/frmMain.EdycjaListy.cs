@@ -196,12 +196,10 @@ namespace PCComm
 						gvLista.Rows.Clear();
 
 						//////////////////////////////////////wczytywanie ponowne danych z pliku
-						string plikWej;
-						plikWej = plikAktualnejListy;
 						string[] daneWej;
 						try
 						{
-							using (StreamReader reader = new StreamReader(plikWej))
+							using (StreamReader reader = new StreamReader(plikAktualnejListy))
 							{
 								reader.ReadLine();
 								reader.ReadLine();
@@ -524,8 +522,8 @@ namespace PCComm
 			string tymczasowa;
 			tymczasowa = "1";  //zaczynamy od jedynki
 
-			int tymczasowaIng = tymczasowa.Length;
-			for (int i = 0; i < (8 - tymczasowaIng); i++) tymczasowa = "0" + tymczasowa;
+			int dlugosc = tymczasowa.Length;
+			for (int i = 0; i < (8 - dlugosc); i++) tymczasowa = "0" + tymczasowa;
 
 			byte miljon = 0, setki = 0, dziesiatki = 0, jeden = 0;
 			miljon = Convert.ToByte(tymczasowa[1] - 48);
@@ -560,8 +558,8 @@ namespace PCComm
 			string tymczasowa;
 
 			tymczasowa = mtbNumerSeryjny.Text;
-			int tymczasowaIng = tymczasowa.Length;
-			for (int i = 0; i < (8 - tymczasowaIng); i++) tymczasowa = "0" + tymczasowa;
+			int dlugosc = tymczasowa.Length;
+			for (int i = 0; i < (8 - dlugosc); i++) tymczasowa = "0" + tymczasowa;
 
 			byte miljon = 0, setki = 0, dziesiatki = 0, jeden = 0;
 			miljon = Convert.ToByte(tymczasowa[1] - 48);
