@@ -400,9 +400,9 @@ namespace PCComm
         }
         private void btZachowajUstawieniaProgramowania_Click(object sender, EventArgs e) {
             if (spisKonfiguracji.Count<99) {
-                string eopis;
-                eopis=tbNazwaKonfiguracji.Text+" "+DateTime.Now.ToShortDateString();
-                spisKonfiguracji.Add(ciagKonfiguracjiAktualnej()+"|"+eopis);
+                string opis;
+                opis=tbNazwaKonfiguracji.Text+" "+DateTime.Now.ToShortDateString();
+                spisKonfiguracji.Add(ciagKonfiguracjiAktualnej()+"|"+opis);
                 zapiszKonfiguracjeDoRejestru();
                 wczytajKonfiguracjeDoComboboxu(cbListaKonfiguracji);
             }
