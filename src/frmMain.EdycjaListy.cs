@@ -196,12 +196,10 @@ namespace PCComm
 						gvLista.Rows.Clear();
 
 						//////////////////////////////////////wczytywanie ponowne danych z pliku
-						string plikWej;
-						plikWej = plikAktualnejListy;
 						string[] daneWej;
 						try
 						{
-							using (StreamReader reader = new StreamReader(plikWej))
+							using (StreamReader reader = new StreamReader(plikAktualnejListy))
 							{
 								reader.ReadLine();
 								reader.ReadLine();
@@ -386,7 +384,7 @@ namespace PCComm
 					if (chLogowanieBufora.Checked && (comm.listaOdczytowRKR1.Count > 0 || comm.listaOdczytowRKR2.Count > 0 || comm.listaOdczytowRKR3.Count > 0 || comm.listaOdczytow.Count > 0))
 						ZapiszLogOdczytow();
 
-					if (chSprawdzajUpdaty.Checked && ((comm.wybranyJezyk == 0 && update_patch_pl.Length > 0) || (comm.wybranyJezyk != 0 && update_patch_en.Length > 0)))
+					if (chSprawdzajUpdaty.Checked && ((comm.wybranyJezyk == JezykKomunikacji.polski && update_patch_pl.Length > 0) || (comm.wybranyJezyk != JezykKomunikacji.polski && update_patch_en.Length > 0)))
 					{
 						if (!skonczono_sprawdzenie_updatu)
 						{
@@ -410,7 +408,7 @@ namespace PCComm
 			{
 				using (WebClient client = new WebClient())
 				{
-					using (var stream = client.OpenRead(comm.wybranyJezyk == 0 ? "http://vendor-pl.example" : "http://vendor.example"))
+					using (var stream = client.OpenRead(comm.wybranyJezyk == JezykKomunikacji.polski ? "http://vendor-pl.example" : "http://vendor.example"))
 					{
 						return true;
 					}
@@ -524,8 +522,8 @@ namespace PCComm
 			string tymczasowa;
 			tymczasowa = "1";  //zaczynamy od jedynki
 
-			int tymczasowaIng = tymczasowa.Length;
-			for (int i = 0; i < (8 - tymczasowaIng); i++) tymczasowa = "0" + tymczasowa;
+			int dlugosc = tymczasowa.Length;
+			for (int i = 0; i < (8 - dlugosc); i++) tymczasowa = "0" + tymczasowa;
 
 			byte miljon = 0, setki = 0, dziesiatki = 0, jeden = 0;
 			miljon = Convert.ToByte(tymczasowa[1] - 48);
@@ -560,8 +558,8 @@ namespace PCComm
 			string tymczasowa;
 
 			tymczasowa = mtbNumerSeryjny.Text;
-			int tymczasowaIng = tymczasowa.Length;
-			for (int i = 0; i < (8 - tymczasowaIng); i++) tymczasowa = "0" + tymczasowa;
+			int dlugosc = tymczasowa.Length;
+			for (int i = 0; i < (8 - dlugosc); i++) tymczasowa = "0" + tymczasowa;
 
 			byte miljon = 0, setki = 0, dziesiatki = 0, jeden = 0;
 			miljon = Convert.ToByte(tymczasowa[1] - 48);
