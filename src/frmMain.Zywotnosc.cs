@@ -307,7 +307,7 @@ namespace PCComm
                 int liczbaRokow = 0;
                 int liczbaMiesiecy = 0;
                 {
-                    double dagfda = 0;
+                    double pozostalaPojemnosc = 0;
                     double zuzycie = 0;
 
                     if (rbRadio.Checked || rbOMS.Checked)
@@ -317,15 +317,15 @@ namespace PCComm
 
                     while (true)
                     {
-                        dagfda = baza;
+                        pozostalaPojemnosc = baza;
                         baza = baza - zuzycie - suma_FW22;
                         if (baza > 0) { liczbaRokow++; }
                         else { break; }
                     }
-                    while (dagfda > 0)
+                    while (pozostalaPojemnosc > 0)
                     {
-                        dagfda = dagfda - (zuzycie + suma_FW22) / 12;
-                        if (dagfda > 0) { liczbaMiesiecy++; }
+                        pozostalaPojemnosc = pozostalaPojemnosc - (zuzycie + suma_FW22) / 12;
+                        if (pozostalaPojemnosc > 0) { liczbaMiesiecy++; }
                     }
 
                     if (liczbaMiesiecy == 12)
@@ -602,8 +602,8 @@ namespace PCComm
                 int liczbaRokow = 0;
                 int liczbaMiesiecy = 0;
                 {
-                    double dagfda;
-                    dagfda = 0;
+                    double pozostalaPojemnosc;
+                    pozostalaPojemnosc = 0;
 
                     double zuzycie;
                     zuzycie = 0;
@@ -615,15 +615,15 @@ namespace PCComm
 
                     while (true)
                     {
-                        dagfda = baza;
+                        pozostalaPojemnosc = baza;
                         baza = baza - zuzycie - suma_FW1;
                         if (baza > 0) { liczbaRokow++; }
                         else { break; }
                     }
-                    while (dagfda > 0)
+                    while (pozostalaPojemnosc > 0)
                     {
-                        dagfda = dagfda - (zuzycie + suma_FW1) / 12;
-                        if (dagfda > 0) { liczbaMiesiecy++; }
+                        pozostalaPojemnosc = pozostalaPojemnosc - (zuzycie + suma_FW1) / 12;
+                        if (pozostalaPojemnosc > 0) { liczbaMiesiecy++; }
                     }
 
                     if (liczbaMiesiecy == 12)
@@ -983,8 +983,8 @@ namespace PCComm
                 int liczbaRokow = 0;
                 int liczbaMiesiecy = 0;
                 {
-                    double dagfda;
-                    dagfda = 0;
+                    double pozostalaPojemnosc;
+                    pozostalaPojemnosc = 0;
 
                     double zuzycie;
                     zuzycie = 0;
@@ -996,15 +996,15 @@ namespace PCComm
 
                     while (true)
                     {
-                        dagfda = baza;
+                        pozostalaPojemnosc = baza;
                         baza = baza - zuzycie - suma_FW26;
                         if (baza > 0) { liczbaRokow++; }
                         else { break; }
                     }
-                    while (dagfda > 0)
+                    while (pozostalaPojemnosc > 0)
                     {
-                        dagfda = dagfda - (zuzycie + suma_FW26) / 12;
-                        if (dagfda > 0) { liczbaMiesiecy++; }
+                        pozostalaPojemnosc = pozostalaPojemnosc - (zuzycie + suma_FW26) / 12;
+                        if (pozostalaPojemnosc > 0) { liczbaMiesiecy++; }
                     }
 
                     if (liczbaMiesiecy == 12)
