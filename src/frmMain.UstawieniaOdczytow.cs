@@ -188,44 +188,44 @@ namespace PCComm
 
     void ZapiszBuforRAW(string sciezkaPliku)
     {
-      StringBuilder bufto = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine.ToString());
-      bool bufto2 = false;
-      int naglowek = bufto.Length;
+      StringBuilder tresc = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine.ToString());
+      bool skopiowano = false;
+      int naglowek = tresc.Length;
       comm.blokadaStosu = true;
       comm.OdczytZapisBufora = true;
-      while (!bufto2)
+      while (!skopiowano)
       {
 	try
 	{
-	  bufto.Length = naglowek; // ponowna próba od nagłówka, bez wpisów z nieudanej
+	  tresc.Length = naglowek; // ponowna próba od nagłówka, bez wpisów z nieudanej
 	  for (int i = 0; i < comm.listaOdczytow.Count; i++)
 	  {
-	    bufto.Append("1:" + comm.listaOdczytow[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("1:" + comm.listaOdczytow[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR1.Count; i++)
 	  {
-	    bufto.Append("2:" + comm.listaOdczytowRKR1[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("2:" + comm.listaOdczytowRKR1[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR2.Count; i++)
 	  {
-	    bufto.Append("3:" + comm.listaOdczytowRKR2[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("3:" + comm.listaOdczytowRKR2[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR3.Count; i++)
 	  {
-	    bufto.Append("4:" + comm.listaOdczytowRKR3[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("4:" + comm.listaOdczytowRKR3[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
-	  bufto2 = true;
+	  skopiowano = true;
 	}
 	catch { }
       }
       comm.OdczytZapisBufora = false;
       comm.blokadaStosu = false;
       TextWriter plik = new StreamWriter(sciezkaPliku);
-      plik.Write(bufto);
+      plik.Write(tresc);
       plik.Close();
       try
       {
