@@ -180,8 +180,8 @@ namespace PCComm
       {
 	if (Directory.Exists(tbFolderLogow.Text))
 	{
-	  string bufor = tbFolderLogow.Text + "Log " + DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString("D2") + "-" + DateTime.Now.Day.ToString("D2") + "  " + DateTime.Now.Hour.ToString("D2") + "_" + DateTime.Now.Minute.ToString("D2") + "_" + DateTime.Now.Second.ToString("D2");
-	  ZapiszBuforRAW(bufor + ".raw");
+	  string sciezkaLogu = tbFolderLogow.Text + "Log " + DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString("D2") + "-" + DateTime.Now.Day.ToString("D2") + "  " + DateTime.Now.Hour.ToString("D2") + "_" + DateTime.Now.Minute.ToString("D2") + "_" + DateTime.Now.Second.ToString("D2");
+	  ZapiszBuforRAW(sciezkaLogu + ".raw");
 	}
       }
     }
@@ -345,16 +345,16 @@ namespace PCComm
       {
 	if (e.ColumnIndex == 1)
 	{
-	  double siemensx = 0;
+	  double wersjaUrzadzenia = 0;
 	  try
 	  {
 	    if (gvOdczytIR[5, e.RowIndex].Value.ToString().IndexOf("OMS") > -1)
 	    {
-	      siemensx = 2.6;
+	      wersjaUrzadzenia = 2.6;
 	    }
 	    else
 	    {
-	      siemensx = Convert.ToDouble(gvOdczytIR[5, e.RowIndex].Value.ToString());
+	      wersjaUrzadzenia = Convert.ToDouble(gvOdczytIR[5, e.RowIndex].Value.ToString());
 	    }
 	  }
 	  catch { }
@@ -368,7 +368,7 @@ namespace PCComm
 	  }
 	  else
 	  {
-	    if (gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo("OK") != 0 && !(siemensx >= 2.6 && gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo(status_26_D8) == 0))
+	    if (gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo("OK") != 0 && !(wersjaUrzadzenia >= 2.6 && gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo(status_26_D8) == 0))
 	    {
 	      gvOdczytIR[e.ColumnIndex, e.RowIndex].Style.BackColor = Color.Red;
 	      gvOdczytIR[e.ColumnIndex, e.RowIndex].Style.ForeColor = Color.White;
