@@ -266,12 +266,12 @@ namespace PCComm
     {
       if (gvOdczyty.Rows.Count > 0 && gvLista.Rows.Count > 0)
       {
-	string s = gvOdczyty[1, gvOdczyty.CurrentCell.RowIndex].Value.ToString().Trim();
+	string s = gvOdczyty[colOdczytyRadioNR, gvOdczyty.CurrentCell.RowIndex].Value.ToString().Trim();
 	bool isFound = false;
 	int i = 0;
 	for (i = 0; i < gvLista.RowCount; i++)
 	{
-	  if ((gvLista[1, i].Value.ToString().Trim()).CompareTo(s) == 0)
+	  if ((gvLista[colZarzadzanieRadioNR, i].Value.ToString().Trim()).CompareTo(s) == 0)
 	  {
 	    isFound = true;
 	    break;
@@ -279,7 +279,7 @@ namespace PCComm
 	}
 	if (isFound)
 	{
-	  gvLista.CurrentCell = gvLista[1, i];
+	  gvLista.CurrentCell = gvLista[colZarzadzanieRadioNR, i];
           daneDoPrzekazania.Add("3");
 	  formDodajWodomierz okno = new formDodajWodomierz(this);
 	  okno.ShowDialog();
