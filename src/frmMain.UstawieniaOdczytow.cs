@@ -180,52 +180,52 @@ namespace PCComm
       {
 	if (Directory.Exists(tbFolderLogow.Text))
 	{
-	  string bufor = tbFolderLogow.Text + "Log " + DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString("D2") + "-" + DateTime.Now.Day.ToString("D2") + "  " + DateTime.Now.Hour.ToString("D2") + "_" + DateTime.Now.Minute.ToString("D2") + "_" + DateTime.Now.Second.ToString("D2");
-	  ZapiszBuforRAW(bufor + ".raw");
+	  string sciezkaLogu = tbFolderLogow.Text + "Log " + DateTime.Now.Year.ToString() + "-" + DateTime.Now.Month.ToString("D2") + "-" + DateTime.Now.Day.ToString("D2") + "  " + DateTime.Now.Hour.ToString("D2") + "_" + DateTime.Now.Minute.ToString("D2") + "_" + DateTime.Now.Second.ToString("D2");
+	  ZapiszBuforRAW(sciezkaLogu + ".raw");
 	}
       }
     }
 
     void ZapiszBuforRAW(string sciezkaPliku)
     {
-      StringBuilder bufto = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine.ToString());
-      bool bufto2 = false;
-      int naglowek = bufto.Length;
+      StringBuilder tresc = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine.ToString());
+      bool skopiowano = false;
+      int naglowek = tresc.Length;
       comm.blokadaStosu = true;
       comm.OdczytZapisBufora = true;
-      while (!bufto2)
+      while (!skopiowano)
       {
 	try
 	{
-	  bufto.Length = naglowek; // ponowna próba od nagłówka, bez wpisów z nieudanej
+	  tresc.Length = naglowek; // ponowna próba od nagłówka, bez wpisów z nieudanej
 	  for (int i = 0; i < comm.listaOdczytow.Count; i++)
 	  {
-	    bufto.Append("1:" + comm.listaOdczytow[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("1:" + comm.listaOdczytow[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR1.Count; i++)
 	  {
-	    bufto.Append("2:" + comm.listaOdczytowRKR1[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("2:" + comm.listaOdczytowRKR1[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR2.Count; i++)
 	  {
-	    bufto.Append("3:" + comm.listaOdczytowRKR2[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("3:" + comm.listaOdczytowRKR2[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR3.Count; i++)
 	  {
-	    bufto.Append("4:" + comm.listaOdczytowRKR3[i].ToString());
-	    bufto.Append(System.Environment.NewLine.ToString());
+	    tresc.Append("4:" + comm.listaOdczytowRKR3[i].ToString());
+	    tresc.Append(System.Environment.NewLine.ToString());
 	  }
-	  bufto2 = true;
+	  skopiowano = true;
 	}
 	catch { }
       }
       comm.OdczytZapisBufora = false;
       comm.blokadaStosu = false;
       TextWriter plik = new StreamWriter(sciezkaPliku);
-      plik.Write(bufto);
+      plik.Write(tresc);
       plik.Close();
       try
       {
@@ -266,12 +266,12 @@ namespace PCComm
     {
       if (gvOdczyty.Rows.Count > 0 && gvLista.Rows.Count > 0)
       {
-	string s = gvOdczyty[1, gvOdczyty.CurrentCell.RowIndex].Value.ToString().Trim();
+	string s = gvOdczyty[colOdczytyRadioNR, gvOdczyty.CurrentCell.RowIndex].Value.ToString().Trim();
 	bool isFound = false;
 	int i = 0;
 	for (i = 0; i < gvLista.RowCount; i++)
 	{
-	  if ((gvLista[1, i].Value.ToString().Trim()).CompareTo(s) == 0)
+	  if ((gvLista[colZarzadzanieRadioNR, i].Value.ToString().Trim()).CompareTo(s) == 0)
 	  {
 	    isFound = true;
 	    break;
@@ -279,7 +279,7 @@ namespace PCComm
 	}
 	if (isFound)
 	{
-	  gvLista.CurrentCell = gvLista[1, i];
+	  gvLista.CurrentCell = gvLista[colZarzadzanieRadioNR, i];
           daneDoPrzekazania.Add("3");
 	  formDodajWodomierz okno = new formDodajWodomierz(this);
 	  okno.ShowDialog();
@@ -345,16 +345,16 @@ namespace PCComm
       {
 	if (e.ColumnIndex == 1)
 	{
-	  double siemensx = 0;
+	  double wersjaUrzadzenia = 0;
 	  try
 	  {
 	    if (gvOdczytIR[5, e.RowIndex].Value.ToString().IndexOf("OMS") > -1)
 	    {
-	      siemensx = 2.6;
+	      wersjaUrzadzenia = 2.6;
 	    }
 	    else
 	    {
-	      siemensx = Convert.ToDouble(gvOdczytIR[5, e.RowIndex].Value.ToString());
+	      wersjaUrzadzenia = Convert.ToDouble(gvOdczytIR[5, e.RowIndex].Value.ToString());
 	    }
 	  }
 	  catch { }
@@ -368,7 +368,7 @@ namespace PCComm
 	  }
 	  else
 	  {
-	    if (gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo("OK") != 0 && !(siemensx >= 2.6 && gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo(status_26_D8) == 0))
+	    if (gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo("OK") != 0 && !(wersjaUrzadzenia >= 2.6 && gvOdczytIR[3, e.RowIndex].Value.ToString().CompareTo(status_26_D8) == 0))
 	    {
 	      gvOdczytIR[e.ColumnIndex, e.RowIndex].Style.BackColor = Color.Red;
 	      gvOdczytIR[e.ColumnIndex, e.RowIndex].Style.ForeColor = Color.White;
