@@ -406,7 +406,7 @@ namespace PCComm
 
 		private void chWrzucajWszystkie_CheckedChanged(object sender, System.EventArgs e)
 		{
-            comm.wrzucajWszystko = (bool)chWrzucajWszystkie.Checked;
+            comm.wrzucajWszystko = chWrzucajWszystkie.Checked;
 		}
 		
 		private void btZapiszCSV_Click(object sender, System.EventArgs e)
@@ -490,7 +490,7 @@ namespace PCComm
 			eksportujZaznaczone.Remove(eksportujZaznaczone.Length-Environment.NewLine.Length,Environment.NewLine.Length);
 			eksportujZaznaczone.Append(Environment.NewLine.ToString());
 			StreamWriter tw1;
-			if (comm.wybranyJezyk==0)
+			if (comm.wybranyJezyk==JezykKomunikacji.polski)
 			{
 				if(rbDOS.Checked)
 					tw1 = new StreamWriter (sciezkaPliku,false,System.Text.Encoding.GetEncoding(852));
@@ -499,7 +499,7 @@ namespace PCComm
 				else
 					tw1 = new StreamWriter(sciezkaPliku,false,System.Text.Encoding.Unicode);
 			}
-			else if(comm.wybranyJezyk==6)//turecki
+			else if(comm.wybranyJezyk==JezykKomunikacji.turecki)
 			{
 				tw1 = new StreamWriter (sciezkaPliku,false,System.Text.Encoding.GetEncoding(1254));
 			}
@@ -526,7 +526,7 @@ namespace PCComm
 			
 			System.Text.StringBuilder eksportujZaznaczone =new System.Text.StringBuilder("");			
 			//nagłówek
-			if (wybranoJezyk==6)
+			if (wybranoJezyk==JezykKomunikacji.turecki)
 				eksportujZaznaczone.Append("<?xml version=\"1.0\" encoding=\"windows-1254\"?>\n<?mso-application progid=\"Excel.Sheet\"?>\n<ss:Workbook xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"> \n"); 
 			else
 				eksportujZaznaczone.Append("<?xml version=\"1.0\" encoding=\"windows-1250\"?>\n<?mso-application progid=\"Excel.Sheet\"?>\n<ss:Workbook xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"> \n"); 
@@ -583,7 +583,7 @@ namespace PCComm
 			eksportujZaznaczone.Append("</ss:Workbook>\n");
 			eksportujZaznaczone=eksportujZaznaczone.Replace(",",".");
 			StreamWriter tw1;
-			if (comm.wybranyJezyk==6)
+			if (comm.wybranyJezyk==JezykKomunikacji.turecki)
 				tw1 = new StreamWriter (sciezkaPliku,false,System.Text.Encoding.GetEncoding(1254));
 			else
 				tw1 = new StreamWriter(sciezkaPliku,false,System.Text.Encoding.GetEncoding(1250));
