@@ -10,12 +10,12 @@ namespace PCComm
 	{
 		private void PrzypiszOdczytyZListyBezposredniej()
 		{
-            bool RejestrowanieLogiczne = false;
+            bool odebranoOdczyty = false;
 			try
 			{
 				foreach (string odczytLicznikGE7Broadcasth1 in comm.listaBezposrednia)
 				{
-					RejestrowanieLogiczne=true;
+					odebranoOdczyty=true;
 					bool rejestrowano=false;
 					for(int j=0;j<odczytyTab.Rows.Count;j++)
 					{
@@ -57,7 +57,7 @@ namespace PCComm
 			{
 				foreach (string odczytLicznikGE7Broadcasth1 in comm.listaBezposredniaRKR1)
 				{
-					RejestrowanieLogiczne=true;
+					odebranoOdczyty=true;
 					bool rejestrowano=false;
 					for(int j=0;j<odczytyTab.Rows.Count;j++)
 					{
@@ -99,7 +99,7 @@ namespace PCComm
 			{
 				foreach (string odczytLicznikGE7Broadcasth1 in comm.listaBezposredniaRKR2)
 				{
-					RejestrowanieLogiczne=true;
+					odebranoOdczyty=true;
 					bool rejestrowano=false;
 					for(int j=0;j<odczytyTab.Rows.Count;j++)
 					{
@@ -141,7 +141,7 @@ namespace PCComm
 			{
 				foreach (string odczytLicznikGE7Broadcasth1 in comm.listaBezposredniaRKR3)
 				{
-					RejestrowanieLogiczne=true;
+					odebranoOdczyty=true;
 					bool rejestrowano=false;
 					for(int j=0;j<odczytyTab.Rows.Count;j++)
 					{
@@ -179,7 +179,7 @@ namespace PCComm
 			}
 			catch
 			{}
-			if(RejestrowanieLogiczne)
+			if(odebranoOdczyty)
 			{
 				if (comm.czekboks ^ rbOdczyt.Checked)
 				{
@@ -365,7 +365,7 @@ namespace PCComm
 
 		private void btWczytaj_Click(object sender, System.EventArgs e)
 		{
-			bool bufor=chPauzaPrzypisan.Checked;
+			bool poprzedniaPauza=chPauzaPrzypisan.Checked;
 			chPauzaPrzypisan.Checked=true;
 			OdlaczDane();
 			btCzyscSpozaListy_Click(sender,e);
@@ -384,7 +384,7 @@ namespace PCComm
 					gvLista[colZarzadzanieMiasto,indeks].Value.ToString()
 					);
 			PodlaczDane();
-			chPauzaPrzypisan.Checked=bufor;
+			chPauzaPrzypisan.Checked=poprzedniaPauza;
 
 			budujSpisUlic();
 
@@ -602,7 +602,7 @@ namespace PCComm
 
 		private void btZapiszWlasnyFormatOdczytow_Click(object sender, System.EventArgs e)
 		{
-			bool bufor=chPauzaPrzypisan.Checked;
+			bool poprzedniaPauza=chPauzaPrzypisan.Checked;
 			chPauzaPrzypisan.Checked=true;
 			bool dane_potwierdzone_haslem = false;
 			if (tbOdblokowanieDev.Text.IndexOf(hasloAdmin)>-1 ||tbOdblokowanieDev.Text.IndexOf(hasloSuperAdmin)>-1)
@@ -625,13 +625,13 @@ namespace PCComm
 						else
 							plikString=PlikOdczytow;
 					}
-					int ile_znakow=0;
+					int ileCyfr=0;
 					for (int i=0;i<plikString.Length;i++)
 					{
 						if (plikString[i]>='0' && plikString[i]<='9')
-							ile_znakow++;
+							ileCyfr++;
 					}
-					if (ile_znakow<8)
+					if (ileCyfr<8)
 						sz.FileName=((plikString.Length>0)?plikString+" - ":" ")+DateTime.Now.Year+"_"+DateTime.Now.Month.ToString("D2")+"_"+DateTime.Now.Day.ToString("D2")+" "+DateTime.Now.Hour.ToString("D2")+"_"+DateTime.Now.Minute.ToString("D2")+".csv";
 					else
 						sz.FileName=plikString;
@@ -665,7 +665,7 @@ namespace PCComm
 				sz.Dispose();
 				sz=null;
 			}
-			chPauzaPrzypisan.Checked=bufor;
+			chPauzaPrzypisan.Checked=poprzedniaPauza;
 		}
 
 		private void btCzyscSpozaListy_Click(object sender, System.EventArgs e)
