@@ -138,42 +138,42 @@ namespace PCComm
 				{
                     zapisywanieOdczytow = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
 
-                        if (wybranoJezyk == 0)
+                        if (wybranoJezyk == JezykKomunikacji.polski)
 						{
 							zapisywanieOdczytow.SetValue("language", "pl");
 							rbPolski.Checked = true;
 						}
-						if (wybranoJezyk == 1)
+						if (wybranoJezyk == JezykKomunikacji.angielski)
 						{
 							zapisywanieOdczytow.SetValue("language", "en");
 							rbAngielski.Checked = true;
 						}
-						if (wybranoJezyk == 2)
+						if (wybranoJezyk == JezykKomunikacji.wloski)
 						{
 							zapisywanieOdczytow.SetValue("language", "it");
 							rbWloski.Checked = true;
 						}
-						if (wybranoJezyk == 3)
+						if (wybranoJezyk == JezykKomunikacji.francuski)
 						{
 							zapisywanieOdczytow.SetValue("language", "fr");
 							rbFrancuski.Checked = true;
 						}
-						if (wybranoJezyk == 4)
+						if (wybranoJezyk == JezykKomunikacji.hiszpanski)
 						{
 							zapisywanieOdczytow.SetValue("language", "es");
 							rbHiszpanski.Checked = true;
 						}
-						if (wybranoJezyk == 5)
+						if (wybranoJezyk == JezykKomunikacji.czeski)
 						{
 							zapisywanieOdczytow.SetValue("language", "cz");
 							rbCzeski.Checked = true;
 						}
-						if (wybranoJezyk == 6)
+						if (wybranoJezyk == JezykKomunikacji.turecki)
 						{
 							zapisywanieOdczytow.SetValue("language", "tur");
 							rbTurecki.Checked = true;
 						}
-                        if (wybranoJezyk == 7)
+                        if (wybranoJezyk == JezykKomunikacji.slowacki)
                         {
                             zapisywanieOdczytow.SetValue("language", "slo");
                             rbSlowacki.Checked = true;
@@ -187,46 +187,46 @@ namespace PCComm
 			{
 				if (jezykSterownika.CompareTo("pl") == 0)
 				{
-					comm.wybranyJezyk = 0;
+					comm.wybranyJezyk = JezykKomunikacji.polski;
 					rbPolski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("en") == 0)
 				{
-					comm.wybranyJezyk = 1;
+					comm.wybranyJezyk = JezykKomunikacji.angielski;
 					rbAngielski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("it") == 0)
 				{
-					comm.wybranyJezyk = 2;
+					comm.wybranyJezyk = JezykKomunikacji.wloski;
 					rbWloski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("fr") == 0)
 				{
-					comm.wybranyJezyk = 3;
+					comm.wybranyJezyk = JezykKomunikacji.francuski;
 					rbFrancuski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("es") == 0)
 				{
-					comm.wybranyJezyk = 4;
+					comm.wybranyJezyk = JezykKomunikacji.hiszpanski;
 					rbHiszpanski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("cz") == 0)
 				{
-					comm.wybranyJezyk = 5;
+					comm.wybranyJezyk = JezykKomunikacji.czeski;
 					rbCzeski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("tur") == 0)
 				{
-					comm.wybranyJezyk = 6;
+					comm.wybranyJezyk = JezykKomunikacji.turecki;
 					rbTurecki.Checked = true;
 				}
                 if (jezykSterownika.CompareTo("slo") == 0)
                 {
-                    comm.wybranyJezyk = 7;
+                    comm.wybranyJezyk = JezykKomunikacji.slowacki;
                     rbSlowacki.Checked = true;
                 }
 			}
-			if (comm.wybranyJezyk == 0)
+			if (comm.wybranyJezyk == JezykKomunikacji.polski)
 			{
 				trybProsty = false;
 				panSIMPLY.Visible = false;
@@ -240,8 +240,8 @@ namespace PCComm
 				btPrzywrocDomyslneParametryProgramowania.Visible = false;
 			}
 			setLanguage();
-            if (comm.wybranyJezyk == 0 && update_patch_pl.Length > 0) chSprawdzajUpdaty.Visible = true;
-            if (comm.wybranyJezyk != 0 && update_patch_en.Length > 0) chSprawdzajUpdaty.Visible = true;
+            if (comm.wybranyJezyk == JezykKomunikacji.polski && update_patch_pl.Length > 0) chSprawdzajUpdaty.Visible = true;
+            if (comm.wybranyJezyk != JezykKomunikacji.polski && update_patch_en.Length > 0) chSprawdzajUpdaty.Visible = true;
 
 			odczytajKonfiguracjeImportu();
 
@@ -524,7 +524,7 @@ namespace PCComm
 				tbExpirationDate.Text = ed("langDataWaznosci") + ": " + dataLicencjiPodzielniki.ToLongDateString();
 			}
             
-           if (comm.wybranyJezyk == 0) btUnlockReadings.Visible = false;
+           if (comm.wybranyJezyk == JezykKomunikacji.polski) btUnlockReadings.Visible = false;
 
 			if (BlokadaProgramowania)
 			{
