@@ -338,7 +338,7 @@ namespace PCComm
 
             string ciagZKolumanmiKompletDanych = "29314153";
             
-                if(comm.wybranyJezyk != 0) ciagZKolumanmiKompletDanych = "131417";
+                if(comm.wybranyJezyk != JezykKomunikacji.polski) ciagZKolumanmiKompletDanych = "131417";
             
             try { ciagZKolumanmiKompletDanych = klucz2.GetValue("KompletDanych29").ToString(); }
             catch { }
