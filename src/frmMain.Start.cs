@@ -99,10 +99,10 @@ namespace PCComm
 			}
 
             RegistryKey zapisywanieOdczytow = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
-            string cvsAutosave = "0";
-            try { cvsAutosave = zapisywanieOdczytow.GetValue("CSVautosave").ToString(); }
+            string csvAutosave = "0";
+            try { csvAutosave = zapisywanieOdczytow.GetValue("CSVautosave").ToString(); }
             catch { }
-            if (cvsAutosave.CompareTo("1") == 0) chAutozapisOdczytow.Checked = true; else chAutozapisOdczytow.Checked = false;
+            if (csvAutosave.CompareTo("1") == 0) chAutozapisOdczytow.Checked = true; else chAutozapisOdczytow.Checked = false;
 
             string kluczeIndywidualne = "1";
             try { kluczeIndywidualne = zapisywanieOdczytow.GetValue("individualAESKeys").ToString(); }
@@ -276,10 +276,10 @@ namespace PCComm
             try { chSprawdzajUpdaty.Checked = (klucz2.GetValue("UpdateCheck").ToString().Trim() == "1") ? true : false; }
             catch { }
 
-            ushort tmpDK = 0;
-            try { tmpDK = Convert.ToUInt16(klucz2.GetValue("DecodeKey")); }
+            ushort kluczDeszyfrujacy = 0;
+            try { kluczDeszyfrujacy = Convert.ToUInt16(klucz2.GetValue("DecodeKey")); }
             catch { }
-            nudKluczDeszyfrujacyOdczyty.Value = tmpDK;
+            nudKluczDeszyfrujacyOdczyty.Value = kluczDeszyfrujacy;
 
 			klucz2.Close();
 
@@ -652,7 +652,7 @@ namespace PCComm
 					openFileDialog1 = null;
 					try
 					{
-                        string[] SplittedLine;
+                        string[] pola;
 
                         byte[] fileContent = File.ReadAllBytes(plik);
                         string sFileText = enc1250.GetString(fileContent).Replace("\r\n", "\n").Replace("\n", "\r\n");
@@ -663,17 +663,17 @@ namespace PCComm
                         {
                             int indeksNoweLinie = sFileText.IndexOf("\r\n");
                             int dlugosc = sFileText.Length;
-                            string splittedLine = sFileText.Substring(0, indeksNoweLinie);
+                            string linia = sFileText.Substring(0, indeksNoweLinie);
                             sFileText = sFileText.Substring(indeksNoweLinie + 2, dlugosc - indeksNoweLinie - 2);
                             licznik++;
                             if (licznik > 2)
                             {
-                                if (splittedLine.Length > 0)
+                                if (linia.Length > 0)
                                 {
-                                    string usunDiakrytyk = splittedLine.Replace("\"", "");
-                                    SplittedLine = usunDiakrytyk.Split(",".ToCharArray());
+                                    string liniaBezCudzyslowow = linia.Replace("\"", "");
+                                    pola = liniaBezCudzyslowow.Split(",".ToCharArray());
                                     
-                                    gvLista.Rows.Add("", SplittedLine[1].Substring(4, 8), SplittedLine[7], SplittedLine[4], SplittedLine[5], SplittedLine[3], SplittedLine[2], SplittedLine[6]);
+                                    gvLista.Rows.Add("", pola[1].Substring(4, 8), pola[7], pola[4], pola[5], pola[3], pola[2], pola[6]);
                                 }
                             }
                         }
