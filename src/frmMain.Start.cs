@@ -99,10 +99,10 @@ namespace PCComm
 			}
 
             RegistryKey zapisywanieOdczytow = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
-            string cvsAutosave = "0";
-            try { cvsAutosave = zapisywanieOdczytow.GetValue("CSVautosave").ToString(); }
+            string csvAutosave = "0";
+            try { csvAutosave = zapisywanieOdczytow.GetValue("CSVautosave").ToString(); }
             catch { }
-            if (cvsAutosave.CompareTo("1") == 0) chAutozapisOdczytow.Checked = true; else chAutozapisOdczytow.Checked = false;
+            if (csvAutosave.CompareTo("1") == 0) chAutozapisOdczytow.Checked = true; else chAutozapisOdczytow.Checked = false;
 
             string kluczeIndywidualne = "1";
             try { kluczeIndywidualne = zapisywanieOdczytow.GetValue("individualAESKeys").ToString(); }
@@ -138,42 +138,42 @@ namespace PCComm
 				{
                     zapisywanieOdczytow = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
 
-                        if (wybranoJezyk == 0)
+                        if (wybranoJezyk == JezykKomunikacji.polski)
 						{
 							zapisywanieOdczytow.SetValue("language", "pl");
 							rbPolski.Checked = true;
 						}
-						if (wybranoJezyk == 1)
+						if (wybranoJezyk == JezykKomunikacji.angielski)
 						{
 							zapisywanieOdczytow.SetValue("language", "en");
 							rbAngielski.Checked = true;
 						}
-						if (wybranoJezyk == 2)
+						if (wybranoJezyk == JezykKomunikacji.wloski)
 						{
 							zapisywanieOdczytow.SetValue("language", "it");
 							rbWloski.Checked = true;
 						}
-						if (wybranoJezyk == 3)
+						if (wybranoJezyk == JezykKomunikacji.francuski)
 						{
 							zapisywanieOdczytow.SetValue("language", "fr");
 							rbFrancuski.Checked = true;
 						}
-						if (wybranoJezyk == 4)
+						if (wybranoJezyk == JezykKomunikacji.hiszpanski)
 						{
 							zapisywanieOdczytow.SetValue("language", "es");
 							rbHiszpanski.Checked = true;
 						}
-						if (wybranoJezyk == 5)
+						if (wybranoJezyk == JezykKomunikacji.czeski)
 						{
 							zapisywanieOdczytow.SetValue("language", "cz");
 							rbCzeski.Checked = true;
 						}
-						if (wybranoJezyk == 6)
+						if (wybranoJezyk == JezykKomunikacji.turecki)
 						{
 							zapisywanieOdczytow.SetValue("language", "tur");
 							rbTurecki.Checked = true;
 						}
-                        if (wybranoJezyk == 7)
+                        if (wybranoJezyk == JezykKomunikacji.slowacki)
                         {
                             zapisywanieOdczytow.SetValue("language", "slo");
                             rbSlowacki.Checked = true;
@@ -187,46 +187,46 @@ namespace PCComm
 			{
 				if (jezykSterownika.CompareTo("pl") == 0)
 				{
-					comm.wybranyJezyk = 0;
+					comm.wybranyJezyk = JezykKomunikacji.polski;
 					rbPolski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("en") == 0)
 				{
-					comm.wybranyJezyk = 1;
+					comm.wybranyJezyk = JezykKomunikacji.angielski;
 					rbAngielski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("it") == 0)
 				{
-					comm.wybranyJezyk = 2;
+					comm.wybranyJezyk = JezykKomunikacji.wloski;
 					rbWloski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("fr") == 0)
 				{
-					comm.wybranyJezyk = 3;
+					comm.wybranyJezyk = JezykKomunikacji.francuski;
 					rbFrancuski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("es") == 0)
 				{
-					comm.wybranyJezyk = 4;
+					comm.wybranyJezyk = JezykKomunikacji.hiszpanski;
 					rbHiszpanski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("cz") == 0)
 				{
-					comm.wybranyJezyk = 5;
+					comm.wybranyJezyk = JezykKomunikacji.czeski;
 					rbCzeski.Checked = true;
 				}
 				if (jezykSterownika.CompareTo("tur") == 0)
 				{
-					comm.wybranyJezyk = 6;
+					comm.wybranyJezyk = JezykKomunikacji.turecki;
 					rbTurecki.Checked = true;
 				}
                 if (jezykSterownika.CompareTo("slo") == 0)
                 {
-                    comm.wybranyJezyk = 7;
+                    comm.wybranyJezyk = JezykKomunikacji.slowacki;
                     rbSlowacki.Checked = true;
                 }
 			}
-			if (comm.wybranyJezyk == 0)
+			if (comm.wybranyJezyk == JezykKomunikacji.polski)
 			{
 				trybProsty = false;
 				panSIMPLY.Visible = false;
@@ -240,8 +240,8 @@ namespace PCComm
 				btPrzywrocDomyslneParametryProgramowania.Visible = false;
 			}
 			setLanguage();
-            if (comm.wybranyJezyk == 0 && update_patch_pl.Length > 0) chSprawdzajUpdaty.Visible = true;
-            if (comm.wybranyJezyk != 0 && update_patch_en.Length > 0) chSprawdzajUpdaty.Visible = true;
+            if (comm.wybranyJezyk == JezykKomunikacji.polski && update_patch_pl.Length > 0) chSprawdzajUpdaty.Visible = true;
+            if (comm.wybranyJezyk != JezykKomunikacji.polski && update_patch_en.Length > 0) chSprawdzajUpdaty.Visible = true;
 
 			odczytajKonfiguracjeImportu();
 
@@ -276,10 +276,10 @@ namespace PCComm
             try { chSprawdzajUpdaty.Checked = (klucz2.GetValue("UpdateCheck").ToString().Trim() == "1") ? true : false; }
             catch { }
 
-            ushort tmpDK = 0;
-            try { tmpDK = Convert.ToUInt16(klucz2.GetValue("DecodeKey")); }
+            ushort kluczDeszyfrujacy = 0;
+            try { kluczDeszyfrujacy = Convert.ToUInt16(klucz2.GetValue("DecodeKey")); }
             catch { }
-            nudKluczDeszyfrujacyOdczyty.Value = tmpDK;
+            nudKluczDeszyfrujacyOdczyty.Value = kluczDeszyfrujacy;
 
 			klucz2.Close();
 
@@ -338,7 +338,7 @@ namespace PCComm
 
             string ciagZKolumanmiKompletDanych = "29314153";
             
-                if(comm.wybranyJezyk != 0) ciagZKolumanmiKompletDanych = "131417";
+                if(comm.wybranyJezyk != JezykKomunikacji.polski) ciagZKolumanmiKompletDanych = "131417";
             
             try { ciagZKolumanmiKompletDanych = klucz2.GetValue("KompletDanych29").ToString(); }
             catch { }
@@ -524,7 +524,7 @@ namespace PCComm
 				tbExpirationDate.Text = ed("langDataWaznosci") + ": " + dataLicencjiPodzielniki.ToLongDateString();
 			}
             
-           if (comm.wybranyJezyk == 0) btUnlockReadings.Visible = false;
+           if (comm.wybranyJezyk == JezykKomunikacji.polski) btUnlockReadings.Visible = false;
 
 			if (BlokadaProgramowania)
 			{
@@ -652,7 +652,7 @@ namespace PCComm
 					openFileDialog1 = null;
 					try
 					{
-                        string[] SplittedLine;
+                        string[] pola;
 
                         byte[] fileContent = File.ReadAllBytes(plik);
                         string sFileText = enc1250.GetString(fileContent).Replace("\r\n", "\n").Replace("\n", "\r\n");
@@ -663,17 +663,17 @@ namespace PCComm
                         {
                             int indeksNoweLinie = sFileText.IndexOf("\r\n");
                             int dlugosc = sFileText.Length;
-                            string splittedLine = sFileText.Substring(0, indeksNoweLinie);
+                            string linia = sFileText.Substring(0, indeksNoweLinie);
                             sFileText = sFileText.Substring(indeksNoweLinie + 2, dlugosc - indeksNoweLinie - 2);
                             licznik++;
                             if (licznik > 2)
                             {
-                                if (splittedLine.Length > 0)
+                                if (linia.Length > 0)
                                 {
-                                    string usunDiakrytyk = splittedLine.Replace("\"", "");
-                                    SplittedLine = usunDiakrytyk.Split(",".ToCharArray());
+                                    string liniaBezCudzyslowow = linia.Replace("\"", "");
+                                    pola = liniaBezCudzyslowow.Split(",".ToCharArray());
                                     
-                                    gvLista.Rows.Add("", SplittedLine[1].Substring(4, 8), SplittedLine[7], SplittedLine[4], SplittedLine[5], SplittedLine[3], SplittedLine[2], SplittedLine[6]);
+                                    gvLista.Rows.Add("", pola[1].Substring(4, 8), pola[7], pola[4], pola[5], pola[3], pola[2], pola[6]);
                                 }
                             }
                         }
