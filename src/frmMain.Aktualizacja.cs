@@ -34,7 +34,7 @@ namespace PCComm {
                     ArrayList listaKluczy = new ArrayList();
                     for (int i = 0; i < gvLista.RowCount; i++) {
                         string s = "";
-                        if (gvLista[1, i].Value != null) s = gvLista[1, i].Value.ToString();
+                        if (gvLista[colZarzadzanieRadioNR, i].Value != null) s = gvLista[colZarzadzanieRadioNR, i].Value.ToString();
                         if (s.Length == 8) listaKluczy.Add(s);
                     }
                     if (listaKluczy.Count > 0) {
@@ -65,7 +65,7 @@ namespace PCComm {
         }
 
         private void nudPrivateKey_ValueChanged(object sender, EventArgs e) {
-            if (comm.wybranyJezyk == 0) {
+            if (comm.wybranyJezyk == JezykKomunikacji.polski) {
                 if (nudPrivateKey.Value == 0) {
                     chSzyfrowanieFW26.Checked = false;
                     chSzyfrowanieRKP.Checked = false;
@@ -119,7 +119,7 @@ namespace PCComm {
 
                 webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
-                webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "GE7Tool_version.txt"),
+                webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "GE7Tool_version.txt"),
                     folderPlikowWelnoTix + "\\GE7Tool_version.txt");
             } catch (System.Net.WebException w) { MessageBox.Show("error: " + w.ToString()); } finally {
                 formaProgres.Hide();
@@ -197,7 +197,7 @@ namespace PCComm {
 
                     webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
-                    webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "release.txt"),
+                    webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "release.txt"),
                         folderPlikowWelnoTix + "\\release.txt");
                 } catch (System.Net.WebException w) { MessageBox.Show("błąd: " + w.ToString()); } finally {
                     formaProgres.Hide();
@@ -290,7 +290,7 @@ namespace PCComm {
                                         // IE8.0 pozwala uzyskac plik bez pobranego przez nas content.htm
                                         webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
-                                        webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "GE7Tool.msi"),
+                                        webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "GE7Tool.msi"),
                                             folderPlikowWelnoTix + "\\GE7Tool.msi");
                                     } catch (System.Net.WebException w2) { MessageBox.Show("błąd: " + w2.ToString()); } finally {
                                         formaProgres.Hide();

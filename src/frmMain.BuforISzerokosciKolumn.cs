@@ -185,7 +185,7 @@ namespace PCComm
 			  ofd.InitialDirectory = @"C:/";
 
 			  Encoding encoding = Encoding.GetEncoding(Encoding.Unicode.CodePage);
-        if (comm.wybranyJezyk == 0)
+        if (comm.wybranyJezyk == JezykKomunikacji.polski)
         {
           if (rbWin.Checked) encoding = System.Text.Encoding.GetEncoding(1250);
           if (rbDOS.Checked) encoding = Encoding.GetEncoding(852);
@@ -397,7 +397,7 @@ namespace PCComm
 			
 			ofd.DefaultExt = ".txt";
       ofd.Filter = "TXT (*.txt)|*.txt|TXT RFM-C2 (*.txt)|*.txt|RAW (*.raw)|*.raw";
-      if (comm.wybranyJezyk == 0) { ofd.FilterIndex = 3; ofd.DefaultExt = ".raw"; }
+      if (comm.wybranyJezyk == JezykKomunikacji.polski) { ofd.FilterIndex = 3; ofd.DefaultExt = ".raw"; }
       //pobierz ostatnio używany format wyboru pliku
       RegistryKey rk = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
       int rnr = -1;
@@ -527,15 +527,15 @@ namespace PCComm
     {
       for (int iter = 0; iter < gvLista.RowCount; iter++)
       {
-        gvLista[1, iter].Style.ForeColor = System.Drawing.Color.Black;
+        gvLista[colZarzadzanieRadioNR, iter].Style.ForeColor = System.Drawing.Color.Black;
       }
 
       List<string> powtorzeniaOMSZPoczatkami = new List<string>();
       bool znaleziono = false;
       for (int iter = 0; iter < gvLista.RowCount; iter++)
       {
-        string value = (gvLista[1, iter].Value != null && gvLista[1, iter].Value.ToString().Length == 8) ?
-                        gvLista[1, iter].Value.ToString() : "";
+        string value = (gvLista[colZarzadzanieRadioNR, iter].Value != null && gvLista[colZarzadzanieRadioNR, iter].Value.ToString().Length == 8) ?
+                        gvLista[colZarzadzanieRadioNR, iter].Value.ToString() : "";
          if (value.Length == 8)
          {
             bool doNext = false;
@@ -570,7 +570,7 @@ namespace PCComm
           rekord = rekord.Substring(8, rekord.Length - 8);
           while (rekord.IndexOf(";") > -1)
           {
-            gvLista[1, Convert.ToInt16(rekord.Substring(0, rekord.IndexOf(";")))].Style.ForeColor = System.Drawing.Color.Red;
+            gvLista[colZarzadzanieRadioNR, Convert.ToInt16(rekord.Substring(0, rekord.IndexOf(";")))].Style.ForeColor = System.Drawing.Color.Red;
             rekord = rekord.Remove(0, rekord.IndexOf(";") + 1);
           }
         }
@@ -590,7 +590,7 @@ namespace PCComm
         btPrzelaczSpozaListy.Text = "\\/";
         SpozaListyUkryte = false;
 
-        if(comm.wybranyJezyk != 0) btUnlockReadings.Visible = true;
+        if(comm.wybranyJezyk != JezykKomunikacji.polski) btUnlockReadings.Visible = true;
       }
       else
       {

@@ -4,7 +4,7 @@ public partial class frmMain : System.Windows.Forms.Form
 {
 private void setLanguage()
 {
-if(comm.wybranyJezyk != 0)
+if(comm.wybranyJezyk != JezykKomunikacji.polski)
 {
 pnKodowanie.Visible = false;
 this.panKodowanieImport.Visible = false;

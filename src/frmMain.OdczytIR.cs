@@ -346,7 +346,7 @@ namespace PCComm
         private void UstawDomyslneParametryProgramowania()
         {
             BlokadaAktualizacji = true;
-            if (comm.wybranyJezyk == 0)
+            if (comm.wybranyJezyk == JezykKomunikacji.polski)
                 ustawKonfiguracjeWGCiagu(DomyslneParametryPL);
             else
                 ustawKonfiguracjeWGCiagu(DomyslneParametryENIT);
