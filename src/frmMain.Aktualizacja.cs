@@ -233,37 +233,37 @@ namespace PCComm {
                             // sprawdzanie wersji pobranej z wersja biezaca
                             // kodowanie wersji aktualizacji w system binary ( x.x.x.x -4 liczby ) 8bit  , 255 max, 4bajty
 
-                            ulong wersja_bbm_xenta350 = 0;
+                            ulong wersjaPobrana = 0;
 
                             // przeciecie 1.2.3.23 ( znak kropki)
 
-                            string[] wersja_approx = w.Replace("\"", "").Split(".".ToCharArray());
+                            string[] czesciWersjiPobranej = w.Replace("\"", "").Split(".".ToCharArray());
 
-                            if (wersja_approx.Length > 0) {
+                            if (czesciWersjiPobranej.Length > 0) {
                                 // zapis wersji z txt na ulong , z przesunieciem bitowym ;)
-                                wersja_bbm_xenta350 = (ulong)(
+                                wersjaPobrana = (ulong)(
                                     // obliczenie aproxymacji dla binary wersji
 
-                                    (Convert.ToUInt16(wersja_approx[3]))
-                                    + (Convert.ToUInt16(wersja_approx[2]) * 256)
-                                    + (Convert.ToUInt16(wersja_approx[1]) * 65536)
-                                    + (Convert.ToUInt16(wersja_approx[0]) * 16777216));
+                                    (Convert.ToUInt16(czesciWersjiPobranej[3]))
+                                    + (Convert.ToUInt16(czesciWersjiPobranej[2]) * 256)
+                                    + (Convert.ToUInt16(czesciWersjiPobranej[1]) * 65536)
+                                    + (Convert.ToUInt16(czesciWersjiPobranej[0]) * 16777216));
                             }
 
                             // odczytana wersja z programu 
 
-                            string[] wersja_bbm_ = Application.ProductVersion.Split(".".ToCharArray());
+                            string[] czesciWersjiProgramu = Application.ProductVersion.Split(".".ToCharArray());
 
-                            ulong wersja_bbm = (ulong)(
+                            ulong wersjaProgramu = (ulong)(
                                     // obliczenie aproxymacji dla binary wersji
 
-                                    (Convert.ToUInt16(wersja_bbm_[3]))
-                                    + (Convert.ToUInt16(wersja_bbm_[2]) * 256)
-                                    + (Convert.ToUInt16(wersja_bbm_[1]) * 65536)
-                                    + (Convert.ToUInt16(wersja_bbm_[0]) * 16777216));
+                                    (Convert.ToUInt16(czesciWersjiProgramu[3]))
+                                    + (Convert.ToUInt16(czesciWersjiProgramu[2]) * 256)
+                                    + (Convert.ToUInt16(czesciWersjiProgramu[1]) * 65536)
+                                    + (Convert.ToUInt16(czesciWersjiProgramu[0]) * 16777216));
 
                             // poprawki jezeli takowe sie znajduja
-                            if (wersja_bbm_xenta350 > wersja_bbm) {
+                            if (wersjaPobrana > wersjaProgramu) {
 
                                 // informacja dla użytkownika o nowszej wersji
                                 // wyświetlam zapytanie o pobranie nowszej wersji
@@ -313,7 +313,7 @@ namespace PCComm {
                     } finally {
                         // zamyka wszystkie straty pamieci
 
-                        if (fr != null) ((IDisposable)fr).Dispose();
+                        if (fr != null) fr.Dispose();
                     }
 
                 } catch (Exception) {

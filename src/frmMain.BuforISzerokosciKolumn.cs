@@ -205,28 +205,28 @@ namespace PCComm
 
 			    string[] arr;
 
-			    int piter = 0;
+			    int numerWiersza = 0;
           bool zaMalo = false;
           
 
 			    while (str.Length > 2)
 			    {
-            bool FileHaveWindowsEnd = false;
+            bool jednoznakowyKoniecWiersza = false;
             int a, b;
 				    a = str.IndexOf("\r\n");
             if (a == -1)
             {
               a = str.IndexOfAny(new char[] { '\r', '\n' });
-              if (!(a == -1)) FileHaveWindowsEnd = true;
+              if (!(a == -1)) jednoznakowyKoniecWiersza = true;
             }
             b = str.Length;
 
             string czesc = str.Substring(0, a);
-            if(FileHaveWindowsEnd) str = str.Substring(a + 1, b - a - 1);
+            if(jednoznakowyKoniecWiersza) str = str.Substring(a + 1, b - a - 1);
             else str = str.Substring(a + 2, b - a - 2);
             
-				    piter++;
-				    if (piter > 1)
+				    numerWiersza++;
+				    if (numerWiersza > 1)
 				    {
 					    if (czesc.Length > 0)
 					    {
@@ -400,10 +400,10 @@ namespace PCComm
       if (comm.wybranyJezyk == JezykKomunikacji.polski) { ofd.FilterIndex = 3; ofd.DefaultExt = ".raw"; }
       //pobierz ostatnio używany format wyboru pliku
       RegistryKey rk = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
-      int rnr = -1;
-      try { rnr = Convert.ToInt16(rk.GetValue("defaultBufferFormat").ToString()); }
+      int zapamietanyFormat = -1;
+      try { zapamietanyFormat = Convert.ToInt16(rk.GetValue("defaultBufferFormat").ToString()); }
       catch { }
-      if (rnr > -1) ofd.FilterIndex = rnr;
+      if (zapamietanyFormat > -1) ofd.FilterIndex = zapamietanyFormat;
       rk.Close();
 			
 			ofd.AddExtension = true;
@@ -414,17 +414,17 @@ namespace PCComm
 			// If the user clicked OK in the dialog, load the selected file in the chosen format.
 			if(ofd.ShowDialog() == DialogResult.OK)
 			{
-        int iterator = ofd.FilterIndex;
+        int wybranyFormat = ofd.FilterIndex;
         string sciezkaPliku = ofd.FileName;
-        if (iterator == 1) wczytajZTXT(sciezkaPliku);
-        else if (iterator == 2) wczytajZTXT_RFM_C2(sciezkaPliku);
-        else if (iterator == 3) wczytajZRAW(sciezkaPliku);
+        if (wybranyFormat == 1) wczytajZTXT(sciezkaPliku);
+        else if (wybranyFormat == 2) wczytajZTXT_RFM_C2(sciezkaPliku);
+        else if (wybranyFormat == 3) wczytajZRAW(sciezkaPliku);
 
         //zapamietaj wybrany typ dla nastepnych odczytów
-        if (iterator > -1)
+        if (wybranyFormat > -1)
         {
           rk = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
-          rk.SetValue("defaultBufferFormat", iterator.ToString());
+          rk.SetValue("defaultBufferFormat", wybranyFormat.ToString());
           rk.Close();
         }
 			}

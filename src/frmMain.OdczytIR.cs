@@ -41,9 +41,9 @@ namespace PCComm
                     sb.Append(Environment.NewLine.ToString());
                 }
 
-                System.IO.StreamWriter obszarWyzerowania = new System.IO.StreamWriter(sciezkaPliku, false, kodowanie);
-                obszarWyzerowania.Write(sb);
-                obszarWyzerowania.Close();
+                System.IO.StreamWriter plikWyjsciowy = new System.IO.StreamWriter(sciezkaPliku, false, kodowanie);
+                plikWyjsciowy.Write(sb);
+                plikWyjsciowy.Close();
             }
         }
 
