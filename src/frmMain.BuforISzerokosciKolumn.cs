@@ -788,8 +788,7 @@ namespace PCComm
       }
 
       ushort intzslowo = (ushort)(gr1T1 + ((byte)(gr1T2 << 4)) + (gr2 * 256));
-      byte[] ret = new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
-      return (ret);
+      return new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
     }
 
     private byte[] slowoKonfiguracyjneKomunikatuS2_fw26()
@@ -911,9 +910,7 @@ namespace PCComm
       }
 
       ushort intzslowo = (ushort)(gr1T1 + ((byte)(gr1T2 << 4)) + (gr2 * 256));
-      byte[] ret = new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
-
-      return (ret);
+      return new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
     }    
 
     //wersja FW29
@@ -1049,8 +1046,7 @@ namespace PCComm
       }
 
       ushort intzslowo = (ushort)((gr1T1 & 0x0F) + ((byte)((gr1T2 & 0x0F) << 4)) + (((gr2 & 0x0F) * 256)));
-      byte[] ret = new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
-      return (ret);
+      return new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
     }
 
     #endregion
