@@ -34,7 +34,7 @@ namespace PCComm {
                     ArrayList listaKluczy = new ArrayList();
                     for (int i = 0; i < gvLista.RowCount; i++) {
                         string s = "";
-                        if (gvLista[1, i].Value != null) s = gvLista[1, i].Value.ToString();
+                        if (gvLista[colZarzadzanieRadioNR, i].Value != null) s = gvLista[colZarzadzanieRadioNR, i].Value.ToString();
                         if (s.Length == 8) listaKluczy.Add(s);
                     }
                     if (listaKluczy.Count > 0) {
@@ -65,7 +65,7 @@ namespace PCComm {
         }
 
         private void nudPrivateKey_ValueChanged(object sender, EventArgs e) {
-            if (comm.wybranyJezyk == 0) {
+            if (comm.wybranyJezyk == JezykKomunikacji.polski) {
                 if (nudPrivateKey.Value == 0) {
                     chSzyfrowanieFW26.Checked = false;
                     chSzyfrowanieRKP.Checked = false;
@@ -119,7 +119,7 @@ namespace PCComm {
 
                 webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
-                webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "GE7Tool_version.txt"),
+                webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "GE7Tool_version.txt"),
                     folderPlikowWelnoTix + "\\GE7Tool_version.txt");
             } catch (System.Net.WebException w) { MessageBox.Show("error: " + w.ToString()); } finally {
                 formaProgres.Hide();
@@ -197,7 +197,7 @@ namespace PCComm {
 
                     webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
-                    webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "release.txt"),
+                    webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "release.txt"),
                         folderPlikowWelnoTix + "\\release.txt");
                 } catch (System.Net.WebException w) { MessageBox.Show("błąd: " + w.ToString()); } finally {
                     formaProgres.Hide();
@@ -233,37 +233,37 @@ namespace PCComm {
                             // sprawdzanie wersji pobranej z wersja biezaca
                             // kodowanie wersji aktualizacji w system binary ( x.x.x.x -4 liczby ) 8bit  , 255 max, 4bajty
 
-                            ulong wersja_bbm_xenta350 = 0;
+                            ulong wersjaPobrana = 0;
 
                             // przeciecie 1.2.3.23 ( znak kropki)
 
-                            string[] wersja_approx = w.Replace("\"", "").Split(".".ToCharArray());
+                            string[] czesciWersjiPobranej = w.Replace("\"", "").Split(".".ToCharArray());
 
-                            if (wersja_approx.Length > 0) {
+                            if (czesciWersjiPobranej.Length > 0) {
                                 // zapis wersji z txt na ulong , z przesunieciem bitowym ;)
-                                wersja_bbm_xenta350 = (ulong)(
+                                wersjaPobrana = (ulong)(
                                     // obliczenie aproxymacji dla binary wersji
 
-                                    (Convert.ToUInt16(wersja_approx[3]))
-                                    + (Convert.ToUInt16(wersja_approx[2]) * 256)
-                                    + (Convert.ToUInt16(wersja_approx[1]) * 65536)
-                                    + (Convert.ToUInt16(wersja_approx[0]) * 16777216));
+                                    (Convert.ToUInt16(czesciWersjiPobranej[3]))
+                                    + (Convert.ToUInt16(czesciWersjiPobranej[2]) * 256)
+                                    + (Convert.ToUInt16(czesciWersjiPobranej[1]) * 65536)
+                                    + (Convert.ToUInt16(czesciWersjiPobranej[0]) * 16777216));
                             }
 
                             // odczytana wersja z programu 
 
-                            string[] wersja_bbm_ = Application.ProductVersion.Split(".".ToCharArray());
+                            string[] czesciWersjiProgramu = Application.ProductVersion.Split(".".ToCharArray());
 
-                            ulong wersja_bbm = (ulong)(
+                            ulong wersjaProgramu = (ulong)(
                                     // obliczenie aproxymacji dla binary wersji
 
-                                    (Convert.ToUInt16(wersja_bbm_[3]))
-                                    + (Convert.ToUInt16(wersja_bbm_[2]) * 256)
-                                    + (Convert.ToUInt16(wersja_bbm_[1]) * 65536)
-                                    + (Convert.ToUInt16(wersja_bbm_[0]) * 16777216));
+                                    (Convert.ToUInt16(czesciWersjiProgramu[3]))
+                                    + (Convert.ToUInt16(czesciWersjiProgramu[2]) * 256)
+                                    + (Convert.ToUInt16(czesciWersjiProgramu[1]) * 65536)
+                                    + (Convert.ToUInt16(czesciWersjiProgramu[0]) * 16777216));
 
                             // poprawki jezeli takowe sie znajduja
-                            if (wersja_bbm_xenta350 > wersja_bbm) {
+                            if (wersjaPobrana > wersjaProgramu) {
 
                                 // informacja dla użytkownika o nowszej wersji
                                 // wyświetlam zapytanie o pobranie nowszej wersji
@@ -290,7 +290,7 @@ namespace PCComm {
                                         // IE8.0 pozwala uzyskac plik bez pobranego przez nas content.htm
                                         webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
-                                        webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == 0 ? update_patch_pl : update_patch_en) + "GE7Tool.msi"),
+                                        webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "GE7Tool.msi"),
                                             folderPlikowWelnoTix + "\\GE7Tool.msi");
                                     } catch (System.Net.WebException w2) { MessageBox.Show("błąd: " + w2.ToString()); } finally {
                                         formaProgres.Hide();
@@ -313,7 +313,7 @@ namespace PCComm {
                     } finally {
                         // zamyka wszystkie straty pamieci
 
-                        if (fr != null) ((IDisposable)fr).Dispose();
+                        if (fr != null) fr.Dispose();
                     }
 
                 } catch (Exception) {

@@ -185,7 +185,7 @@ namespace PCComm
 			  ofd.InitialDirectory = @"C:/";
 
 			  Encoding encoding = Encoding.GetEncoding(Encoding.Unicode.CodePage);
-        if (comm.wybranyJezyk == 0)
+        if (comm.wybranyJezyk == JezykKomunikacji.polski)
         {
           if (rbWin.Checked) encoding = System.Text.Encoding.GetEncoding(1250);
           if (rbDOS.Checked) encoding = Encoding.GetEncoding(852);
@@ -205,28 +205,28 @@ namespace PCComm
 
 			    string[] arr;
 
-			    int piter = 0;
+			    int numerWiersza = 0;
           bool zaMalo = false;
           
 
 			    while (str.Length > 2)
 			    {
-            bool FileHaveWindowsEnd = false;
+            bool jednoznakowyKoniecWiersza = false;
             int a, b;
 				    a = str.IndexOf("\r\n");
             if (a == -1)
             {
               a = str.IndexOfAny(new char[] { '\r', '\n' });
-              if (!(a == -1)) FileHaveWindowsEnd = true;
+              if (!(a == -1)) jednoznakowyKoniecWiersza = true;
             }
             b = str.Length;
 
             string czesc = str.Substring(0, a);
-            if(FileHaveWindowsEnd) str = str.Substring(a + 1, b - a - 1);
+            if(jednoznakowyKoniecWiersza) str = str.Substring(a + 1, b - a - 1);
             else str = str.Substring(a + 2, b - a - 2);
             
-				    piter++;
-				    if (piter > 1)
+				    numerWiersza++;
+				    if (numerWiersza > 1)
 				    {
 					    if (czesc.Length > 0)
 					    {
@@ -397,13 +397,13 @@ namespace PCComm
 			
 			ofd.DefaultExt = ".txt";
       ofd.Filter = "TXT (*.txt)|*.txt|TXT RFM-C2 (*.txt)|*.txt|RAW (*.raw)|*.raw";
-      if (comm.wybranyJezyk == 0) { ofd.FilterIndex = 3; ofd.DefaultExt = ".raw"; }
+      if (comm.wybranyJezyk == JezykKomunikacji.polski) { ofd.FilterIndex = 3; ofd.DefaultExt = ".raw"; }
       //pobierz ostatnio używany format wyboru pliku
       RegistryKey rk = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
-      int rnr = -1;
-      try { rnr = Convert.ToInt16(rk.GetValue("defaultBufferFormat").ToString()); }
+      int zapamietanyFormat = -1;
+      try { zapamietanyFormat = Convert.ToInt16(rk.GetValue("defaultBufferFormat").ToString()); }
       catch { }
-      if (rnr > -1) ofd.FilterIndex = rnr;
+      if (zapamietanyFormat > -1) ofd.FilterIndex = zapamietanyFormat;
       rk.Close();
 			
 			ofd.AddExtension = true;
@@ -414,17 +414,17 @@ namespace PCComm
 			// If the user clicked OK in the dialog, load the selected file in the chosen format.
 			if(ofd.ShowDialog() == DialogResult.OK)
 			{
-        int iterator = ofd.FilterIndex;
+        int wybranyFormat = ofd.FilterIndex;
         string sciezkaPliku = ofd.FileName;
-        if (iterator == 1) wczytajZTXT(sciezkaPliku);
-        else if (iterator == 2) wczytajZTXT_RFM_C2(sciezkaPliku);
-        else if (iterator == 3) wczytajZRAW(sciezkaPliku);
+        if (wybranyFormat == 1) wczytajZTXT(sciezkaPliku);
+        else if (wybranyFormat == 2) wczytajZTXT_RFM_C2(sciezkaPliku);
+        else if (wybranyFormat == 3) wczytajZRAW(sciezkaPliku);
 
         //zapamietaj wybrany typ dla nastepnych odczytów
-        if (iterator > -1)
+        if (wybranyFormat > -1)
         {
           rk = Registry.CurrentUser.OpenSubKey(kluczRejestru, true);
-          rk.SetValue("defaultBufferFormat", iterator.ToString());
+          rk.SetValue("defaultBufferFormat", wybranyFormat.ToString());
           rk.Close();
         }
 			}
@@ -527,15 +527,15 @@ namespace PCComm
     {
       for (int iter = 0; iter < gvLista.RowCount; iter++)
       {
-        gvLista[1, iter].Style.ForeColor = System.Drawing.Color.Black;
+        gvLista[colZarzadzanieRadioNR, iter].Style.ForeColor = System.Drawing.Color.Black;
       }
 
       List<string> powtorzeniaOMSZPoczatkami = new List<string>();
       bool znaleziono = false;
       for (int iter = 0; iter < gvLista.RowCount; iter++)
       {
-        string value = (gvLista[1, iter].Value != null && gvLista[1, iter].Value.ToString().Length == 8) ?
-                        gvLista[1, iter].Value.ToString() : "";
+        string value = (gvLista[colZarzadzanieRadioNR, iter].Value != null && gvLista[colZarzadzanieRadioNR, iter].Value.ToString().Length == 8) ?
+                        gvLista[colZarzadzanieRadioNR, iter].Value.ToString() : "";
          if (value.Length == 8)
          {
             bool doNext = false;
@@ -570,7 +570,7 @@ namespace PCComm
           rekord = rekord.Substring(8, rekord.Length - 8);
           while (rekord.IndexOf(";") > -1)
           {
-            gvLista[1, Convert.ToInt16(rekord.Substring(0, rekord.IndexOf(";")))].Style.ForeColor = System.Drawing.Color.Red;
+            gvLista[colZarzadzanieRadioNR, Convert.ToInt16(rekord.Substring(0, rekord.IndexOf(";")))].Style.ForeColor = System.Drawing.Color.Red;
             rekord = rekord.Remove(0, rekord.IndexOf(";") + 1);
           }
         }
@@ -590,7 +590,7 @@ namespace PCComm
         btPrzelaczSpozaListy.Text = "\\/";
         SpozaListyUkryte = false;
 
-        if(comm.wybranyJezyk != 0) btUnlockReadings.Visible = true;
+        if(comm.wybranyJezyk != JezykKomunikacji.polski) btUnlockReadings.Visible = true;
       }
       else
       {
@@ -788,8 +788,7 @@ namespace PCComm
       }
 
       ushort intzslowo = (ushort)(gr1T1 + ((byte)(gr1T2 << 4)) + (gr2 * 256));
-      byte[] ret = new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
-      return (ret);
+      return new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
     }
 
     private byte[] slowoKonfiguracyjneKomunikatuS2_fw26()
@@ -911,9 +910,7 @@ namespace PCComm
       }
 
       ushort intzslowo = (ushort)(gr1T1 + ((byte)(gr1T2 << 4)) + (gr2 * 256));
-      byte[] ret = new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
-
-      return (ret);
+      return new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
     }    
 
     //wersja FW29
@@ -1049,8 +1046,7 @@ namespace PCComm
       }
 
       ushort intzslowo = (ushort)((gr1T1 & 0x0F) + ((byte)((gr1T2 & 0x0F) << 4)) + (((gr2 & 0x0F) * 256)));
-      byte[] ret = new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
-      return (ret);
+      return new byte[] { (byte)intzslowo, (byte)(intzslowo >> 8) };
     }
 
     #endregion

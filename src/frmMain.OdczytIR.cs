@@ -41,9 +41,9 @@ namespace PCComm
                     sb.Append(Environment.NewLine.ToString());
                 }
 
-                System.IO.StreamWriter obszarWyzerowania = new System.IO.StreamWriter(sciezkaPliku, false, kodowanie);
-                obszarWyzerowania.Write(sb);
-                obszarWyzerowania.Close();
+                System.IO.StreamWriter plikWyjsciowy = new System.IO.StreamWriter(sciezkaPliku, false, kodowanie);
+                plikWyjsciowy.Write(sb);
+                plikWyjsciowy.Close();
             }
         }
 
@@ -346,7 +346,7 @@ namespace PCComm
         private void UstawDomyslneParametryProgramowania()
         {
             BlokadaAktualizacji = true;
-            if (comm.wybranyJezyk == 0)
+            if (comm.wybranyJezyk == JezykKomunikacji.polski)
                 ustawKonfiguracjeWGCiagu(DomyslneParametryPL);
             else
                 ustawKonfiguracjeWGCiagu(DomyslneParametryENIT);
