@@ -357,13 +357,13 @@ namespace PCComm
             openFileDialog1.InitialDirectory = @"C:/";
             Encoding enc = rbUnicode2.Checked ? Encoding.Unicode : Encoding.UTF8;
 
-            if (comm.wybranyJezyk == 0)
+            if (comm.wybranyJezyk == JezykKomunikacji.polski)
             {
                 enc = Encoding.Unicode;
                 if (rbKodowanieImportWin.Checked) enc = Encoding.GetEncoding(1250);
                 if (rbKodowanieImportDOS.Checked) enc = Encoding.GetEncoding(852);
             }
-            else if (comm.wybranyJezyk == 6) // tur
+            else if (comm.wybranyJezyk == JezykKomunikacji.turecki) // tur
             {
                 enc = Encoding.GetEncoding(1254);
             }
@@ -533,13 +533,13 @@ namespace PCComm
 
                     Encoding enc = rbUnicode2.Checked ? Encoding.Unicode : Encoding.UTF8;
 
-                    if (comm.wybranyJezyk == 0)
+                    if (comm.wybranyJezyk == JezykKomunikacji.polski)
                     {
                         enc = Encoding.Unicode;
                         if (rbKodowanieImportWin.Checked) enc = Encoding.GetEncoding(1250);
                         else if (rbKodowanieImportDOS.Checked) enc = Encoding.GetEncoding(852);
                     }
-                    else if (comm.wybranyJezyk == 6) // tur
+                    else if (comm.wybranyJezyk == JezykKomunikacji.turecki) // tur
                     {
                         enc = Encoding.GetEncoding(1254);
                     }
@@ -677,7 +677,7 @@ namespace PCComm
         {
             bool kluczPauza = chPauzaPrzypisan.Checked;
             chPauzaPrzypisan.Checked = true;
-            if (e.ColumnIndex == 4) sortujOdczytyPoNrDomu();
+            if (e.ColumnIndex == colOdczytyNr) sortujOdczytyPoNrDomu();
             chPauzaPrzypisan.Checked = kluczPauza;
         }
 
@@ -685,7 +685,7 @@ namespace PCComm
         {
             bool kluczPauza = chPauzaPrzypisan.Checked;
             chPauzaPrzypisan.Checked = true;
-            if (e.ColumnIndex == 4) sortujListePoNrDomu();
+            if (e.ColumnIndex == colZarzadzanieNr) sortujListePoNrDomu();
             chPauzaPrzypisan.Checked = kluczPauza;
         }
 

@@ -197,14 +197,14 @@ namespace PCComm
 				wycz = null;
 				string[] lines;
 				Encoding kodowanie = System.Text.Encoding.GetEncoding(System.Text.Encoding.Unicode.CodePage);
-				if (comm.wybranyJezyk == 0)
+				if (comm.wybranyJezyk == JezykKomunikacji.polski)
 				{
 					if (rbKodowanieImportWin.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(1250);
 					if (rbKodowanieImportDOS.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(852);
 				}
-				else if (comm.wybranyJezyk == 6)
+				else if (comm.wybranyJezyk == JezykKomunikacji.turecki)
 					kodowanie = System.Text.Encoding.GetEncoding(1254);
 				try
 				{
@@ -350,14 +350,14 @@ namespace PCComm
 			if (gvWspolczynniki.ColumnCount > 0)
 			{
 				Encoding kodowanie = System.Text.Encoding.GetEncoding(System.Text.Encoding.Unicode.CodePage);
-				if (comm.wybranyJezyk == 0)
+				if (comm.wybranyJezyk == JezykKomunikacji.polski)
 				{
 					if (rbKodowanieImportWin.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(1250);
 					if (rbKodowanieImportDOS.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(852);
 				}
-				else if (comm.wybranyJezyk == 6)
+				else if (comm.wybranyJezyk == JezykKomunikacji.turecki)
 					kodowanie = System.Text.Encoding.GetEncoding(1254);
 				String delimiter = ";";
 
