@@ -150,14 +150,14 @@ namespace PCComm
                             if (odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU].ToString().Length > 0)
                             {
                                 wskazanie = przekodujTemperatureSTOU(wskazanie, iLi, badKey, comm.DecodeKey, numerPodzielnika);
-                                odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.wartoscTemperatury((ushort)wskazanie);
+                                odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.wartoscTemperatury(wskazanie);
                                 if (comm.ZamianaBlednychDanychDo23)
                                 {
                                     if (odczytyTab.Rows[j][colSredniaTempKomfortuMiesiecznieSTO13] != null && odczytyTab.Rows[j][colSredniaTempKomfortuMiesiecznieSTO13].ToString().Length > 0)
                                     {
                                         odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = STOU_WG_HISTORII_RADIO(j).ToString();
                                     }
-                                    else odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.PodmianaDanych(Convert.ToDouble(comm.wartoscTemperatury((ushort)wskazanie)));
+                                    else odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.PodmianaDanych(Convert.ToDouble(comm.wartoscTemperatury(wskazanie)));
                                 }
                             }
 
