@@ -8,9 +8,9 @@ namespace PCComm
     {
         private void przekodujOdczytyAktualnymKluczem()
         {
-            bool pauzaWylaczona;
-            if (chPauzaPrzypisan.Checked) pauzaWylaczona = true;
-            else pauzaWylaczona = false;
+            bool pauza;
+            if (chPauzaPrzypisan.Checked) pauza = true;
+            else pauza = false;
             chPauzaPrzypisan.Checked = true;
             byte il = 0;
             byte iLi = 0;
@@ -291,7 +291,7 @@ namespace PCComm
 
                 }
             }
-            chPauzaPrzypisan.Checked = pauzaWylaczona;
+            chPauzaPrzypisan.Checked = pauza;
         }
         private string przekodujLiczbyPodwojne(string liczba_, byte keyCnt, ushort badKey, ushort DecodeKey, uint numerPodzielnika)
         {

@@ -382,9 +382,9 @@ namespace PCComm
                         {
                             if (!text.EndsWith("\r\n")) text += "\r\n";
                             String[] values;
-                            int linia = text.IndexOf("\r\n");
+                            int koniecLinii = text.IndexOf("\r\n");
                             int length = text.Length;
-                            String str = text.Substring(0, linia);
+                            String str = text.Substring(0, koniecLinii);
                             if (text.Length > 0)
                             {
                                 string str1 = str.Replace("\"", "");

@@ -382,9 +382,9 @@ namespace PCComm
 					sb.Remove(sb.Length - 1, 1);
 					sb.Append(Environment.NewLine.ToString());
 				}
-				StreamWriter vyKang = new StreamWriter(sciezkaPliku, false, kodowanie);
-				vyKang.Write(sb);
-				vyKang.Close();
+				StreamWriter plik = new StreamWriter(sciezkaPliku, false, kodowanie);
+				plik.Write(sb);
+				plik.Close();
 			}
 		}
 
@@ -509,8 +509,8 @@ namespace PCComm
 
 		private void btWyswietlZestawDanych_Click(object sender, EventArgs e)
 		{
-			formLegendaTypow wokb = new formLegendaTypow(this);
-			wokb.ShowDialog();
+			formLegendaTypow legenda = new formLegendaTypow(this);
+			legenda.ShowDialog();
 		}
 
 
