@@ -8,9 +8,9 @@ namespace PCComm
     {
         private void przekodujOdczytyAktualnymKluczem()
         {
-            bool pauzaWylaczona;
-            if (chPauzaPrzypisan.Checked) pauzaWylaczona = true;
-            else pauzaWylaczona = false;
+            bool pauza;
+            if (chPauzaPrzypisan.Checked) pauza = true;
+            else pauza = false;
             chPauzaPrzypisan.Checked = true;
             byte il = 0;
             byte iLi = 0;
@@ -150,14 +150,14 @@ namespace PCComm
                             if (odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU].ToString().Length > 0)
                             {
                                 wskazanie = przekodujTemperatureSTOU(wskazanie, iLi, badKey, comm.DecodeKey, numerPodzielnika);
-                                odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.wartoscTemperatury((ushort)wskazanie);
+                                odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.wartoscTemperatury(wskazanie);
                                 if (comm.ZamianaBlednychDanychDo23)
                                 {
                                     if (odczytyTab.Rows[j][colSredniaTempKomfortuMiesiecznieSTO13] != null && odczytyTab.Rows[j][colSredniaTempKomfortuMiesiecznieSTO13].ToString().Length > 0)
                                     {
                                         odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = STOU_WG_HISTORII_RADIO(j).ToString();
                                     }
-                                    else odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.PodmianaDanych(Convert.ToDouble(comm.wartoscTemperatury((ushort)wskazanie)));
+                                    else odczytyTab.Rows[j][colSredniaTempOtoczeniaSTOU] = comm.PodmianaDanych(Convert.ToDouble(comm.wartoscTemperatury(wskazanie)));
                                 }
                             }
 
@@ -291,7 +291,7 @@ namespace PCComm
 
                 }
             }
-            chPauzaPrzypisan.Checked = pauzaWylaczona;
+            chPauzaPrzypisan.Checked = pauza;
         }
         private string przekodujLiczbyPodwojne(string liczba_, byte keyCnt, ushort badKey, ushort DecodeKey, uint numerPodzielnika)
         {
@@ -357,38 +357,38 @@ namespace PCComm
         private string Status(ushort slowoStatusowe)
         {
             System.Text.StringBuilder status = new System.Text.StringBuilder("");
-            byte status__A0 = (byte)((32768 & slowoStatusowe) / 32768);
-            byte status__A1 = (byte)((16384 & slowoStatusowe) / 16384);
-            byte status__A2ii = (byte)((8192 & slowoStatusowe) / 8192);
-            byte status__A3i = (byte)((4096 & slowoStatusowe) / 4096);
-            byte status__B4 = (byte)((2048 & slowoStatusowe) / 2048);
-            byte status__B5 = (byte)((1024 & slowoStatusowe) / 1024);
-            byte status__B5i = (byte)((512 & slowoStatusowe) / 512);
-            byte status__B6 = (byte)((256 & slowoStatusowe) / 256);
+            byte status__G15 = (byte)((32768 & slowoStatusowe) / 32768);
+            byte status__G14 = (byte)((16384 & slowoStatusowe) / 16384);
+            byte status__G13 = (byte)((8192 & slowoStatusowe) / 8192);
+            byte status__G12 = (byte)((4096 & slowoStatusowe) / 4096);
+            byte status__F11 = (byte)((2048 & slowoStatusowe) / 2048);
+            byte status__E10 = (byte)((1024 & slowoStatusowe) / 1024);
+            byte status__E9 = (byte)((512 & slowoStatusowe) / 512);
+            byte status__D8 = (byte)((256 & slowoStatusowe) / 256);
             byte status__C7 = (byte)((128 & slowoStatusowe) / 128);
-            byte status__D8 = (byte)((64 & slowoStatusowe) / 64);
-            byte status__E9 = (byte)((32 & slowoStatusowe) / 32);
-            byte status__EA = (byte)((16 & slowoStatusowe) / 16);
-            byte status__F11 = (byte)((8 & slowoStatusowe) / 8);
-            byte status__G12a = (byte)((4 & slowoStatusowe) / 4);
-            byte status__G13 = (byte)((2 & slowoStatusowe) / 2);
-            byte status__G14 = (byte)((1 & slowoStatusowe) / 1);
-            if (status__A0 == 1) status.Append(",G15");
-            if (status__A1 == 1) status.Append(",G14");
-            if (status__A2ii == 1) status.Append("," + ed("langStatusFW22_G13"));
-            if (status__A3i == 1) status.Append("," + ed("langStatusFW22_G12"));
-            if (status__B4 == 1) status.Append("," + ed("langStatusFW22_F11"));
-            if (status__B5 == 1) status.Append("," + ed("langStatusFW22_E10"));
-            if (status__B5i == 1) status.Append("," + ed("langStatusFW22_E9"));
-            if (status__B6 == 1) status.Append("," + ed("langStatusD8"));
+            byte status__B6 = (byte)((64 & slowoStatusowe) / 64);
+            byte status__B5 = (byte)((32 & slowoStatusowe) / 32);
+            byte status__B4 = (byte)((16 & slowoStatusowe) / 16);
+            byte status__B3 = (byte)((8 & slowoStatusowe) / 8);
+            byte status__A2 = (byte)((4 & slowoStatusowe) / 4);
+            byte status__A1 = (byte)((2 & slowoStatusowe) / 2);
+            byte status__A0 = (byte)((1 & slowoStatusowe) / 1);
+            if (status__G15 == 1) status.Append(",G15");
+            if (status__G14 == 1) status.Append(",G14");
+            if (status__G13 == 1) status.Append("," + ed("langStatusFW22_G13"));
+            if (status__G12 == 1) status.Append("," + ed("langStatusFW22_G12"));
+            if (status__F11 == 1) status.Append("," + ed("langStatusFW22_F11"));
+            if (status__E10 == 1) status.Append("," + ed("langStatusFW22_E10"));
+            if (status__E9 == 1) status.Append("," + ed("langStatusFW22_E9"));
+            if (status__D8 == 1) status.Append("," + ed("langStatusD8"));
             if (status__C7 == 1) status.Append("," + ed("langStatusC7"));
-            if (status__D8 == 1) status.Append("," + ed("langStatusB6"));
-            if (status__E9 == 1) status.Append("," + ed("langStatusB5"));
-            if (status__EA == 1) status.Append("," + ed("langStatusB4"));
-            if (status__F11 == 1) status.Append("," + ed("langStatusB3"));
-            if (status__G12a == 1) status.Append(",A2");
-            if (status__G13 == 1) status.Append("," + ed("langStatusA1"));
-            if (status__G14 == 1) status.Append("," + ed("langStatusA0"));
+            if (status__B6 == 1) status.Append("," + ed("langStatusB6"));
+            if (status__B5 == 1) status.Append("," + ed("langStatusB5"));
+            if (status__B4 == 1) status.Append("," + ed("langStatusB4"));
+            if (status__B3 == 1) status.Append("," + ed("langStatusB3"));
+            if (status__A2 == 1) status.Append(",A2");
+            if (status__A1 == 1) status.Append("," + ed("langStatusA1"));
+            if (status__A0 == 1) status.Append("," + ed("langStatusA0"));
             if (status.Length > 0) status.Remove(0, 1);
             else status = new System.Text.StringBuilder("OK");
             return status.ToString();

@@ -197,14 +197,14 @@ namespace PCComm
 				wycz = null;
 				string[] lines;
 				Encoding kodowanie = System.Text.Encoding.GetEncoding(System.Text.Encoding.Unicode.CodePage);
-				if (comm.wybranyJezyk == 0)
+				if (comm.wybranyJezyk == JezykKomunikacji.polski)
 				{
 					if (rbKodowanieImportWin.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(1250);
 					if (rbKodowanieImportDOS.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(852);
 				}
-				else if (comm.wybranyJezyk == 6)
+				else if (comm.wybranyJezyk == JezykKomunikacji.turecki)
 					kodowanie = System.Text.Encoding.GetEncoding(1254);
 				try
 				{
@@ -350,14 +350,14 @@ namespace PCComm
 			if (gvWspolczynniki.ColumnCount > 0)
 			{
 				Encoding kodowanie = System.Text.Encoding.GetEncoding(System.Text.Encoding.Unicode.CodePage);
-				if (comm.wybranyJezyk == 0)
+				if (comm.wybranyJezyk == JezykKomunikacji.polski)
 				{
 					if (rbKodowanieImportWin.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(1250);
 					if (rbKodowanieImportDOS.Checked)
 						kodowanie = System.Text.Encoding.GetEncoding(852);
 				}
-				else if (comm.wybranyJezyk == 6)
+				else if (comm.wybranyJezyk == JezykKomunikacji.turecki)
 					kodowanie = System.Text.Encoding.GetEncoding(1254);
 				String delimiter = ";";
 
@@ -382,9 +382,9 @@ namespace PCComm
 					sb.Remove(sb.Length - 1, 1);
 					sb.Append(Environment.NewLine.ToString());
 				}
-				StreamWriter vyKang = new StreamWriter(sciezkaPliku, false, kodowanie);
-				vyKang.Write(sb);
-				vyKang.Close();
+				StreamWriter plik = new StreamWriter(sciezkaPliku, false, kodowanie);
+				plik.Write(sb);
+				plik.Close();
 			}
 		}
 
@@ -509,8 +509,8 @@ namespace PCComm
 
 		private void btWyswietlZestawDanych_Click(object sender, EventArgs e)
 		{
-			formLegendaTypow wokb = new formLegendaTypow(this);
-			wokb.ShowDialog();
+			formLegendaTypow legenda = new formLegendaTypow(this);
+			legenda.ShowDialog();
 		}
 
 
