@@ -112,15 +112,15 @@ namespace PCComm {
                 formaProgres.progressBar1.Value = 20;
                 Application.DoEvents();
 
-                if (File.Exists(folderPlikowWelnoTix + "\\GE7Tool_version.txt"))
-                    File.Delete(folderPlikowWelnoTix + "\\GE7Tool_version.txt");
+                if (File.Exists(folderAktualizacji + "\\GE7Tool_version.txt"))
+                    File.Delete(folderAktualizacji + "\\GE7Tool_version.txt");
 
                 // IE8.0 pozwala uzyskac plik bez pobranego przez nas content.htm
 
                 webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
                 webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "GE7Tool_version.txt"),
-                    folderPlikowWelnoTix + "\\GE7Tool_version.txt");
+                    folderAktualizacji + "\\GE7Tool_version.txt");
             } catch (System.Net.WebException w) { MessageBox.Show("error: " + w.ToString()); } finally {
                 formaProgres.Hide();
             }
@@ -176,7 +176,7 @@ namespace PCComm {
                 (pr).StartInfo.FileName = "msiexec.exe";
                 // bez katalogu roboczego i ze ścieżką w cudzysłowie: Mono zamienia w katalogu '\' na '/' (takiego nie ma),
                 // a argumenty dzieli jak powłoka, gubiąc '\' poza cudzysłowem
-                (pr).StartInfo.Arguments = "/package \"" + folderPlikowWelnoTix + "\\GE7Tool.msi\"";
+                (pr).StartInfo.Arguments = "/package \"" + folderAktualizacji + "\\GE7Tool.msi\"";
                 pr.Start();
 
                 // ustawiam rodzaj sciagania na zmiany
@@ -190,15 +190,15 @@ namespace PCComm {
                     formaProgres.Refresh();
 
                     // usunięcie poprzednich plików
-                    if (File.Exists(folderPlikowWelnoTix + "\\release.txt"))
-                        File.Delete(folderPlikowWelnoTix + "\\release.txt");
+                    if (File.Exists(folderAktualizacji + "\\release.txt"))
+                        File.Delete(folderAktualizacji + "\\release.txt");
 
                     // IE8.0 pozwala uzyskac plik bez pobranego przez nas content.htm
 
                     webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
                     webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "release.txt"),
-                        folderPlikowWelnoTix + "\\release.txt");
+                        folderAktualizacji + "\\release.txt");
                 } catch (System.Net.WebException w) { MessageBox.Show("błąd: " + w.ToString()); } finally {
                     formaProgres.Hide();
                 }
@@ -209,7 +209,7 @@ namespace PCComm {
                 // uruchamiam notatnik z pobranym plikiem release.txt
                 System.Diagnostics.Process pr = new System.Diagnostics.Process();
                 (pr).StartInfo.FileName = "notepad.exe";
-                (pr).StartInfo.Arguments = " \"" + folderPlikowWelnoTix + "\\release.txt\"";
+                (pr).StartInfo.Arguments = " \"" + folderAktualizacji + "\\release.txt\"";
                 pr.Start();
 
                 // zamykam aplikację bieżąca.
@@ -219,7 +219,7 @@ namespace PCComm {
 
                 System.IO.StreamReader fr;
                 try {
-                    fr = new System.IO.StreamReader(folderPlikowWelnoTix + "\\GE7Tool_version.txt");
+                    fr = new System.IO.StreamReader(folderAktualizacji + "\\GE7Tool_version.txt");
                     // try 
                     try {
                         // w pierwszej lini odczytany został kod aktualizacji
@@ -284,14 +284,14 @@ namespace PCComm {
 
                                         // usunięcie poprzediego pliku - tak aby za kazdym razem byl pobierany plik ze serwera
 
-                                        if (File.Exists(folderPlikowWelnoTix + "\\GE7Tool.msi"))
-                                            File.Delete(folderPlikowWelnoTix + "\\GE7Tool.msi");
+                                        if (File.Exists(folderAktualizacji + "\\GE7Tool.msi"))
+                                            File.Delete(folderAktualizacji + "\\GE7Tool.msi");
 
                                         // IE8.0 pozwala uzyskac plik bez pobranego przez nas content.htm
                                         webClient.Headers.Add("User-Agent", "Mozilla/4.0 (compatible; MSIE 8.0)");
 
                                         webClient.DownloadFileAsync(new Uri((comm.wybranyJezyk == JezykKomunikacji.polski ? update_patch_pl : update_patch_en) + "GE7Tool.msi"),
-                                            folderPlikowWelnoTix + "\\GE7Tool.msi");
+                                            folderAktualizacji + "\\GE7Tool.msi");
                                     } catch (System.Net.WebException w2) { MessageBox.Show("błąd: " + w2.ToString()); } finally {
                                         formaProgres.Hide();
                                     }

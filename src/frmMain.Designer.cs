@@ -6,7 +6,7 @@ namespace PCComm
 		public frmMain()
 		{
 			InitializeComponent();
-			t.Start();
+			watekEkranuStartowego.Start();
 		}
 		protected override void Dispose(bool disposing)
 		{
@@ -583,7 +583,7 @@ namespace PCComm
 			this.btKompletnoscNaPrawo = new System.Windows.Forms.Button();
 			this.btKompletnoscNaLewo = new System.Windows.Forms.Button();
 			this.labWersjaProgramu = new System.Windows.Forms.Label();
-			this.label10 = new System.Windows.Forms.Label();
+			this.labStronaWww = new System.Windows.Forms.Label();
 			this.grParametryProgramu = new System.Windows.Forms.GroupBox();
 			this.labJezyk = new System.Windows.Forms.Label();
 			this.rbPolski = new System.Windows.Forms.RadioButton();
@@ -622,7 +622,7 @@ namespace PCComm
 			this.groupLog = new System.Windows.Forms.GroupBox();
 			this.btWlaczLog = new System.Windows.Forms.Button();
 			this.tbSciezkaPlikuLoga = new System.Windows.Forms.TextBox();
-			this.numericUpDown1 = new System.Windows.Forms.NumericUpDown();
+			this.nudInterwalLoga = new System.Windows.Forms.NumericUpDown();
 			this.labOstatniZapisLoga = new System.Windows.Forms.Label();
 			this.groupBoxOMSKeyGen = new System.Windows.Forms.GroupBox();
 			this.tbSerialNo = new System.Windows.Forms.TextBox();
@@ -3231,11 +3231,11 @@ namespace PCComm
 			this.labWersjaProgramu.Size = new System.Drawing.Size(180, 17);
 			this.labWersjaProgramu.Text = "labWersjaProgramu";
 			this.tabOProgramie.Controls.Add(this.labWersjaProgramu);
-			this.label10.Name = "label10";
-			this.label10.Location = new System.Drawing.Point(192, 6);
-			this.label10.Size = new System.Drawing.Size(180, 17);
-			this.label10.Text = "Strona www";
-			this.tabOProgramie.Controls.Add(this.label10);
+			this.labStronaWww.Name = "labStronaWww";
+			this.labStronaWww.Location = new System.Drawing.Point(192, 6);
+			this.labStronaWww.Size = new System.Drawing.Size(180, 17);
+			this.labStronaWww.Text = "Strona www";
+			this.tabOProgramie.Controls.Add(this.labStronaWww);
 			this.grParametryProgramu.Name = "grParametryProgramu";
 			this.grParametryProgramu.Location = new System.Drawing.Point(378, 6);
 			this.grParametryProgramu.Size = new System.Drawing.Size(620, 106);
@@ -3420,10 +3420,10 @@ namespace PCComm
 			this.tbSciezkaPlikuLoga.Location = new System.Drawing.Point(162, 22);
 			this.tbSciezkaPlikuLoga.Size = new System.Drawing.Size(150, 20);
 			this.groupLog.Controls.Add(this.tbSciezkaPlikuLoga);
-			this.numericUpDown1.Name = "numericUpDown1";
-			this.numericUpDown1.Location = new System.Drawing.Point(318, 22);
-			this.numericUpDown1.Size = new System.Drawing.Size(80, 20);
-			this.groupLog.Controls.Add(this.numericUpDown1);
+			this.nudInterwalLoga.Name = "nudInterwalLoga";
+			this.nudInterwalLoga.Location = new System.Drawing.Point(318, 22);
+			this.nudInterwalLoga.Size = new System.Drawing.Size(80, 20);
+			this.groupLog.Controls.Add(this.nudInterwalLoga);
 			this.labOstatniZapisLoga.Name = "labOstatniZapisLoga";
 			this.labOstatniZapisLoga.Location = new System.Drawing.Point(404, 22);
 			this.labOstatniZapisLoga.Size = new System.Drawing.Size(180, 17);
@@ -3547,9 +3547,9 @@ namespace PCComm
 			this.nudMocGrzejnika.Maximum = this.nudMocReferencyjna.Maximum = 100000;
 			this.nudMocReferencyjna.Minimum = 1;
 			this.nudOkresPracyUrzadzenia.Maximum = 30;
-			this.numericUpDown1.Minimum = 1;
-			this.numericUpDown1.Maximum = 86400;
-			this.numericUpDown1.Value = 60;
+			this.nudInterwalLoga.Minimum = 1;
+			this.nudInterwalLoga.Maximum = 86400;
+			this.nudInterwalLoga.Value = 60;
 			this.tbKey1.MaxLength = this.tbKey2.MaxLength = this.tbKey3.MaxLength = 4;
 			this.tbKey4.MaxLength = 6;
 			this.gvLista.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
@@ -3635,7 +3635,7 @@ namespace PCComm
 			this.btPrzywrocKonfiguracjeSzerokosciKolumn.Click += this.btPrzywrocKonfiguracjeSzerokosciKolumn_Click;
 			this.btBufferLoad.Click += this.btBufferLoad_Click;
 			this.btBufferSave.Click += this.btBufferSave_Click;
-			this.btZapiszBufor.Click += this.vtZapiszBufor_Click;
+			this.btZapiszBufor.Click += this.btZapiszBufor_Click;
 			this.btLoad.Click += this.btLoad_Click;
 			this.btRecalculateTU.Click += this.btRecalculateTU_Click;
 			this.cbSpisUlic.Click += this.cbSpisUlic_Click;
@@ -3655,8 +3655,8 @@ namespace PCComm
 			this.gvOdczytIR.DoubleClick += this.gvOdczytIR_DoubleClick;
 			this.gvOdczytIR.RowsAdded += this.gvOdczytIR_RowsAdded;
 			this.gvOdczytIR.RowsRemoved += this.gvOdczytIR_RowsRemoved;
-			this.btOdczytIR.Click += this.button6_Click;
-			this.btZapiszIRDoPliku.Click += this.button5_Click;
+			this.btOdczytIR.Click += this.btOdczytIR_Click;
+			this.btZapiszIRDoPliku.Click += this.btZapiszIRDoPliku_Click;
 			this.btZapiszGvOdczytyIR.Click += this.btZapiszGvOdczytyIR_Click;
 			this.chWyswietlajZProgramowania.CheckedChanged += this.chWyswietlajZProgramowania_CheckedChanged;
 			this.btProgramujZOknaIR.Click += this.btDevIRReadingsTests_Click;
@@ -3678,7 +3678,7 @@ namespace PCComm
 			this.btSaveOMSkeysIntoTheFile.Click += this.btSaveOMSkeysIntoTheFile_Click;
 			this.btZapiszListe.Click += this.btZapiszListe_Click;
 			this.btZapisz.Click += this.btZapisz_Click;
-			this.btNowaLista.Click += this.btNowaLista_Click_1;
+			this.btNowaLista.Click += this.btNowaLista_Click;
 			this.btDodajWodomierz.Click += this.btDodajWodomierz_Click;
 			this.btEdytuj.Click += this.btEdytuj_Click;
 			this.btUsunWodomierz.Click += this.btUsunWodomierz_Click;
@@ -3711,7 +3711,7 @@ namespace PCComm
 			this.btZapiszWybranaKonfiguracjeDoPliku.Click += this.btZapiszWybranaKonfiguracjeDoPliku_Click;
 			this.btDodajKonfiguracjeZPliku.Click += this.btDodajKonfiguracjeZPliku_Click;
 			this.btZapamietajParametry.Click += this.btZapamietajParametry_Click;
-			this.btPrzywrocDomyslneParametryProgramowania.Click += this.brPrzywrocDomyslneParametryProgramowania_Click;
+			this.btPrzywrocDomyslneParametryProgramowania.Click += this.btPrzywrocDomyslneParametryProgramowania_Click;
 			this.rbRadio.CheckedChanged += this.rbOpto_CheckedChanged;
 			this.rbOpto.CheckedChanged += this.rbOpto_CheckedChanged;
 			this.rbOMS.CheckedChanged += this.rbOpto_CheckedChanged;
@@ -3784,7 +3784,7 @@ namespace PCComm
 			this.gvPodglad.ColumnHeaderMouseClick += this.gvPodglad_ColumnHeaderMouseClick;
 			this.btImportPodglad.Click += this.btImportPodglad_Click;
 			this.btPrzerzucDoListy.Click += this.btPrzerzucDoListy_Click;
-			this.nudWielkoscBufora.ValueChanged += this.numericUpDown1_ValueChanged;
+			this.nudWielkoscBufora.ValueChanged += this.nudWielkoscBufora_ValueChanged;
 			this.btZapiszLog.Click += this.btZapiszLog_Click;
 			this.btWybierzFolderLogow.Click += this.btWybierzFolderLogow_Click;
 			this.nudKluczDeszyfrujacyOdczyty.Enter += this.nudKluczDeszyfrujacyOdczyty_Enter;
@@ -3793,27 +3793,27 @@ namespace PCComm
 			this.btReadingsKeyUnlock.Click += this.btReadingsKeyUnlock_Click;
 			this.btPrzekodujOdczyty.Click += this.btPrzekodujOdczyty_Click;
 			this.tbKeyAES.Leave += this.tbKeyAES_Leave;
-			this.tbKeyAES.TextChanged += this.textBox1_TextChanged;
+			this.tbKeyAES.TextChanged += this.tbKeyAES_TextChanged;
 			this.chIndywidualneKluczeAES.CheckedChanged += this.chIndywidualneKluczeAES_CheckedChanged;
 			this.btWybierzPlikKluczyAES.Click += this.btWybierzPlikKluczyAES_Click;
 			this.btDoczytajKluczeZPliku.Click += this.btDoczytajKluczeZPliku_Click;
 			this.devDecodeTest.Click += this.devDecodeTest_Click;
-			this.btPodajCzas.Click += this.button4_Click;
+			this.btPodajCzas.Click += this.btPodajCzas_Click;
 			this.btPodajDate.Click += this.btPodajDate_Click;
-			this.btTestCRC.Click += this.button4_Click_4;
+			this.btTestCRC.Click += this.btTestCRC_Click;
 			this.btDEV_alloc_list.Click += this.btDEV_alloc_list_Click;
 			this.btGetPrompt.Click += this.btGetPrompt_Click;
 			this.lbExportAll.DoubleClick += this.lbExportAll_DoubleClick;
 			this.lbExportSelected.DoubleClick += this.lbExportSelected_DoubleClick;
 			this.lbExportSelected.SelectedIndexChanged += this.lbExportSelected_SelectedIndexChanged;
-			this.btNaPrawo.Click += this.button4_Click_2;
+			this.btNaPrawo.Click += this.btNaPrawo_Click;
 			this.btNaLewo.Click += this.btNaLewo_Click;
 			this.btDoGory.Click += this.btDoGory_Click;
 			this.btWDol.Click += this.btWDol_Click;
-			this.btZastosujKolumny.Click += this.button4_Click_1;
+			this.btZastosujKolumny.Click += this.btZastosujKolumny_Click;
 			this.btKompletnoscNaPrawo.Click += this.btKompletnoscNaPrawo_Click;
 			this.btKompletnoscNaLewo.Click += this.btKompletnoscNaLewo_Click;
-			this.label10.Click += this.label10_Click;
+			this.labStronaWww.Click += this.labStronaWww_Click;
 			this.btZapiszUstawienia.Click += this.btZapiszUstawienia_Click_1;
 			this.btWyloguj.Click += this.btWyloguj_Click;
 			this.btZarzadzanieUzytkownikami.Click += this.btZarzadzanieUzytkownikami_Click;
@@ -3826,14 +3826,14 @@ namespace PCComm
 			this.devPodajDate.Click += this.devPodajDate_Click;
 			this.btWyjscieAwaryjne.Click += this.btWyjscieAwaryjne_Click;
 			this.btWlaczLog.Click += this.btWlaczLog_Click;
-			this.numericUpDown1.ValueChanged += this.numericUpDown1_ValueChanged_1;
+			this.nudInterwalLoga.ValueChanged += this.nudInterwalLoga_ValueChanged;
 			this.btOMSKeyGenerate.Click += this.btOMSKeyGenerate_Click;
 			this.btDecodeReading.Click += this.btDecodeReading_Click;
 			this.gvWspolczynniki.SelectionChanged += this.gvWspolczynniki_SelectionChanged;
 			this.btWspolczynnikiWczytajSpis.Click += this.btWspolczynnikiWczytajSpis_Click;
 			this.btWspolczynnikiZapiszSpis.Click += this.btWspolczynnikiZapiszSpis_Click;
 			this.btWspolczynnikiProgramuj.Click += this.btWspolczynnikiProgramuj_Click;
-			this.btResetOpenAlarm.Click += this.brResetOpenAlarm_Click;
+			this.btResetOpenAlarm.Click += this.btResetOpenAlarm_Click;
 			this.ClientSize = new System.Drawing.Size(1280, 680);
 			this.Name = "frmMain";
 			this.Text = "GE7Tool";
@@ -4403,7 +4403,7 @@ namespace PCComm
 		internal System.Windows.Forms.Button btKompletnoscNaPrawo;
 		internal System.Windows.Forms.Button btKompletnoscNaLewo;
 		internal System.Windows.Forms.Label labWersjaProgramu;
-		internal System.Windows.Forms.Label label10;
+		internal System.Windows.Forms.Label labStronaWww;
 		internal System.Windows.Forms.GroupBox grParametryProgramu;
 		internal System.Windows.Forms.Label labJezyk;
 		internal System.Windows.Forms.RadioButton rbPolski;
@@ -4442,7 +4442,7 @@ namespace PCComm
 		internal System.Windows.Forms.GroupBox groupLog;
 		internal System.Windows.Forms.Button btWlaczLog;
 		internal System.Windows.Forms.TextBox tbSciezkaPlikuLoga;
-		internal System.Windows.Forms.NumericUpDown numericUpDown1;
+		internal System.Windows.Forms.NumericUpDown nudInterwalLoga;
 		internal System.Windows.Forms.Label labOstatniZapisLoga;
 		internal System.Windows.Forms.GroupBox groupBoxOMSKeyGen;
 		internal System.Windows.Forms.TextBox tbSerialNo;

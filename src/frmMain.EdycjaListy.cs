@@ -315,7 +315,7 @@ namespace PCComm
 			}
 		}
 
-		private void btNowaLista_Click_1(object sender, EventArgs e)
+		private void btNowaLista_Click(object sender, EventArgs e)
 		{
 			if (plikAktualnejListy.Length > 0)
 			{

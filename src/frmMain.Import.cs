@@ -249,7 +249,7 @@ namespace PCComm
 
         }
 
-        private void button4_Click_1(object sender, EventArgs e)
+        private void btZastosujKolumny_Click(object sender, EventArgs e)
         {
             UstawKolumnyOdczytow();
         }
@@ -301,7 +301,7 @@ namespace PCComm
             }
         }
 
-        private void button4_Click_2(object sender, EventArgs e)
+        private void btNaPrawo_Click(object sender, EventArgs e)
         {
             NaPrawo(lbExportAll, lbExportSelected);
         }
@@ -322,7 +322,7 @@ namespace PCComm
 
         private void lbExportAll_DoubleClick(object sender, EventArgs e)
         {
-            button4_Click_2(sender, e);
+            btNaPrawo_Click(sender, e);
         }
 
         private void lbExportSelected_SelectedIndexChanged(object sender, EventArgs e)
@@ -729,7 +729,7 @@ namespace PCComm
             comm.typRadia = 0;
         }
 
-        private void numericUpDown1_ValueChanged(object sender, EventArgs e)
+        private void nudWielkoscBufora_ValueChanged(object sender, EventArgs e)
         {
             comm.rozmiarBufora = Convert.ToUInt16(nudWielkoscBufora.Value);
         }

@@ -168,7 +168,7 @@ namespace PCComm
             chSzyfrowanieFW26.Checked = chSzyfrowanieFW26_.Checked;
         }
 
-        private void brResetOpenAlarm_Click(object sender, EventArgs e)
+        private void btResetOpenAlarm_Click(object sender, EventArgs e)
         {
             if (comm.PortIRIsClosed() == false)
             {

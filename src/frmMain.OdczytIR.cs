@@ -338,7 +338,7 @@ namespace PCComm
         }
 
         
-        private void brPrzywrocDomyslneParametryProgramowania_Click(object sender, EventArgs e)
+        private void btPrzywrocDomyslneParametryProgramowania_Click(object sender, EventArgs e)
         {
             UstawDomyslneParametryProgramowania();
         }

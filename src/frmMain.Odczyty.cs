@@ -721,7 +721,7 @@ namespace PCComm
 				sz=null;
 			}
 		}
-		private void vtZapiszBufor_Click(object sender, System.EventArgs e)
+		private void btZapiszBufor_Click(object sender, System.EventArgs e)
 		{
 			SaveFileDialog sz=new SaveFileDialog();
 			sz.DefaultExt = "csv";

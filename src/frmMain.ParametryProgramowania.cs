@@ -164,7 +164,7 @@ namespace PCComm
             return moc;
             }
 
-        private byte dniTykodniaRKP()
+        private byte dniTygodniaRKP()
             {
             byte dzienTyg = 4;
                 if (cbRKPdnitygodnia.Text.CompareTo(ed("langDniTygodniaCodziennie")) == 0) dzienTyg = 6;
@@ -177,7 +177,7 @@ namespace PCComm
             return dzienTyg;
             }
 
-        private byte dniTykodniaRKR()
+        private byte dniTygodniaRKR()
             {
             byte dzienTyg = 4;
                 if (cbRKRdnitygodnia.Text.CompareTo(ed("langDniTygodniaCodziennie")) == 0) dzienTyg = 6;

@@ -674,7 +674,7 @@ namespace PCComm
 			tbReading.Text = ((double)decodeResult / 10).ToString();
 		}
 
-		private void label10_Click(object sender, System.EventArgs e)
+		private void labStronaWww_Click(object sender, System.EventArgs e)
 		{
 			System.Diagnostics.Process.Start("http://www.manufacturer.example");
 		}
@@ -881,9 +881,9 @@ namespace PCComm
 			labOstatniZapisLoga.Text = "Last write: " + DateTime.Now.ToLongTimeString();
 		}
 
-		private void numericUpDown1_ValueChanged_1(object sender, EventArgs e)
+		private void nudInterwalLoga_ValueChanged(object sender, EventArgs e)
 		{
-			LogOdczytow.Interval = (int)(numericUpDown1.Value * 1000);
+			LogOdczytow.Interval = (int)(nudInterwalLoga.Value * 1000);
 		}
 
 		private void LogOdczytow_Tick(object sender, EventArgs e)
@@ -917,7 +917,7 @@ namespace PCComm
 			try
 			{
 				ilosc_AutoOdczytow++;
-				button6_Click(sender, e);
+				btOdczytIR_Click(sender, e);
 			tbAutoReadStatus.Text = "#" + ilosc_AutoOdczytow.ToString() + ": " + DateTime.Now.ToLongTimeString() + "." + DateTime.Now.Millisecond.ToString("D3");
 			}
 			catch

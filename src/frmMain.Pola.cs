@@ -133,7 +133,7 @@ namespace PCComm
 		internal string wersja = "";
 		internal string plikBufora = "";
 		internal string domyslnyFolderLogow = "";
-		internal string folderPlikowWelnoTix = "";
+		internal string folderAktualizacji = "";
 		internal string update_patch_pl = System.Configuration.ConfigurationManager.AppSettings["update_patch_pl"] ?? "";
 		internal string update_patch_en = System.Configuration.ConfigurationManager.AppSettings["update_patch_en"] ?? "";
 		internal NewWebClient webClient = new NewWebClient();
@@ -177,7 +177,7 @@ namespace PCComm
 		internal int indeksKolumnaTemperaturaATT = 36;
 		internal string status_26_D8 = "";
 		// watek ekranu startowego, zatrzymywany po zaladowaniu programu
-		internal Thread t = new Thread(() => Thread.Sleep(Timeout.Infinite)) { IsBackground = true };
+		internal Thread watekEkranuStartowego = new Thread(() => Thread.Sleep(Timeout.Infinite)) { IsBackground = true };
 		internal System.Media.SystemSound successSound = System.Media.SystemSounds.Asterisk;
 	}
 }

@@ -64,7 +64,7 @@ namespace PCComm
 							dodaj(fw29 ? slowoKonfiguracyjneKomunikatuS2_fw29() : slowoKonfiguracyjneKomunikatuS2_fw26());
 						dodaj(okresTransmisjiRKR(), godzinaRozpoczeciaTransmisjiRKR(), godzinaZakonczeniaTransmisjiRKR(),
 							new byte[] { dzienRozpoczeciaTransmisjiRKR(), dzienZakonczeniaTransmisjiRKR() },
-							fw1 ? miesiaceRKR() : miesiaceRKR_fw22(), new byte[] { dniTykodniaRKR(), mocNadajnikaRKR() });
+							fw1 ? miesiaceRKR() : miesiaceRKR_fw22(), new byte[] { dniTygodniaRKR(), mocNadajnikaRKR() });
 						break;
 					case 'P':
 						if (stare)
@@ -75,7 +75,7 @@ namespace PCComm
 							dodaj(fw29 ? slowoKonfiguracyjneKomunikatuS1_fw29() : slowoKonfiguracyjneKomunikatuS1_fw26());
 						dodaj(okresTransmisjiRKP(), godzinaRozpoczeciaTransmisjiRKP(), godzinaZakonczeniaTransmisjiRKP(),
 							new byte[] { dzienRozpoczeciaTransmisjiRKP(), dzienZakonczeniaTransmisjiRKP() },
-							miesiaceRKP(), new byte[] { dniTykodniaRKP(), mocNadajnikaRKP() });
+							miesiaceRKP(), new byte[] { dniTygodniaRKP(), mocNadajnikaRKP() });
 						break;
 					case 'W':
 						if (stare)

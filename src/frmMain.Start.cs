@@ -41,7 +41,7 @@ namespace PCComm
 			
 			if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\Updates")) Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\Updates");
 			if (!Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\Updates\GE7Tool")) Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\Updates\GE7Tool");
-			folderPlikowWelnoTix = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\Updates\GE7Tool";
+			folderAktualizacji = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Giacomini\Updates\GE7Tool";
 
 			ustawDomyslnyPlikKluczyAES();
 			
@@ -435,7 +435,7 @@ namespace PCComm
 
 				}
 			}
-			t.Abort();
+			watekEkranuStartowego.Abort();
 			this.Activate();
 			
 			klucz2 = Registry.CurrentUser.OpenSubKey(kluczRejestru);

@@ -299,7 +299,7 @@ namespace PCComm
 
     private void frmMain_Shown(object sender, EventArgs e)
     {
-      t.Abort();
+      watekEkranuStartowego.Abort();
       Activate();
     }
 

@@ -121,7 +121,7 @@ namespace PCComm
 
 		}
 
-		private void textBox1_TextChanged(object sender, EventArgs e)
+		private void tbKeyAES_TextChanged(object sender, EventArgs e)
 		{
 			int i = 0;
 			while (i < tbKeyAES.Text.Length)

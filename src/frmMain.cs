@@ -70,7 +70,7 @@ namespace PCComm
             if (e.ColumnIndex == 4)
                 sortujPodgladPoNrDomu();
         }
-        private void button4_Click(object sender, EventArgs e)
+        private void btPodajCzas_Click(object sender, EventArgs e)
         {
             labDevStart.Text = comm.PodajCzas((uint)42000);
         }        
@@ -106,7 +106,7 @@ namespace PCComm
                 rtbDisplay.ScrollToCaret();
             }
         }
-        private void button4_Click_4(object sender, EventArgs e)
+        private void btTestCRC_Click(object sender, EventArgs e)
         {
             byte[]dataTransmited = {0x0B, 0x61, 0x99, 0x99, 0x99 ,0x90 ,0x20 ,0x08 ,0xE8 ,0x5B ,0x73, 0x6C};
             byte[] temp1 = { 0x0B, 0x61, 0x44, 0x44, 0x44, 0x10, 0x20, 0x08, 0x0E, 0x5A, 0x33, 0xED };
@@ -115,7 +115,7 @@ namespace PCComm
 
         #endregion simpleFunctions
 
-        #region ignerFunctions
+        #region imperfectFunctions
 
         
         private void frmMain_Activated(object sender, EventArgs e)
@@ -351,7 +351,7 @@ namespace PCComm
             }
 		}
 
-        private void button5_Click(object sender, EventArgs e)
+        private void btZapiszIRDoPliku_Click(object sender, EventArgs e)
         {
             SaveFileDialog fileDialog = new System.Windows.Forms.SaveFileDialog();
             fileDialog.DefaultExt = "csv";
@@ -441,7 +441,7 @@ namespace PCComm
 			}
 		}
 
-		private void button6_Click(object sender, System.EventArgs e)
+		private void btOdczytIR_Click(object sender, System.EventArgs e)
 		{
 			if (!comm.PortIRIsClosed())
 			{

@@ -273,7 +273,7 @@ namespace GE7Tool.Tests
 			string log = Plik("log.csv");
 			okno.btWlaczLog.PerformClick();
 			Assert.EndsWith("Log time", File.ReadAllLines(log, System.Text.Encoding.GetEncoding(1250))[0]);
-			okno.numericUpDown1.Value = 1;
+			okno.nudInterwalLoga.Value = 1;
 			Czekaj(() => File.ReadAllLines(log).Length > 5);
 			string[] wiersz = File.ReadAllLines(log, System.Text.Encoding.GetEncoding(1250))[1].Split(';');
 			Assert.Equal(new[] { "W-1", "00054321" }, wiersz.Take(2));

@@ -34,7 +34,7 @@ namespace GE7Tool.Tests
 			frmMain okno = NoweOkno();
 			okno.Show();
 			okno.plikBufora = folder + "bufor.buff";
-			okno.folderPlikowWelnoTix = folder + "upd";
+			okno.folderAktualizacji = folder + "upd";
 			return okno;
 		}
 
@@ -204,7 +204,7 @@ namespace GE7Tool.Tests
 					typeof(frmMain).GetMethod("sprawdz_nowsza_wersje", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(okno, null);
 					Assert.False(okno.IsDisposed);
 					Czekaj(() => okno.IsDisposed);
-					Assert.Equal(wersja, File.ReadAllText(okno.folderPlikowWelnoTix + "\\GE7Tool_version.txt").Trim());
+					Assert.Equal(wersja, File.ReadAllText(okno.folderAktualizacji + "\\GE7Tool_version.txt").Trim());
 				}
 				Assert.Equal(new[] { frmMain.ed("langWykrytoNowszaWersje") + " (9.0.0.0), " + frmMain.ed("langCzyPobracIUruchomicInstalator") }, komunikaty);
 
