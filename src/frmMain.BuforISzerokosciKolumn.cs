@@ -286,7 +286,7 @@ namespace PCComm
         if (sfd.ShowDialog() == DialogResult.OK)
         {
           comm.OdczytZapisBufora = true;
-          StringBuilder sb = new StringBuilder("GE7Tool buffer RAW " + DateTime.Now.ToString() + Environment.NewLine.ToString());
+          StringBuilder sb = new StringBuilder("GE7Tool buffer RAW " + DateTime.Now.ToString() + Environment.NewLine);
 
           bool ok = false;
           int naglowek = sb.Length;
@@ -300,25 +300,25 @@ namespace PCComm
               for (int iter = 0; iter < comm.listaOdczytow.Count; iter++)
               {
                 sb.Append("1:" + comm.listaOdczytow[iter].ToString());
-                sb.Append(Environment.NewLine.ToString());
+                sb.Append(Environment.NewLine);
               }
 
               for (int iter = 0; iter < comm.listaOdczytowRKR1.Count; iter++)
               {
                 sb.Append("2:" + comm.listaOdczytowRKR1[iter].ToString());
-                sb.Append(Environment.NewLine.ToString());
+                sb.Append(Environment.NewLine);
               }
 
               for (int iter = 0; iter < comm.listaOdczytowRKR2.Count; iter++)
               {
                 sb.Append("3:" + comm.listaOdczytowRKR2[iter].ToString());
-                sb.Append(Environment.NewLine.ToString());
+                sb.Append(Environment.NewLine);
               }
 
               for (int iter = 0; iter < comm.listaOdczytowRKR3.Count; iter++)
               {
                 sb.Append("4:" + comm.listaOdczytowRKR3[iter].ToString());
-                sb.Append(Environment.NewLine.ToString());
+                sb.Append(Environment.NewLine);
               }
 
               ok = true;

@@ -160,13 +160,13 @@ namespace PCComm
 						}
 
 						StringBuilder dane = new StringBuilder("");
-						dane.Append(Environment.NewLine.ToString());
+						dane.Append(Environment.NewLine);
 						foreach (DataGridViewColumn k in gvLista.Columns)
 						{
 							dane.Append(k.HeaderText + "   ");
 						}
 						dane.Remove(dane.Length - 3, 3);
-						dane.Append(Environment.NewLine.ToString());
+						dane.Append(Environment.NewLine);
 
 						foreach (DataGridViewRow dgwr in gvLista.Rows)
 						{
@@ -183,9 +183,9 @@ namespace PCComm
 									if (cell.ColumnIndex < gvLista.ColumnCount - 1) dane.Append(";");
 								}
 							}
-							dane.Append(Environment.NewLine.ToString());
+							dane.Append(Environment.NewLine);
 						}
-						dane.Append(skasowaneRekordy + Environment.NewLine.ToString());
+						dane.Append(skasowaneRekordy + Environment.NewLine);
 						using (TextWriter tw = new StreamWriter(plikAktualnejListy))
 							tw.Write(dane);
 
@@ -213,7 +213,7 @@ namespace PCComm
 									//wpisznie rekordu do tabeli
 									if (daneWej[0].Length > 0 && daneWej[0].Substring(0, 1) == "#")
 									{
-										skasowaneRekordy += linia + Environment.NewLine.ToString();
+										skasowaneRekordy += linia + Environment.NewLine;
 									}
 									else
 										gvLista.Rows.Add(new object[] { daneWej[0], daneWej[1], daneWej[2], daneWej[3], daneWej[4], daneWej[5], daneWej[6], daneWej[7] });
@@ -256,13 +256,13 @@ namespace PCComm
 			if (plikAktualnejListy.Length != 0)
 			{
 				StringBuilder dane = new StringBuilder("");
-				dane.Append(Environment.NewLine.ToString());
+				dane.Append(Environment.NewLine);
 				foreach (DataGridViewColumn k in gvLista.Columns)
 				{
 					dane.Append(k.HeaderText + "   ");
 				}
 				dane.Remove(dane.Length - 3, 3);
-				dane.Append(Environment.NewLine.ToString());
+				dane.Append(Environment.NewLine);
 
 				foreach (DataGridViewRow dgwr in gvLista.Rows)
 				{
@@ -278,9 +278,9 @@ namespace PCComm
 							if (cell.ColumnIndex < gvLista.ColumnCount - 1) dane.Append(";");
 						}
 					}
-					dane.Append(Environment.NewLine.ToString());
+					dane.Append(Environment.NewLine);
 				}
-				dane.Append(skasowaneRekordy + Environment.NewLine.ToString());
+				dane.Append(skasowaneRekordy + Environment.NewLine);
 				using (TextWriter tw = new StreamWriter(plikAktualnejListy))
 					tw.Write(dane);
 				bylaZmiana = false;

@@ -68,9 +68,9 @@ public partial class frmMain : System.Windows.Forms.Form
                             if ((pola[0].Length > 0) && (pola[0].Substring(0, 1) == "#"))
                             {
                                 if (pola.Length == 7)
-                                    skasowaneRekordy = skasowaneRekordy + "#;" + line.Substring(1, line.Length - 1) + Environment.NewLine.ToString();
+                                    skasowaneRekordy = skasowaneRekordy + "#;" + line.Substring(1, line.Length - 1) + Environment.NewLine;
                                 else
-                                    skasowaneRekordy = skasowaneRekordy + line + Environment.NewLine.ToString();
+                                    skasowaneRekordy = skasowaneRekordy + line + Environment.NewLine;
                                 continue;
                             }
 

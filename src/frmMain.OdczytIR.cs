@@ -26,7 +26,7 @@ namespace PCComm
                             separator);
                 }
                 sb.Remove(sb.Length - separator.Length, separator.Length);
-                sb.Append(Environment.NewLine.ToString());
+                sb.Append(Environment.NewLine);
                 //EKSPORT WARTOSCI
 
                 for (int y = 0; y < gvOdczytIR.Rows.Count; y++)
@@ -38,7 +38,7 @@ namespace PCComm
                             else sb.Append(separator);
                     }
                     sb.Remove(sb.Length - separator.Length, separator.Length);
-                    sb.Append(Environment.NewLine.ToString());
+                    sb.Append(Environment.NewLine);
                 }
 
                 System.IO.StreamWriter plikWyjsciowy = new System.IO.StreamWriter(sciezkaPliku, false, kodowanie);

@@ -469,7 +469,7 @@ namespace PCComm
 			for (int kol=0; kol<lbExportSelected.Items.Count;kol++)
 				eksportujZaznaczone.Append('"'+odczytyTab.Columns[Convert.ToByte(lbExportSelected.Items[kol].ToString().Substring(0,2))].ColumnName+'"'+ separator);
 			eksportujZaznaczone.Remove(eksportujZaznaczone.Length-1,1);
-			eksportujZaznaczone.Append(Environment.NewLine.ToString());
+			eksportujZaznaczone.Append(Environment.NewLine);
 			int indeksWiersza=0;
 			foreach (System.Data.DataRow mojWiersz in odczytyTab.Rows)
 			{
@@ -483,12 +483,12 @@ namespace PCComm
 						eksportujZaznaczone.Append(separator);
 					}
 					eksportujZaznaczone.Remove(eksportujZaznaczone.Length-1,1);
-					eksportujZaznaczone.Append(Environment.NewLine.ToString());
+					eksportujZaznaczone.Append(Environment.NewLine);
 				}
 				indeksWiersza++;
 			}
 			eksportujZaznaczone.Remove(eksportujZaznaczone.Length-Environment.NewLine.Length,Environment.NewLine.Length);
-			eksportujZaznaczone.Append(Environment.NewLine.ToString());
+			eksportujZaznaczone.Append(Environment.NewLine);
 			StreamWriter tw1;
 			if (comm.wybranyJezyk==JezykKomunikacji.polski)
 			{
@@ -691,7 +691,7 @@ namespace PCComm
 					{
 						eksportujDoTXT+=kol.HeaderText+"   ";
 					}
-					eksportujDoTXT=eksportujDoTXT.Substring(0,eksportujDoTXT.Length-3)+Environment.NewLine.ToString();					
+					eksportujDoTXT=eksportujDoTXT.Substring(0,eksportujDoTXT.Length-3)+Environment.NewLine;					
 					foreach (DataGridViewRow row in gvSpozaListy.Rows)
 					{
 						foreach (DataGridViewCell cell in row.Cells)
@@ -708,9 +708,9 @@ namespace PCComm
 									eksportujDoTXT+=";";
 							}
 						}
-						eksportujDoTXT+=Environment.NewLine.ToString();
+						eksportujDoTXT+=Environment.NewLine;
 					}
-					eksportujDoTXT=eksportujDoTXT.Substring(0,eksportujDoTXT.Length-1)+Environment.NewLine.ToString();
+					eksportujDoTXT=eksportujDoTXT.Substring(0,eksportujDoTXT.Length-1)+Environment.NewLine;
 					TextWriter tw = new StreamWriter(sz.FileName);
 					tw.Write(eksportujDoTXT);
 					tw.Close();
@@ -738,11 +738,11 @@ namespace PCComm
 				{
 					try
 					{
-						plik="RAW "+Environment.NewLine.ToString();
+						plik="RAW "+Environment.NewLine;
 						for (int i=0;i<comm.listaOdczytow.Count;i++)
 						{
 							plik+=comm.listaOdczytow[i].ToString();
-							plik+=Environment.NewLine.ToString();
+							plik+=Environment.NewLine;
 						}
 						done=true;
 					}

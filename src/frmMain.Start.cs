@@ -707,13 +707,13 @@ namespace PCComm
 				if (!System.IO.File.Exists(saveFileDialog1.FileName))
 				{
                     StringBuilder plikDoZapisu = new StringBuilder("");
-                    plikDoZapisu.Append(System.Environment.NewLine.ToString() + "");
+                    plikDoZapisu.Append(System.Environment.NewLine);
                     foreach (DataGridViewColumn col in gvLista.Columns)
                     {
                         plikDoZapisu.Append(col.HeaderText + "   ");
                     }
                     plikDoZapisu.Remove(plikDoZapisu.Length - 3, 3);
-                    plikDoZapisu.Append(System.Environment.NewLine.ToString());
+                    plikDoZapisu.Append(System.Environment.NewLine);
                     foreach (DataGridViewRow row in gvLista.Rows)
                     {
                         foreach (DataGridViewCell cell in row.Cells)
@@ -728,15 +728,15 @@ namespace PCComm
                                 if (cell.ColumnIndex < gvLista.ColumnCount - 1) plikDoZapisu.Append(";");
                             }
                         }
-                        plikDoZapisu.Append(System.Environment.NewLine.ToString());
+                        plikDoZapisu.Append(System.Environment.NewLine);
                     }
                     if (chZapiszUsuniete.Checked)
                     {
-                        plikDoZapisu.Append(skasowaneRekordy + System.Environment.NewLine.ToString());
+                        plikDoZapisu.Append(skasowaneRekordy + System.Environment.NewLine);
                     }
                     else
                     {
-                        plikDoZapisu.Append(System.Environment.NewLine.ToString());
+                        plikDoZapisu.Append(System.Environment.NewLine);
                     }
 					
 

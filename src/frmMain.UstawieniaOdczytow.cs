@@ -188,7 +188,7 @@ namespace PCComm
 
     void ZapiszBuforRAW(string sciezkaPliku)
     {
-      StringBuilder tresc = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine.ToString());
+      StringBuilder tresc = new StringBuilder("RAW " + DateTime.Now.ToString() + System.Environment.NewLine);
       bool skopiowano = false;
       int naglowek = tresc.Length;
       comm.blokadaStosu = true;
@@ -201,22 +201,22 @@ namespace PCComm
 	  for (int i = 0; i < comm.listaOdczytow.Count; i++)
 	  {
 	    tresc.Append("1:" + comm.listaOdczytow[i].ToString());
-	    tresc.Append(System.Environment.NewLine.ToString());
+	    tresc.Append(System.Environment.NewLine);
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR1.Count; i++)
 	  {
 	    tresc.Append("2:" + comm.listaOdczytowRKR1[i].ToString());
-	    tresc.Append(System.Environment.NewLine.ToString());
+	    tresc.Append(System.Environment.NewLine);
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR2.Count; i++)
 	  {
 	    tresc.Append("3:" + comm.listaOdczytowRKR2[i].ToString());
-	    tresc.Append(System.Environment.NewLine.ToString());
+	    tresc.Append(System.Environment.NewLine);
 	  }
 	  for (int i = 0; i < comm.listaOdczytowRKR3.Count; i++)
 	  {
 	    tresc.Append("4:" + comm.listaOdczytowRKR3[i].ToString());
-	    tresc.Append(System.Environment.NewLine.ToString());
+	    tresc.Append(System.Environment.NewLine);
 	  }
 	  skopiowano = true;
 	}
@@ -255,7 +255,7 @@ namespace PCComm
       f.ShowDialog();
       if (Directory.Exists(f.SelectedPath))
       {
-	if (f.SelectedPath.ToString().Substring(f.SelectedPath.ToString().Length - 1, 1) == "\\")
+	if (f.SelectedPath.Substring(f.SelectedPath.Length - 1, 1) == "\\")
 	  tbFolderLogow.Text = f.SelectedPath;
 	else
 	  tbFolderLogow.Text = f.SelectedPath + "\\";

@@ -368,7 +368,7 @@ namespace PCComm
 					sb.Append("\"" + gvWspolczynniki.Columns[i].HeaderText + "\"" + delimiter);
 				}
 				sb.Remove(sb.Length - 1, 1);
-				sb.Append(Environment.NewLine.ToString());
+				sb.Append(Environment.NewLine);
 
 				for (int i = 0; i < gvWspolczynniki.Rows.Count; i++)
 				{
@@ -380,7 +380,7 @@ namespace PCComm
 							sb.Append(delimiter ?? "");
 					}
 					sb.Remove(sb.Length - 1, 1);
-					sb.Append(Environment.NewLine.ToString());
+					sb.Append(Environment.NewLine);
 				}
 				StreamWriter plik = new StreamWriter(sciezkaPliku, false, kodowanie);
 				plik.Write(sb);
