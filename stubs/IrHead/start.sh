@@ -2,8 +2,8 @@
 # Stand-in for the GE7 IR optical head with one allocator in front of it (see Program.cs).
 # Usage: stubs/IrHead/start.sh <state-file>   -> the program opens the IR port /dev/ttyUSB8 (IRHEAD_LINK overrides).
 set -e
+STAN="$(realpath "${1:-$(dirname "$0")/allocator.txt}")"
 cd "$(dirname "$0")"
-STAN="$(realpath "${1:-allocator.txt}")"
 LINK="${IRHEAD_LINK:-/dev/ttyUSB8}"
 FAR="/tmp/irhead_far.$$"
 [ -f bin/Debug/net48/IrHead.exe ] || dotnet build -v q -nologo >/dev/null

@@ -3,9 +3,9 @@
 # Usage: stubs/RadioTransceiver/start.sh <input-file> [.keys file] [pause ms]
 #   -> the program opens the radio port /dev/ttyUSB9 (RADIO_LINK overrides) and receives the input's frames.
 set -e
+WEJSCIE="$(realpath "${1:-$(dirname "$0")/przyklad.txt}")"
+KLUCZE="$(realpath "${2:-$(dirname "$0")/przyklad.keys}")"
 cd "$(dirname "$0")"
-WEJSCIE="$(realpath "${1:-przyklad.txt}")"
-KLUCZE="$(realpath "${2:-przyklad.keys}")"
 LINK="${RADIO_LINK:-/dev/ttyUSB9}"
 FAR="/tmp/radio_far.$$"
 [ -f bin/Debug/net48/RadioTransceiver.exe ] || dotnet build -v q -nologo >/dev/null
