@@ -123,8 +123,8 @@ namespace PCComm
             if (exportDlaCodepage.CompareTo("852") == 0) rbDOS.Checked = true;
             if (exportDlaCodepage.CompareTo("unicode") == 0) rbUnicode.Checked = true;
 
-            string ciagZKolumanmiWszystkie = "000102030405060708091011121314151617181920212223242526272829303132333435363738394041424344454647484950515253545556575859606162636465660";
-            try { ciagZKolumanmiWszystkie = zapisywanieOdczytow.GetValue("ExportColumns29").ToString(); }
+            string ciagZKolumnamiWszystkie = "000102030405060708091011121314151617181920212223242526272829303132333435363738394041424344454647484950515253545556575859606162636465660";
+            try { ciagZKolumnamiWszystkie = zapisywanieOdczytow.GetValue("ExportColumns29").ToString(); }
             catch { }
 
 			zapisywanieOdczytow.Close();
@@ -321,7 +321,7 @@ namespace PCComm
 
 			for (int i = 0; i <= 66; i++)
 				lbExportAll.Items.Add(i.ToString("D2") + " " + gvOdczyty.Columns[i].HeaderText.ToString());
-            UstawKolumnyWgCiagu(ciagZKolumanmiWszystkie);
+            UstawKolumnyWgCiagu(ciagZKolumnamiWszystkie);
             UstawKolumnyOdczytow();
 
 			int od = 0;
@@ -336,14 +336,14 @@ namespace PCComm
 
             klucz2 = Registry.CurrentUser.OpenSubKey(kluczRejestru);
 
-            string ciagZKolumanmiKompletDanych = "29314153";
+            string ciagZKolumnamiKompletDanych = "29314153";
             
-                if(comm.wybranyJezyk != JezykKomunikacji.polski) ciagZKolumanmiKompletDanych = "131417";
+                if(comm.wybranyJezyk != JezykKomunikacji.polski) ciagZKolumnamiKompletDanych = "131417";
             
-            try { ciagZKolumanmiKompletDanych = klucz2.GetValue("KompletDanych29").ToString(); }
+            try { ciagZKolumnamiKompletDanych = klucz2.GetValue("KompletDanych29").ToString(); }
             catch { }
             klucz2.Close();
-            UstawKolumnyKompletWgCiagu(ciagZKolumanmiKompletDanych);
+            UstawKolumnyKompletWgCiagu(ciagZKolumnamiKompletDanych);
             
             zbudujListeKompletnosci();
 
